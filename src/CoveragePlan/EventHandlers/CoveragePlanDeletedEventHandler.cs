@@ -1,0 +1,51 @@
+using FluentResults;
+using gardenor.lims.adminpanel.CoveragePlanService;
+using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlan;
+using gardenor.lims.BackgroundJobs.Entities;
+using gardenor.lims.LocalEventHandling.Entities;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Volo.Abp.BackgroundJobs;
+using Volo.Abp.Uow;
+
+namespace gardenor.lims.adminpanel.CoveragePlan.EventHandlers;
+
+/// <summary>
+/// Reacts to a single plan deletion by removing its linked services and reconciling the external
+/// system.
+/// </summary>
+public class CoveragePlanDeletedEventHandler : gardenor.lims.LocalEventHandlerBase<CoveragePlanDeletedEventHandler, CoveragePlanDeletedEto> 
+{
+    private readonly ICoveragePlanServiceManager CoveragePlanServiceManager;
+    public CoveragePlanDeletedEventHandler( ICoveragePlanServiceManager coveragePlanServiceManager)
+    {
+        CoveragePlanServiceManager = coveragePlanServiceManager;
+    }
+    [UnitOfWork]
+    public override async Task ProcessEventAsync(CoveragePlanDeletedEto eventData, string tenantName)
+    {
+          // The single id is wrapped in a one-element collection so it can share the bulk delete
+          // path.
+          var result = await CoveragePlanServiceManager.DeleteCoveragePlanServicesAsync([eventData.CoveragePlanId]);
+        // A failed result is only left unlogged; processing goes on to reconciliation either way.
+        if(result.IsSuccess)
+        Logger.LogInformation("Coverage Plan Service Deleted {service}", "CoveragePlanManyDeletedEventHandler");
+        // Reconciliation runs even when the delete failed, so the sync sees every deleted plan id.
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
+        sync.ReconcileOnCompleted([eventData.CoveragePlanId]);
+    }
+
+    protected override Dictionary<string, string> GetScopeInformation(CoveragePlanDeletedEto eventData)
+    {
+        var d = base.GetScopeInformation(eventData);
+
+        // Tenant and plan ids are added to the logging scope so entries can be traced to one
+        // event.
+        d.Add("TenantId", eventData.TenantId.ToString());
+        d.Add("CoveragePlanId", eventData.CoveragePlanId.ToString());
+
+        return d;
+    }
+}

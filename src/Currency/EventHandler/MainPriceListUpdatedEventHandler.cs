@@ -1,0 +1,47 @@
+using gardenor.lims.adminpanel.CoveragePlan;
+using gardenor.lims.adminpanel.LocalEventArgs.Currency;
+using gardenor.lims.shared;
+using Microsoft.Extensions.Logging;
+using Volo.Abp.EventBus;
+using Volo.Abp.Uow;
+
+namespace gardenor.lims.adminpanel.Currency.EventHandler
+{
+    /// <summary>
+    /// Handles currency updates by copying the currency's current code and name into the coverage
+    /// plans that use it.
+    /// </summary>
+    public class MainPriceListUpdatedEventHandler(ICoveragePlanManager coveragePlanManager,ICurrencyManager currencyManager)
+        : LocalEventHandlerBase<MainPriceListUpdatedEventHandler, CurrencyUpdatedEto>
+    {
+        private readonly ICurrencyManager CurrencyManager =                currencyManager;
+        private readonly ICoveragePlanManager CoveragePlanManager = coveragePlanManager;
+
+        [UnitOfWork]
+        public override async Task ProcessEventAsync(CurrencyUpdatedEto eventData, string? tenantName)
+        {
+            // The currency is reloaded by id rather than read from the event, so the plans receive
+            // the stored values.
+            var currency = (await CurrencyManager.GetAsync(eventData.CurrencyId)).Value;
+            var result = await CoveragePlanManager.UpdateCoveragePlanCurrencyAsync(currency.Id,
+                currency.Code, currency.Name);
+            // Only success is logged. A failed update writes no log entry here.
+            if(result.IsSuccess)
+            Logger.LogInformation("Coverage Plan Currency Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
+        }
+
+        /// <summary>
+        /// Adds tenant and currency ids to the logging scope so log lines from this handler can be
+        /// traced to a single event.
+        /// </summary>
+        protected override Dictionary<string, string> GetScopeInformation(CurrencyUpdatedEto eventData)
+        {
+
+            var res = base.GetScopeInformation(eventData);
+            res.Add("TenantId", eventData.TenantId.ToString());
+            res.Add("CurrencyId", eventData.CurrencyId.ToString());
+
+            return res;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using gardenor.lims.adminpanel.LocalEventArgs.MainPriceListService;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using gardenor.lims.adminpanel.CoveragePlanService;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Volo.Abp.Uow;
+
+namespace gardenor.lims.adminpanel.MainPriceListService.EventHandlers;
+
+/// <summary>
+/// Applies a percentage discount from a main price list to all matching coverage plan services,
+/// then reconciles the affected plans.
+/// </summary>
+public class MainPriceListDiscountAppliedLocalEventHandler: LocalEventHandlerBase<MainPriceListDiscountAppliedLocalEventHandler, MainPriceListDiscountAppliedLocalEto>
+{
+    private readonly ICoveragePlanServiceManager CoveragePlanServiceManager;
+
+    public MainPriceListDiscountAppliedLocalEventHandler(ICoveragePlanServiceManager coveragePlanServiceManager)
+    {
+        CoveragePlanServiceManager = coveragePlanServiceManager;
+    }
+    
+    [UnitOfWork]
+    public override async Task ProcessEventAsync(MainPriceListDiscountAppliedLocalEto eventData, string tenantName)
+    {
+        // Plan ids are read before the discount is applied so reconciliation covers the plans that
+        // held the services at the start.
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var affectedPlanIds = await sync.GetPlanIdsByPriceListAsync(eventData.MainPriceListId);
+        
+        // A failed result is not logged or thrown; reconciliation still runs for the plans
+        // collected above.
+        var coveragePlanServiceResult = await CoveragePlanServiceManager.DiscountMainPriceListServicesPriceAsync(
+            eventData.MainPriceListId, eventData.DiscountPercentage);
+
+        if (coveragePlanServiceResult.IsSuccess)
+            Logger.LogInformation("Coverage Plan Service Price List Value Object Updated {service}",
+                "MainPriceListDiscountAppliedLocalEventHandler");
+
+        // Runs whether or not the discount succeeded.
+        sync.ReconcileOnCompleted(affectedPlanIds);
+    }
+
+    /// <summary>
+    /// Adds tenant and price list ids to the logging scope of this event.
+    /// </summary>
+    protected override Dictionary<string, string> GetScopeInformation(MainPriceListDiscountAppliedLocalEto eventData)
+    {
+        var scopeInformation = base.GetScopeInformation(eventData);
+
+        scopeInformation.Add("TenantId", eventData.TenantId.ToString());
+
+        scopeInformation.Add("MainPriceListId", eventData.MainPriceListId.ToString());
+
+        return scopeInformation;
+    }
+}

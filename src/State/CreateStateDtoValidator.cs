@@ -1,0 +1,27 @@
+using FluentValidation;
+using gardenor.lims.adminpanel.Localization;
+using Microsoft.Extensions.Localization;
+
+namespace gardenor.lims.adminpanel.State
+{
+    public sealed class CreateStateDtoValidator : AbstractValidator<CreateStateDto>
+    {
+        public CreateStateDtoValidator(IStringLocalizer<adminpanelResource> localizer)
+        {
+            // Each rule has its own localized message built from the same error key, with the
+            // field and entity names as arguments.
+            RuleFor(c => c.CountryId).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", "CountryId", "State"])
+            .WithName("CountryId");
+
+            RuleFor(c => c.StateName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", "StateName", "State"])
+            .WithName("StateName");
+
+            // This repeats the NotEmpty check on StateName without a custom message, so an empty
+            // name can be reported twice.
+            RuleFor(b => b.StateName).NotEmpty();
+
+            RuleFor(c => c.CountryName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", "CountryName", "State"])
+            .WithName("CountryName");
+        }
+    }
+}
