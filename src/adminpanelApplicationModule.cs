@@ -1,4 +1,3 @@
-using gardenor.lims.AntiCorruption.Etos.SMSs;
 using gardenor.lims.EtoEventArgs;
 using gardenor.lims.shared;
 using Microsoft.Extensions.Options;

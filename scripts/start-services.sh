@@ -1,0 +1,8 @@
+#!/usr/bin/env bash
+# Starts the local PostgreSQL cluster and creates the adminpanel role and a fresh database.
+set -euo pipefail
+version=$(ls /usr/lib/postgresql | sort -n | tail -1)
+pg_ctlcluster "$version" main start 2>/dev/null || true
+until su postgres -c "pg_isready -q"; do sleep 1; done
+su postgres -c "psql -qc \"DO \\\$\\\$BEGIN IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'adminpanel') THEN CREATE ROLE adminpanel LOGIN PASSWORD 'adminpanel'; END IF; END\\\$\\\$;\""
+su postgres -c "dropdb --if-exists adminpanel && createdb -O adminpanel adminpanel"

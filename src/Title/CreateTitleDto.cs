@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Title;
+
+public class CreateTitleDto
+{
+    public string Name { get; set; }
+
+    public string? Code { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Title;
+
+public class UpdateTitleDto
+{
+    public string Name { get; set; }
+}

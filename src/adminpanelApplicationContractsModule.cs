@@ -1,0 +1,7 @@
+using Volo.Abp.Modularity;
+
+namespace gardenor.lims.adminpanel;
+
+public class adminpanelApplicationContractsModule : AbpModule
+{
+}
