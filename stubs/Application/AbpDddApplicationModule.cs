@@ -3,10 +3,13 @@
 // creates them, and localization is registered.
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Volo.Abp.DependencyInjection;
+using Volo.Abp.EventBus;
 using Volo.Abp.Modularity;
+using Volo.Abp.ObjectMapping;
 
 namespace Volo.Abp.Application
 {
+    [DependsOn(typeof(AbpEventBusModule), typeof(AbpObjectMappingModule))]
     public class AbpDddApplicationModule : AbpModule
     {
         public override void PreConfigureServices(ServiceConfigurationContext context)

@@ -167,12 +167,23 @@ namespace Volo.Abp.AspNetCore.Mvc
             if (IsSimple(type) || IsSimpleCollection(type))
             {
                 var values = context.Request.Query[parameter.Name!];
+                if (values.Count == 0 && context.Request.HasFormContentType)
+                {
+                    values = (await context.Request.ReadFormAsync(context.RequestAborted))[parameter.Name!];
+                }
+
                 return values.Count > 0 ? Convert(type, values.ToArray()) : parameter.HasDefaultValue ? parameter.DefaultValue : Default(type);
             }
 
-            if (verb is "GET" or "DELETE" || context.Request.HasFormContentType)
+            if (context.Request.HasFormContentType)
             {
-                return FromQuery(type, context.Request.Query);
+                var form = await context.Request.ReadFormAsync(context.RequestAborted);
+                return FromValues(type, form.Keys, key => form[key].ToArray(), form.Files);
+            }
+
+            if (verb is "GET" or "DELETE")
+            {
+                return FromValues(type, context.Request.Query.Keys, key => context.Request.Query[key].ToArray(), null);
             }
 
             if (context.Request.ContentLength == 0)
@@ -183,15 +194,23 @@ namespace Volo.Abp.AspNetCore.Mvc
             return await JsonSerializer.DeserializeAsync(context.Request.Body, type, JsonOptions, context.RequestAborted);
         }
 
-        private static object? FromQuery(Type type, IQueryCollection query)
+        // A complex parameter from query or form values by property name; files fill IRemoteStreamContent properties.
+        private static object? FromValues(Type type, ICollection<string> keys, Func<string, string?[]> values, IFormFileCollection? files)
         {
             var instance = Activator.CreateInstance(type);
             foreach (var property in type.GetProperties().Where(p => p.CanWrite && p.GetSetMethod() != null))
             {
-                var key = query.Keys.FirstOrDefault(k => string.Equals(k, property.Name, StringComparison.OrdinalIgnoreCase));
+                var file = files?.FirstOrDefault(f => string.Equals(f.Name, property.Name, StringComparison.OrdinalIgnoreCase));
+                if (file != null && typeof(IRemoteStreamContent).IsAssignableFrom(property.PropertyType))
+                {
+                    property.SetValue(instance, new RemoteStreamContent(file.OpenReadStream(), file.FileName, file.ContentType, file.Length));
+                    continue;
+                }
+
+                var key = keys.FirstOrDefault(k => string.Equals(k, property.Name, StringComparison.OrdinalIgnoreCase));
                 if (key != null && (IsSimple(property.PropertyType) || IsSimpleCollection(property.PropertyType)))
                 {
-                    property.SetValue(instance, Convert(property.PropertyType, query[key].ToArray()));
+                    property.SetValue(instance, Convert(property.PropertyType, values(key)));
                 }
             }
 

@@ -1,10 +1,14 @@
 // Stand-in for ABP's Volo.Abp.EntityFrameworkCore package (not served by NuGet): a DbContext base
 // that filters IMultiTenant entities by the current tenant, sets TenantId on insert and raises
-// EntityVersion on update; the module registers the generic repositories.
+// EntityVersion on update and publishes the entity change events of the entities that
+// AbpDistributedEntityEventOptions lists; the module registers the generic repositories.
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.Extensions.Options;
 using Volo.Abp.Auditing;
+using Volo.Abp.Domain.Entities.Events.Distributed;
+using Volo.Abp.EventBus.Distributed;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;
@@ -19,9 +23,10 @@ namespace Volo.Abp.EntityFrameworkCore
 
         private ICurrentTenant? _currentTenant;
 
-        protected ICurrentTenant CurrentTenant => _currentTenant ??=
-            this.GetService<IDbContextOptions>().FindExtension<CoreOptionsExtension>()!.ApplicationServiceProvider!
-                .GetRequiredService<ICurrentTenant>();
+        protected IServiceProvider ApplicationServiceProvider =>
+            this.GetService<IDbContextOptions>().FindExtension<CoreOptionsExtension>()!.ApplicationServiceProvider!;
+
+        protected ICurrentTenant CurrentTenant => _currentTenant ??= ApplicationServiceProvider.GetRequiredService<ICurrentTenant>();
 
         protected Guid? CurrentTenantId => CurrentTenant.Id;
 
@@ -44,16 +49,65 @@ namespace Volo.Abp.EntityFrameworkCore
             modelBuilder.Entity<TEntity>().HasQueryFilter(filter);
         }
 
-        public override Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
+        public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
         {
             ApplyConcepts();
-            return base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+            var changes = GetEntityChanges();
+            var result = await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+            await PublishEntityEventsAsync(changes);
+            return result;
         }
 
         public override int SaveChanges(bool acceptAllChangesOnSuccess)
         {
             ApplyConcepts();
-            return base.SaveChanges(acceptAllChangesOnSuccess);
+            var changes = GetEntityChanges();
+            var result = base.SaveChanges(acceptAllChangesOnSuccess);
+            PublishEntityEventsAsync(changes).GetAwaiter().GetResult();
+            return result;
+        }
+
+        private List<(object Entity, Type EtoType, Type EventType)> GetEntityChanges()
+        {
+            var mappings = ApplicationServiceProvider.GetRequiredService<IOptions<AbpDistributedEntityEventOptions>>().Value.EtoMappings;
+            var changes = new List<(object Entity, Type EtoType, Type EventType)>();
+            foreach (var entry in ChangeTracker.Entries())
+            {
+                if (mappings.TryGetValue(entry.Entity.GetType(), out var etoType))
+                {
+                    var eventType = entry.State switch
+                    {
+                        EntityState.Added => typeof(EntityCreatedEto<>),
+                        EntityState.Modified => typeof(EntityUpdatedEto<>),
+                        EntityState.Deleted => typeof(EntityDeletedEto<>),
+                        _ => null,
+                    };
+                    if (eventType != null)
+                    {
+                        changes.Add((entry.Entity, etoType, eventType.MakeGenericType(etoType)));
+                    }
+                }
+            }
+
+            return changes;
+        }
+
+        // Each change goes out through the entity's IObjectMapper<TEntity, TEto>, after the unit of work commits.
+        private async Task PublishEntityEventsAsync(List<(object Entity, Type EtoType, Type EventType)> changes)
+        {
+            if (changes.Count == 0)
+            {
+                return;
+            }
+
+            var eventBus = ApplicationServiceProvider.GetRequiredService<IDistributedEventBus>();
+            foreach (var (entity, etoType, eventType) in changes)
+            {
+                var mapperType = typeof(Volo.Abp.ObjectMapping.IObjectMapper<,>).MakeGenericType(entity.GetType(), etoType);
+                var mapper = ApplicationServiceProvider.GetRequiredService(mapperType);
+                var eto = mapperType.GetMethod("Map", new[] { entity.GetType() })!.Invoke(mapper, new[] { entity });
+                await eventBus.PublishAsync(eventType, Activator.CreateInstance(eventType, eto)!);
+            }
         }
 
         protected virtual void ApplyConcepts()

@@ -39,6 +39,11 @@ namespace Volo.Abp.Uow
         DbContext GetDbContext();
     }
 
+    public interface IUnitOfWorkWithLocalEvents
+    {
+        void AddLocalEvent(Func<Task> trigger);
+    }
+
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Interface)]
     public class UnitOfWorkAttribute : Attribute
     {
@@ -78,11 +83,12 @@ namespace Volo.Abp.Uow
         }
     }
 
-    public class UnitOfWork : IUnitOfWork, IUnitOfWorkWithDbContext
+    public class UnitOfWork : IUnitOfWork, IUnitOfWorkWithDbContext, IUnitOfWorkWithLocalEvents
     {
         private readonly IServiceScope Scope;
         private readonly UnitOfWorkManager Manager;
         private readonly List<Func<Task>> CompletedHandlers = new();
+        private readonly Queue<Func<Task>> LocalEvents = new();
         private DbContext? DbContext;
         private IDbContextTransaction? Transaction;
 
@@ -136,6 +142,14 @@ namespace Volo.Abp.Uow
             }
 
             await SaveChangesAsync(cancellationToken);
+
+            // Local event handlers run inside this transaction, including the events they raise.
+            while (LocalEvents.TryDequeue(out var localEvent))
+            {
+                await localEvent();
+                await SaveChangesAsync(cancellationToken);
+            }
+
             if (Transaction != null)
             {
                 await Transaction.CommitAsync(cancellationToken);
@@ -166,6 +180,8 @@ namespace Volo.Abp.Uow
 
         public void OnCompleted(Func<Task> handler) => CompletedHandlers.Add(handler);
 
+        public void AddLocalEvent(Func<Task> trigger) => LocalEvents.Enqueue(trigger);
+
         public void Dispose()
         {
             Transaction?.Dispose();
@@ -175,7 +191,7 @@ namespace Volo.Abp.Uow
     }
 
     // A Begin() inside a running unit of work joins it: completing and disposing are left to the owner.
-    public class ChildUnitOfWork : IUnitOfWork, IUnitOfWorkWithDbContext
+    public class ChildUnitOfWork : IUnitOfWork, IUnitOfWorkWithDbContext, IUnitOfWorkWithLocalEvents
     {
         private readonly UnitOfWork Parent;
 
@@ -203,6 +219,8 @@ namespace Volo.Abp.Uow
         public Task RollbackAsync(CancellationToken cancellationToken = default) => Parent.RollbackAsync(cancellationToken);
 
         public void OnCompleted(Func<Task> handler) => Parent.OnCompleted(handler);
+
+        public void AddLocalEvent(Func<Task> trigger) => Parent.AddLocalEvent(trigger);
 
         public void Dispose()
         {

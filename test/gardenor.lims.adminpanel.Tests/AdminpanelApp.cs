@@ -5,14 +5,28 @@ using Xunit;
 namespace gardenor.lims.adminpanel.Tests;
 
 /// <summary>
-/// Starts the program itself, as the README's start command does, on a test port, and talks to it
-/// over HTTP. PostgreSQL must be running (scripts/start-services.sh).
+/// Starts the program itself, as the README's start command does, on a free port, and talks to it
+/// over HTTP. PostgreSQL and RabbitMQ must be running (scripts/start-services.sh).
 /// </summary>
 public sealed class AdminpanelApp : IAsyncLifetime
 {
-    public const string Url = "http://localhost:5081";
+    public string Url { get; } = $"http://localhost:{FreePort()}";
 
-    public HttpClient Client { get; } = new() { BaseAddress = new Uri(Url) };
+    public HttpClient Client { get; }
+
+    public AdminpanelApp()
+    {
+        Client = new HttpClient { BaseAddress = new Uri(Url) };
+    }
+
+    private static int FreePort()
+    {
+        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
 
     public async Task InitializeAsync()
     {
