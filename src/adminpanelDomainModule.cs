@@ -1,7 +1,35 @@
+using gardenor.lims.adminpanel.City;
+using gardenor.lims.adminpanel.Country;
+using gardenor.lims.adminpanel.Currency;
+using gardenor.lims.adminpanel.IdentityType;
+using gardenor.lims.adminpanel.Nationality;
+using gardenor.lims.adminpanel.Phlebotomist;
+using gardenor.lims.adminpanel.Region;
+using gardenor.lims.adminpanel.Specialty;
+using gardenor.lims.adminpanel.State;
+using gardenor.lims.adminpanel.Tag;
+using Volo.Abp.Domain.Entities.Events.Distributed;
 using Volo.Abp.Modularity;
 
 namespace gardenor.lims.adminpanel;
 
 public class adminpanelDomainModule : AbpModule
 {
+    public override void ConfigureServices(ServiceConfigurationContext context)
+    {
+        // Changes of these entities go out as entity events, through the mappers in EntitySynchronizerMappers.
+        Configure<AbpDistributedEntityEventOptions>(options =>
+        {
+            options.Add<TagEntity, TagEto>();
+            options.Add<CountryEntity, CountryEto>();
+            options.Add<StateEntity, StateEto>();
+            options.Add<CityEntity, CityEto>();
+            options.Add<RegionEntity, RegionEto>();
+            options.Add<NationalityEntity, NationalityEto>();
+            options.Add<IdentityTypeEntity, IdentityTypeEto>();
+            options.Add<SpecialtyEntity, SpecialtyEto>();
+            options.Add<CurrencyEntity, CurrencyEto>();
+            options.Add<PhlebotomistEntity, PhlebotomistEto>();
+        });
+    }
 }

@@ -5,8 +5,6 @@ using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Repositories;
 using gardenor.lims.adminpanel.City;
-using gardenor.lims.Exceptions;
-using gardenor.lims.Extensions;
 using System.Collections.Generic;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using Microsoft.EntityFrameworkCore;

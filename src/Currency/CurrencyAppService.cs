@@ -1,5 +1,4 @@
 using Volo.Abp.Application.Dtos;
-using gardenor.lims.AuthorityManagement.Etos.UserProfile;
 using Volo.Abp;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
@@ -11,7 +10,6 @@ using Volo.Abp.SettingManagement;
 using Volo.Abp.TenantManagement;
 using System.Data.Common;
 using Microsoft.Extensions.DependencyInjection.Extensions;
-using Volo.Abp.Features;
 using Volo.Abp.FeatureManagement;
 using Microsoft.Extensions.Localization;
 using Volo.Abp.Threading;
@@ -19,13 +17,11 @@ using Microsoft.EntityFrameworkCore;
 using gardenor.lims.shared;
 using Volo.Abp.EventBus;
 using Volo.Abp.EventBus.Local;
-using gardenor.lims.adminpanel.Enums;
 using Volo.Abp.Guids;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Concurrent;
 using Volo.Abp.Uow;
 using Volo.Abp.EventBus.Distributed;
-using gardenor.lims.adminpanel.Helpers;
 using gardenor.lims.adminpanel.Args.Currency;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using gardenor.lims.adminpanel.Localization;
@@ -71,9 +67,9 @@ public class CurrencyAppService : ApplicationService, ICurrencyAppService
 
         var totalCount = await AsyncExecuter.CountAsync(historyQuery.Value);
 
-        historyQuery = historyQuery.Value.ApplySorting(input.Sorting);
+        historyQuery = Result.Ok(historyQuery.Value.ApplySorting(input.Sorting));
 
-        historyQuery = historyQuery.Value.ApplyPaging(input.SkipCount, input.MaxResultCount);
+        historyQuery = Result.Ok(historyQuery.Value.ApplyPaging(input.SkipCount, input.MaxResultCount));
         var entities = await AsyncExecuter.ToListAsync(historyQuery.Value);
         var dtos = new PagedResultDto<CurrencyDto>
         {

@@ -1,5 +1,4 @@
 using FluentResults;
-using gardenor.lims.adminpanel.IdentityType.Specification;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using Microsoft.EntityFrameworkCore;
 using System;

@@ -8,7 +8,6 @@ using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using Microsoft.EntityFrameworkCore;
 using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
-using Volo.Abp.Data;
 
 namespace gardenor.lims.adminpanel.State;
 

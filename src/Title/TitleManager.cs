@@ -1,9 +1,11 @@
 using FluentResults;
+using gardenor.lims.adminpanel.LocalEventArgs.Title;
 using gardenor.lims.adminpanel.Localization;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
+using Volo.Abp.EventBus.Local;
 
 namespace gardenor.lims.adminpanel.Title;
 
@@ -11,11 +13,14 @@ public class TitleManager : ITitleManager, ITransientDependency
 {
     private readonly IRepository<TitleEntity, Guid> TitleRepository;
     private readonly IStringLocalizer<adminpanelResource> Localizer;
+    private readonly ILocalEventBus LocalEventBus;
 
-    public TitleManager(IRepository<TitleEntity, Guid> titleRepository, IStringLocalizer<adminpanelResource> localizer)
+    public TitleManager(IRepository<TitleEntity, Guid> titleRepository, IStringLocalizer<adminpanelResource> localizer,
+        ILocalEventBus localEventBus)
     {
         TitleRepository = titleRepository;
         Localizer = localizer;
+        LocalEventBus = localEventBus;
     }
 
     // An unknown id throws EntityNotFoundException from the repository.
@@ -46,15 +51,35 @@ public class TitleManager : ITitleManager, ITransientDependency
         return Result.Ok(await TitleRepository.InsertAsync(title));
     }
 
+    // The local event carries the new name on to the patients with this title.
     public async Task<Result<TitleEntity>> UpdateAsync(TitleEntity title, string name)
     {
         title.SetName(name);
-        return Result.Ok(await TitleRepository.UpdateAsync(title));
+        await TitleRepository.UpdateAsync(title);
+        await LocalEventBus.PublishAsync(new TitleUpdatedLocalEto
+        {
+            TenantId = title.TenantId ?? Guid.Empty,
+            TitleId = title.Id,
+            TitleName = title.Name
+        });
+        return Result.Ok(title);
     }
 
+    // An unknown id is left alone and raises no event.
     public async Task<Result> DeleteAsync(Guid id)
     {
-        await TitleRepository.DeleteAsync(id);
+        var title = await TitleRepository.FindAsync(id);
+        if (title == null)
+        {
+            return Result.Ok();
+        }
+
+        await TitleRepository.DeleteAsync(title);
+        await LocalEventBus.PublishAsync(new TitleDeletedLocalEto
+        {
+            TenantId = title.TenantId ?? Guid.Empty,
+            TitleId = title.Id
+        });
         return Result.Ok();
     }
 }

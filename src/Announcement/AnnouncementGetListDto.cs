@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Announcement;
+
+public class AnnouncementGetListDto : PagedAndSortedResultRequestDto
+{
+    public bool? Active { get; set; }
+
+    public List<Guid>? AnnouncementIds { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.City;
+
+public class UpdateCityDto
+{
+    public string CityName { get; set; }
+}

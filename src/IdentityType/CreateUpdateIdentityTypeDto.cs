@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.IdentityType;
+
+public class CreateUpdateIdentityTypeDto
+{
+    public string Name { get; set; }
+}

@@ -1,0 +1,27 @@
+using Volo.Abp.Auditing;
+using Volo.Abp.Domain.Entities;
+using Volo.Abp.MultiTenancy;
+
+namespace gardenor.lims.adminpanel.IdentityType;
+
+public class IdentityTypeEntity : AggregateRoot<Guid>, IMultiTenant, IHasEntityVersion
+{
+    public Guid? TenantId { get; private set; }
+
+    public int EntityVersion { get; private set; }
+
+    public string Name { get; private set; }
+
+    private IdentityTypeEntity()
+    {
+    }
+
+    private IdentityTypeEntity(Guid id, string name) : base(id)
+    {
+        Name = name;
+    }
+
+    public static IdentityTypeEntity Create(Guid id, string name) => new(id, name);
+
+    public void SetName(string name) => Name = name;
+}

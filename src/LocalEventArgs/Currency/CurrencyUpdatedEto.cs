@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.LocalEventArgs.Currency;
+
+public class CurrencyUpdatedEto
+{
+    public Guid TenantId { get; set; }
+
+    public Guid CurrencyId { get; set; }
+}

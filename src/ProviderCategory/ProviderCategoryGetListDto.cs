@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.ProviderCategory;
+
+public class ProviderCategoryGetListDto : PagedAndSortedResultRequestDto
+{
+    public string? Name { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Settings.Common;
+
+public class CommonSettingDto
+{
+    public string? GlabUserName { get; set; }
+}

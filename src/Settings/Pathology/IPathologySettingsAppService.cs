@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Settings.Pathology;
+
+public interface IPathologySettingsAppService : IApplicationService
+{
+    Task<PathologySettingDto> GetAsync();
+
+    Task UpdateAsync(PathologySettingDto input);
+}

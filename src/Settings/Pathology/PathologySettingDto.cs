@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Settings.Pathology;
+
+public class PathologySettingDto
+{
+    public string? PreviewReportUrl { get; set; }
+
+    public string? PreviewReportTemplate { get; set; }
+}

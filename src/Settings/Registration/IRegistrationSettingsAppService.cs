@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Settings.Registration;
+
+public interface IRegistrationSettingsAppService : IApplicationService
+{
+    Task<RegistrationSettingsDto> GetAsync();
+
+    Task UpdateAsync(RegistrationSettingsDto input);
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Specialty;
+
+public class UpdateSpecialtyDto
+{
+    public string Name { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Tag;
+
+public class TagGetListDto : PagedAndSortedResultRequestDto
+{
+    public string? Name { get; set; }
+}
