@@ -15,5 +15,6 @@ global using Volo.Abp;
 global using Volo.Abp.Application.Dtos;
 global using Volo.Abp.Application.Services;
 global using Volo.Abp.Content;
+global using Volo.Abp.Identity;
 global using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 global using gardenor.lims.adminpanel.PritavikUser;

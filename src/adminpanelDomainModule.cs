@@ -1,14 +1,20 @@
+using gardenor.lims.EtoEventArgs;
+using gardenor.lims.adminpanel.AdditionalInfo;
+using gardenor.lims.adminpanel.AdditionalInfoType;
 using gardenor.lims.adminpanel.City;
 using gardenor.lims.adminpanel.Country;
 using gardenor.lims.adminpanel.Currency;
 using gardenor.lims.adminpanel.IdentityType;
 using gardenor.lims.adminpanel.Nationality;
+using gardenor.lims.adminpanel.Organization;
 using gardenor.lims.adminpanel.Phlebotomist;
 using gardenor.lims.adminpanel.Region;
+using gardenor.lims.adminpanel.Service;
 using gardenor.lims.adminpanel.Specialty;
 using gardenor.lims.adminpanel.State;
 using gardenor.lims.adminpanel.Tag;
 using Volo.Abp.Domain.Entities.Events.Distributed;
+using Volo.Abp.Identity;
 using Volo.Abp.Modularity;
 
 namespace gardenor.lims.adminpanel;
@@ -30,6 +36,12 @@ public class adminpanelDomainModule : AbpModule
             options.Add<SpecialtyEntity, SpecialtyEto>();
             options.Add<CurrencyEntity, CurrencyEto>();
             options.Add<PhlebotomistEntity, PhlebotomistEto>();
+            options.Add<AdditionalInfoTypeEntity, AdditionalInfoTypeEto>();
+            options.Add<AdditionalInfoEntity, AdditionalInfoEto>();
+            options.Add<OrganizationEntity, OrganizationEto>();
+            // Login users go out as the identity server sends them, through gardenor/lims/idserver/Mapping.
+            options.Add<IdentityUser, GardenorUserEto>();
+            options.Add<ServiceEntity, ServiceEto>();
         });
     }
 }

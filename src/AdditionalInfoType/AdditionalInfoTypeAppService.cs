@@ -6,8 +6,6 @@ using gardenor.lims.adminpanel.Args.AdditionalInfoType;
 using gardenor.lims.adminpanel.LocalEventArgs.AdditionalInfoType;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using gardenor.lims.adminpanel.Permissions;
-using gardenor.lims.adminpanel.Permissions.AdditionalInfoType;
-using gardenor.lims.ResultDtoExtension;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Application.Dtos;

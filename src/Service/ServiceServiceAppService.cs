@@ -4,14 +4,10 @@ using GARDENOR.LIS.AntiCorruption.DTOs.ExternalServiceMapping;
 using GARDENOR.LIS.AntiCorruption.Services;
 using gardenor.lims;
 using gardenor.lims.adminpanel.Args.Service;
-using gardenor.lims.adminpanel.Contracts.Service;
 using gardenor.lims.adminpanel.Enums;
 using gardenor.lims.adminpanel.EtoModels.Pathology.Services;
-using gardenor.lims.adminpanel.EtoModels.Services;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
-using gardenor.lims.adminpanel.Service.Manager;
 using gardenor.lims.shared;
-using gardenor.lims.shared.Service;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -26,7 +22,7 @@ using Volo.Abp.Application.Dtos;
 using Volo.Abp.Application.Services;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.EventBus.Distributed;
-using ServiceEntity = gardenor.lims.adminpanel.Domain.Service.Entities.Service;
+using ServiceEntity = gardenor.lims.adminpanel.Service.ServiceEntity;
 
 namespace gardenor.lims.adminpanel.Service
 {

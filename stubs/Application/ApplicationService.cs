@@ -1,9 +1,11 @@
 // Stand-in for ABP's Volo.Abp.Ddd.Application package (not served by NuGet): the application
-// service base with the members the code calls, resolved through LazyServiceProvider, which the
+// service base with the members the code calls (L from its resource, else the default one), resolved through LazyServiceProvider, which the
 // conventional registration sets when DI creates the service.
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Volo.Abp.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Guids;
 using Volo.Abp.Linq;
@@ -11,6 +13,15 @@ using Volo.Abp.MultiTenancy;
 using Volo.Abp.ObjectMapping;
 using Volo.Abp.Uow;
 using Volo.Abp.Users;
+
+namespace Volo.Abp.Localization
+{
+    public class AbpLocalizationOptions
+    {
+        // The resource of services that name none.
+        public Type? DefaultResourceType { get; set; }
+    }
+}
 
 namespace Volo.Abp.Application.Services
 {
@@ -45,6 +56,7 @@ namespace Volo.Abp.Application.Services
         protected IUnitOfWork? CurrentUnitOfWork => UnitOfWorkManager?.Current;
 
         protected IStringLocalizer L => LazyServiceProvider.LazyGetService<IStringLocalizer>(provider =>
-            provider.GetRequiredService<IStringLocalizerFactory>().Create(LocalizationResource ?? GetType()));
+            provider.GetRequiredService<IStringLocalizerFactory>().Create(LocalizationResource
+                ?? provider.GetRequiredService<IOptions<AbpLocalizationOptions>>().Value.DefaultResourceType ?? GetType()));
     }
 }

@@ -9,13 +9,6 @@ namespace Volo.Abp.Account
     }
 }
 
-namespace Volo.Abp.Identity
-{
-    public class AbpIdentityApplicationModule : AbpModule
-    {
-    }
-}
-
 namespace Volo.Abp.EventBus.RabbitMq
 {
     public class AbpEventBusRabbitMqModule : AbpModule

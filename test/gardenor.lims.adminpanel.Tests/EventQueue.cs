@@ -30,6 +30,17 @@ public sealed class EventQueue : IAsyncDisposable
         return new EventQueue(connection, channel, queue.QueueName);
     }
 
+    // Sends an event to the program as another service does: JSON with web defaults, on the
+    // exchange, with the event name as routing key.
+    public static async Task PublishAsync(string eventName, object eventData)
+    {
+        await using var connection = await new ConnectionFactory { HostName = "localhost" }.CreateConnectionAsync();
+        await using var channel = await connection.CreateChannelAsync();
+        await channel.ExchangeDeclareAsync("gardenor.lims", "direct", durable: true);
+        var body = JsonSerializer.SerializeToUtf8Bytes(eventData, new JsonSerializerOptions(JsonSerializerDefaults.Web));
+        await channel.BasicPublishAsync("gardenor.lims", eventName, false, new BasicProperties { ContentType = "application/json" }, body);
+    }
+
     // The next message whose body matches, waiting up to ten seconds.
     public async Task<JsonElement> NextAsync(Func<JsonElement, bool> match)
     {

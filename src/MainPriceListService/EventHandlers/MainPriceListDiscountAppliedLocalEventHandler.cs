@@ -27,7 +27,7 @@ public class MainPriceListDiscountAppliedLocalEventHandler: LocalEventHandlerBas
     {
         // Plan ids are read before the discount is applied so reconciliation covers the plans that
         // held the services at the start.
-        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         var affectedPlanIds = await sync.GetPlanIdsByPriceListAsync(eventData.MainPriceListId);
         
         // A failed result is not logged or thrown; reconciliation still runs for the plans

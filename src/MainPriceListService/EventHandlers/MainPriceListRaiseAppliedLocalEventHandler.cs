@@ -26,7 +26,7 @@ public class MainPriceListRaiseAppliedLocalEventHandler: LocalEventHandlerBase<M
     {
         // Plan ids are gathered before the raise so reconciliation covers the plans that held the
         // services at the start.
-        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         var affectedPlanIds = await sync.GetPlanIdsByPriceListAsync(eventData.MainPriceListId);
         
         // A failed result is not logged or thrown; reconciliation still runs.

@@ -2,7 +2,6 @@ using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlanService;
 using gardenor.lims.adminpanel.MainPriceList;
 using gardenor.lims.adminpanel.Localization;
 using gardenor.lims.adminpanel.Args.MainPriceList;
-using gardenor.lims.Entities;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -92,7 +92,7 @@ public class MainPriceListServiceAddedLocalEventHandler: LocalEventHandlerBase<M
                 "MainPriceListServiceAddedLocalEventHandler");
 
         // Reconciles the plans found above whether or not the add succeeded.
-        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         sync.ReconcileOnCompleted(coveragePlans.Select(x => x.Id).ToList());
     }
     

@@ -26,7 +26,7 @@ public class MainPriceListServicePriceUpdatedLocalEventHandler: LocalEventHandle
     {
         // Plan ids are collected for this price list and service before the update, so the plans
         // touched by it are reconciled.
-        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         var affectedPlanIds =
             await sync.GetPlanIdsByPriceListServiceAsync(eventData.MainPriceListId, eventData.ServiceId);
         

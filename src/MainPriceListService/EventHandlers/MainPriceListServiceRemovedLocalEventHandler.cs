@@ -26,7 +26,7 @@ public class MainPriceListServiceRemovedLocalEventHandler: LocalEventHandlerBase
     {
         // Plan ids must be read before deletion, since afterwards the coverage plan services
         // linking them are gone.
-        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServicePritavikSync>();
+        var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         var affectedPlanIds =
             await sync.GetPlanIdsByPriceListServiceAsync(eventData.MainPriceListId, eventData.ServiceId);
         

@@ -1,11 +1,8 @@
 using GARDENOR.LIS.GLABSync.Model.Events;
-using Volo.Abp.Domain.Services;
 using Volo.Abp.EventBus;
 using Volo.Abp.EventBus.Distributed;
-using Volo.Abp.Timing;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.DependencyInjection;
-using gardenor.lims.MultiTenancy;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;

@@ -1,0 +1,33 @@
+using gardenor.lims.adminpanel.Enums;
+
+namespace gardenor.lims.adminpanel.AdditionalInfoType;
+
+/// <summary>
+/// An additional info type as its entity change events carry it to other services.
+/// </summary>
+public class AdditionalInfoTypeEto
+{
+    public Guid Id { get; set; }
+
+    public Guid? TenantId { get; set; }
+
+    public string Name { get; set; }
+
+    public string? ValidationRegex { get; set; }
+
+    public ObligatorinessEnum UserObligatoriness { get; set; }
+
+    public ObligatorinessEnum PatientObligatoriness { get; set; }
+
+    public ObligatorinessEnum DoctorObligatoriness { get; set; }
+
+    public ObligatorinessEnum PhlebotomistObligatoriness { get; set; }
+
+    public ObligatorinessEnum BranchObligatoriness { get; set; }
+
+    public ObligatorinessEnum RegistrationObligatoriness { get; set; }
+
+    public ObligatorinessEnum InsuranceProviderObligatoriness { get; set; }
+
+    public int EntityVersion { get; set; }
+}

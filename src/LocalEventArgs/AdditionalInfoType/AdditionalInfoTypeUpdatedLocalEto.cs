@@ -1,0 +1,28 @@
+using gardenor.lims.adminpanel.Enums;
+
+namespace gardenor.lims.adminpanel.LocalEventArgs.AdditionalInfoType;
+
+public class AdditionalInfoTypeUpdatedLocalEto
+{
+    public Guid TenantId { get; set; }
+
+    public Guid Id { get; set; }
+
+    public string Name { get; set; }
+
+    public string? ValidationRegex { get; set; }
+
+    public ObligatorinessEnum UserObligatoriness { get; set; }
+
+    public ObligatorinessEnum PatientObligatoriness { get; set; }
+
+    public ObligatorinessEnum DoctorObligatoriness { get; set; }
+
+    public ObligatorinessEnum PhlebotomistObligatoriness { get; set; }
+
+    public ObligatorinessEnum BranchObligatoriness { get; set; }
+
+    public ObligatorinessEnum RegistrationObligatoriness { get; set; }
+
+    public ObligatorinessEnum InsuranceProviderObligatoriness { get; set; }
+}

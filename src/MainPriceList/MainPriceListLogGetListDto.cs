@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.MainPriceList;
+
+public class MainPriceListLogGetListDto : PagedAndSortedResultRequestDto
+{
+    public Guid MainPriceListId { get; set; }
+}

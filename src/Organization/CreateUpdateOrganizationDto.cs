@@ -1,0 +1,38 @@
+using gardenor.lims.adminpanel.Enums;
+
+namespace gardenor.lims.adminpanel.Organization;
+
+/// <summary>
+/// An organization to create or update; with AccessPortal, LoginUserName and Password are its
+/// portal login.
+/// </summary>
+public class CreateUpdateOrganizationDto
+{
+    public string Name { get; set; }
+
+    public string Email { get; set; }
+
+    public string PhoneNumber { get; set; }
+
+    public OrganizationTypeEnum Type { get; set; }
+
+    public bool AccessPortal { get; set; }
+
+    public Guid? UserId { get; set; }
+
+    public string? LoginUserName { get; set; }
+
+    public string? Password { get; set; }
+
+    public string AddressLine { get; set; }
+
+    public Guid RegionId { get; set; }
+
+    public string RegionName { get; set; }
+
+    public string CityName { get; set; }
+
+    public string StateName { get; set; }
+
+    public string CountryName { get; set; }
+}

@@ -1,0 +1,28 @@
+using gardenor.lims.adminpanel.Enums;
+
+namespace gardenor.lims.adminpanel.Service;
+
+public class ServiceGetListDto : PagedAndSortedResultRequestDto
+{
+    public string? Code { get; set; }
+
+    public string? HISCode { get; set; }
+
+    public string? Name { get; set; }
+
+    public ServiceTypeEnum? ServiceType { get; set; }
+
+    public bool? IsActive { get; set; }
+
+    public bool? Taxable { get; set; }
+
+    public bool? Discountable { get; set; }
+
+    public bool? PreAuthorization { get; set; }
+
+    public bool? Refundable { get; set; }
+
+    public bool? IsPrintable { get; set; }
+
+    public bool? IsProfile { get; set; }
+}

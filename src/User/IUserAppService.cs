@@ -1,0 +1,5 @@
+namespace gardenor.lims.adminpanel.User;
+
+public interface IUserAppService : IApplicationService
+{
+}

@@ -1,0 +1,97 @@
+using System.Net;
+using System.Text.Json;
+using Xunit;
+
+namespace gardenor.lims.adminpanel.Tests;
+
+/// <summary>
+/// GLAB sync's analysis events sent to the program through RabbitMQ. Services here are External, so
+/// they keep the GLAB analysis id they are given as code.
+/// </summary>
+[Collection(AppCollection.Name)]
+public class GlabAnalysisTests
+{
+    private const string Events = "GARDENOR.LIS.GLABSync.Model.Events.";
+    private readonly HttpClient Client;
+    private readonly Pricing Pricing;
+
+    public GlabAnalysisTests(AdminpanelApp app)
+    {
+        Client = app.Client;
+        Pricing = new Pricing(app.Client);
+    }
+
+    private static int NewAnalysisId() => Random.Shared.Next(1_000_000_000, int.MaxValue);
+
+    private static object Analysis(int analysisId, string name) => new
+    {
+        analysisId, analysisName = name, hisCode = "GH" + analysisId, analysisType = Pricing.External, childAnalyses = Array.Empty<int>(),
+        isActive = true, isPrintable = true, isProfile = false, tenantName = "",
+    };
+
+    // What read returns once it meets the condition, reading for up to ten seconds while the event
+    // is handled.
+    private static async Task<T> EventuallyAsync<T>(Func<Task<T>> read, Func<T, bool> done)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            var value = await read();
+            if (done(value) || attempt == 50)
+            {
+                return value;
+            }
+
+            await Task.Delay(200);
+        }
+    }
+
+    [Fact]
+    public async Task An_updated_analysis_updates_its_service()
+    {
+        var analysisId = NewAnalysisId();
+        var service = await Pricing.ServiceAsync("Analysis", code: analysisId.ToString());
+        var renamed = Pricing.Unique("Renamed");
+
+        await EventQueue.PublishAsync(Events + "GlabUpdateAnalysisEto", Analysis(analysisId, renamed));
+        var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/service-service/{Pricing.Id(service)}")),
+            s => s.GetProperty("name").GetString() == renamed);
+
+        Assert.Equal(renamed, updated.GetProperty("name").GetString());
+        Assert.Equal("GH" + analysisId, updated.GetProperty("hisCode").GetString());
+        Assert.True(updated.GetProperty("isPrintable").GetBoolean());
+    }
+
+    [Fact]
+    public async Task An_update_of_an_unknown_analysis_is_sent_on_as_a_created_analysis()
+    {
+        await using var created = await EventQueue.BindAsync(Events + "GlabCreateAnalysisEto");
+        var analysisId = NewAnalysisId();
+        var name = Pricing.Unique("Unknown");
+
+        await EventQueue.PublishAsync(Events + "GlabUpdateAnalysisEto", Analysis(analysisId, name));
+
+        var eto = await created.NextAsync(e => e.GetProperty("analysisId").GetInt32() == analysisId);
+        Assert.Equal(name, eto.GetProperty("analysisName").GetString());
+        Assert.Equal(Pricing.External, eto.GetProperty("analysisType").GetInt32());
+    }
+
+    [Fact]
+    public async Task Deleted_analyses_delete_their_services_and_take_them_off_the_price_lists()
+    {
+        var (firstId, secondId) = (NewAnalysisId(), NewAnalysisId());
+        var first = await Pricing.ServiceAsync("Analysis", code: firstId.ToString());
+        var second = await Pricing.ServiceAsync("Analysis", code: secondId.ToString());
+        var list = await Pricing.PriceListAsync();
+        await Pricing.PriceAsync(list, first, 10);
+
+        await EventQueue.PublishAsync(Events + "GlabDeletedAnalysisEto",
+            new { analysisIdList = new[] { firstId, secondId, NewAnalysisId() }, tenantName = "" });
+        var status = await EventuallyAsync(async () => (await Client.GetAsync($"/api/app/service-service/{Pricing.Id(first)}")).StatusCode,
+            s => s == HttpStatusCode.NotFound);
+        var prices = await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/main-price-list-service?MainPriceListId={Pricing.Id(list)}"));
+
+        Assert.Equal(HttpStatusCode.NotFound, status);
+        Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync($"/api/app/service-service/{Pricing.Id(second)}")).StatusCode);
+        Assert.Equal(0, prices.GetProperty("totalCount").GetInt64());
+    }
+}
