@@ -40,7 +40,7 @@ public class MainPriceListServiceTests
     {
         using var workbook = new XSSFWorkbook();
         var sheet = workbook.CreateSheet("Prices");
-        var all = new[] { new[] { "MainPriceListName", "ServiceName", "ServicePrice", "ServiceId" } }.Concat(rows).ToList();
+        var all = new[] { new[] { "Main Price List Name", "Service Name", "Service Price", "Service ID" } }.Concat(rows).ToList();
         for (var r = 0; r < all.Count; r++)
         {
             var row = sheet.CreateRow(r);
@@ -189,7 +189,7 @@ public class MainPriceListServiceTests
         Assert.True(twoLists.GetProperty("isFailed").GetBoolean());
         Assert.Equal($"Main price list with Name: {unknown} was not found.", unknownList.GetProperty("errors")[0].GetProperty("message").GetString());
         Assert.False(noId.IsSuccessStatusCode);
-        Assert.Contains("IneligibleServiceNameForUpdate", await noId.Content.ReadAsStringAsync());
+        Assert.Contains("does not match any existing service", await noId.Content.ReadAsStringAsync());
         Assert.Equal(10m, (await PricesAsync(list))[Name(service)]);
     }
 }
