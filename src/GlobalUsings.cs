@@ -16,5 +16,23 @@ global using Volo.Abp.Application.Dtos;
 global using Volo.Abp.Application.Services;
 global using Volo.Abp.Content;
 global using Volo.Abp.Identity;
+global using Microsoft.AspNetCore.Identity;
+// ASP.NET Core Identity has its own IdentityUser and IdentityRole; the code means ABP's.
+global using IdentityUser = Volo.Abp.Identity.IdentityUser;
+global using IdentityRole = Volo.Abp.Identity.IdentityRole;
+global using Volo.Abp.EventBus.Distributed;
+global using Volo.Abp.EventBus.Local;
+global using Volo.Abp.Users;
 global using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 global using gardenor.lims.adminpanel.PritavikUser;
+// GlabUser/GlabUserAppService.cs has no using lines and needs these too.
+global using gardenor.lims.adminpanel.AdditionalInfo;
+global using static gardenor.lims.adminpanel.Args.GlabUserArgs;
+global using gardenor.lims.adminpanel.CustomIdentityManagement;
+global using gardenor.lims.adminpanel.LocalEventArgs.AdditionalInfo;
+global using gardenor.lims.adminpanel.Localization;
+global using gardenor.lims.filemanagement.Files;
+global using shared.GlabUsers;
+global using AbpExt.BranchAuthority.Abstractions;
+global using GARDENOR.LIS.AntiCorruption.DTOs.UserMapping;
+global using GARDENOR.LIS.AntiCorruption.Services;

@@ -3,10 +3,14 @@ using gardenor.lims.adminpanel.AdditionalInfo;
 using gardenor.lims.adminpanel.AdditionalInfoType;
 using gardenor.lims.adminpanel.City;
 using gardenor.lims.adminpanel.Country;
+using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.Currency;
+using gardenor.lims.adminpanel.Doctor;
 using gardenor.lims.adminpanel.IdentityType;
+using gardenor.lims.adminpanel.InsuranceProvider;
 using gardenor.lims.adminpanel.Nationality;
 using gardenor.lims.adminpanel.Organization;
+using gardenor.lims.adminpanel.Patient;
 using gardenor.lims.adminpanel.Phlebotomist;
 using gardenor.lims.adminpanel.Region;
 using gardenor.lims.adminpanel.Service;
@@ -42,6 +46,10 @@ public class adminpanelDomainModule : AbpModule
             // Login users go out as the identity server sends them, through gardenor/lims/idserver/Mapping.
             options.Add<IdentityUser, GardenorUserEto>();
             options.Add<ServiceEntity, ServiceEto>();
+            options.Add<DoctorEntity, DoctorEto>();
+            options.Add<PatientEntity, PatientEto>();
+            options.Add<InsuranceProviderEntity, InsuranceProviderEto>();
+            options.Add<CoveragePlanEntity, CoveragePlanEto>();
         });
     }
 }

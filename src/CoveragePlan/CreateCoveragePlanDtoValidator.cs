@@ -30,19 +30,17 @@ public class CreateCoveragePlanDtoValidator : AbstractValidator<CreateCoveragePl
         When(c => c.ParentCoveragePlan != null, () =>
         {
            RuleFor(c => c.ParentCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-           // Reading Value means the rule expects CoveragePercentage to be set whenever the tier
-           // is present.
-           RuleFor(c => c.ParentCoveragePlan.CoveragePercentage .Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+           RuleFor(c => c.ParentCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
         When(c => c.ComplementaryCoveragePlan != null, () =>
         {    
             RuleFor(c => c.ComplementaryCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-            RuleFor(c => c.ComplementaryCoveragePlan.CoveragePercentage.Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+            RuleFor(c => c.ComplementaryCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
         When(c => c.LastComplementaryCoveragePlan != null, () =>
         {
             RuleFor(c => c.LastComplementaryCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-            RuleFor(c => c.LastComplementaryCoveragePlan.CoveragePercentage.Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+            RuleFor(c => c.LastComplementaryCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
  
     }

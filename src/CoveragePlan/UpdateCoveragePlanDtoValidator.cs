@@ -27,19 +27,17 @@ public class UpdateCoveragePlanDtoValidator : AbstractValidator<UpdateCoveragePl
    When(c => c.ParentCoveragePlan != null, () =>
         {
            RuleFor(c => c.ParentCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-           // When CoveragePercentage is null on a present tier, reading Value does not yield a
-           // number to range-check.
-           RuleFor(c => c.ParentCoveragePlan.CoveragePercentage.Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+           RuleFor(c => c.ParentCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
         When(c => c.ComplementaryCoveragePlan != null, () =>
         {    
             RuleFor(c => c.ComplementaryCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-            RuleFor(c => c.ComplementaryCoveragePlan.CoveragePercentage.Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+            RuleFor(c => c.ComplementaryCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
         When(c => c.LastComplementaryCoveragePlan != null, () =>
         {
             RuleFor(c => c.LastComplementaryCoveragePlan.DiscountPercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("DiscountPercentage");
-            RuleFor(c => c.LastComplementaryCoveragePlan.CoveragePercentage.Value).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
+            RuleFor(c => c.LastComplementaryCoveragePlan.CoveragePercentage).GreaterThanOrEqualTo(0).LessThanOrEqualTo(100).WithName("CoveragePercentage");
         });
  
         // For a Guid, NotEmpty also rejects Guid.Empty, not only a missing value.

@@ -3,7 +3,6 @@ using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.Localization;
 using gardenor.lims.adminpanel.MainPriceList;
 using gardenor.lims.adminpanel.Service;
-using gardenor.lims.ErrorHandling;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using GARDENOR.LIS.AntiCorruption.DTOs.CoveragePlanMapping;
 using GARDENOR.LIS.AntiCorruption.Services;

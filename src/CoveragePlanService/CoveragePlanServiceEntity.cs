@@ -74,6 +74,25 @@ public class CoveragePlanServiceEntity : AggregateRoot<Guid>, IMultiTenant
 
     public void SetPatientPercentage(decimal patientPercentage) => PatientPercentage = patientPercentage;
 
+    public void SetInsuranceCoveragePercentage(decimal insuranceCoveragePercentage) => InsuranceCoveragePercentage = insuranceCoveragePercentage;
+
+    public void Update(UpdateCoveragePlanServiceArgs args)
+    {
+        ServicePrice = args.ServicePrice;
+        InsuranceCoveragePercentage = args.InsuranceCoveragePercentage;
+        InsuranceCoveragePrice = args.InsuranceCoveragePrice;
+        PatientPrice = args.PatientPrice;
+        PatientPercentage = args.PatientPercentage;
+        RefundablePercentage = args.RefundablePercentage;
+        Taxable = args.Taxable;
+        Discountable = args.Discountable;
+        PreAuthorization = args.PreAuthorization;
+        Refundable = args.Refundable;
+    }
+
+    public void UpdateCoveragePlan(CreateUpdateCoveragePlanValueObjectArgs args) =>
+        CoveragePlan = new CoveragePlanValueObject(args.Id, args.Code, args.Name, args.LockSynchronization);
+
     public void UpdateService(CreateUpdateCoveragePlanServiceValueObjectArgs args) =>
         Service = Service with
         {

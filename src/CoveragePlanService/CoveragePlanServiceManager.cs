@@ -4,6 +4,7 @@ using gardenor.lims.adminpanel.Args.CoveragePlanService;
 using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.Enums;
 using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlanService;
+using gardenor.lims.adminpanel.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus.Local;
@@ -24,19 +25,134 @@ public class CoveragePlanServiceManager : ICoveragePlanServiceManager, ITransien
     private readonly ILocalEventBus LocalEventBus;
     private readonly ICurrentUser CurrentUser;
     private readonly ICurrentTenant CurrentTenant;
+    private readonly IStringLocalizer<adminpanelResource> Localizer;
 
     public CoveragePlanServiceManager(IRepository<CoveragePlanServiceEntity, Guid> coveragePlanServiceRepository,
         IRepository<CoveragePlanEntity, Guid> coveragePlanRepository, ILocalEventBus localEventBus, ICurrentUser currentUser,
-        ICurrentTenant currentTenant)
+        ICurrentTenant currentTenant, IStringLocalizer<adminpanelResource> localizer)
     {
         CoveragePlanServiceRepository = coveragePlanServiceRepository;
         CoveragePlanRepository = coveragePlanRepository;
         LocalEventBus = localEventBus;
         CurrentUser = currentUser;
         CurrentTenant = currentTenant;
+        Localizer = localizer;
     }
 
+    // An unknown id throws EntityNotFoundException from the repository.
+    public async Task<Result<CoveragePlanServiceEntity>> GetAsync(Guid id) => Result.Ok(await CoveragePlanServiceRepository.GetAsync(id));
+
     public Task<IQueryable<CoveragePlanServiceEntity>> GetQueryableAsync() => CoveragePlanServiceRepository.GetQueryableAsync();
+
+    // The services of one plan; only the other filters that are set apply.
+    public async Task<Result<IQueryable<CoveragePlanServiceEntity>>> CreateFilteredQuery(CoveragePlanServiceCreateFilteredQueryArgs args)
+    {
+        var query = await CoveragePlanServiceRepository.GetQueryableAsync();
+        return Result.Ok(query
+            .Where(s => s.CoveragePlan.Id == args.CoveragePlanId)
+            .WhereIf(args.ServiceIds is { Count: > 0 }, s => args.ServiceIds!.Contains(s.Service.Id))
+            .WhereIf(!string.IsNullOrWhiteSpace(args.Name), s => s.Service.Name.Contains(args.Name!))
+            .WhereIf(args.IsActive.HasValue, s => s.Service.IsActive == args.IsActive));
+    }
+
+    // A plan prices a service once.
+    public async Task<Result<CoveragePlanServiceEntity>> CreateAsync(CoveragePlanServiceEntity coveragePlanService)
+    {
+        if (await CoveragePlanServiceRepository.AnyAsync(s =>
+                s.CoveragePlan.Id == coveragePlanService.CoveragePlan.Id && s.Service.Id == coveragePlanService.Service.Id))
+        {
+            return Result.Fail<CoveragePlanServiceEntity>(Localizer["ErrorCode:Adminpanel:410", "Coverage Plan Service",
+                $"Service: {coveragePlanService.Service.Name}"]);
+        }
+
+        await CoveragePlanServiceRepository.InsertAsync(coveragePlanService);
+        await PublishActionDoneAsync(coveragePlanService.CoveragePlan.Id, CoveragePlanLogActionEnum.AddService, coveragePlanService,
+            updatedValue: Text(coveragePlanService.ServicePrice));
+        return Result.Ok(coveragePlanService);
+    }
+
+    public async Task<Result<CoveragePlanServiceEntity>> UpdateAsync(CoveragePlanServiceEntity coveragePlanService, UpdateCoveragePlanServiceArgs args)
+    {
+        var oldPrice = coveragePlanService.ServicePrice;
+        coveragePlanService.Update(args);
+        await CoveragePlanServiceRepository.UpdateAsync(coveragePlanService);
+        await PublishActionDoneAsync(coveragePlanService.CoveragePlan.Id, CoveragePlanLogActionEnum.UpdateServicePrice, coveragePlanService,
+            Text(oldPrice), Text(coveragePlanService.ServicePrice));
+        return Result.Ok(coveragePlanService);
+    }
+
+    public async Task<Result> DeleteManyAsync(Guid coveragePlanId, List<Guid> ids)
+    {
+        foreach (var coveragePlanService in await CoveragePlanServiceRepository.GetListAsync(s =>
+                     s.CoveragePlan.Id == coveragePlanId && ids.Contains(s.Id)))
+        {
+            await CoveragePlanServiceRepository.DeleteAsync(coveragePlanService);
+            await PublishActionDoneAsync(coveragePlanId, CoveragePlanLogActionEnum.RemoveService, coveragePlanService,
+                Text(coveragePlanService.ServicePrice));
+        }
+
+        return Result.Ok();
+    }
+
+    public Task<Result> CreateManyAsync(List<CoveragePlanServiceEntity> coveragePlanServices, Guid coveragePlanId) =>
+        BulkInsertAsync(coveragePlanServices, [coveragePlanId]);
+
+    // The given services are saved: new ones added, the plan's others kept (UpdateOnly) or removed
+    // (DeleteAdd). None leaves the plan's services as they are.
+    public async Task<Result> UpdateManyCoveragePlanServicesAsync(Guid coveragePlanId, List<CoveragePlanServiceEntity> coveragePlanServices,
+        CoveragePlanServiceAction action)
+    {
+        if (action == CoveragePlanServiceAction.None)
+        {
+            return Result.Ok();
+        }
+
+        var stored = await CoveragePlanServiceRepository.GetListAsync(s => s.CoveragePlan.Id == coveragePlanId);
+        var givenIds = coveragePlanServices.Select(s => s.Id).ToHashSet();
+        if (action == CoveragePlanServiceAction.DeleteAdd)
+        {
+            await BulkDeleteAsync(stored.Where(s => !givenIds.Contains(s.Id)).ToList(), [coveragePlanId]);
+        }
+
+        var storedIds = stored.Select(s => s.Id).ToHashSet();
+        return await BulkInsertAsync(coveragePlanServices.Where(s => !storedIds.Contains(s.Id)).ToList(), [coveragePlanId]);
+    }
+
+    public async Task<Result> UpdateCoveragePlanValueObjectAsync(CreateUpdateCoveragePlanValueObjectArgs args)
+    {
+        foreach (var coveragePlanService in await CoveragePlanServiceRepository.GetListAsync(s => s.CoveragePlan.Id == args.Id))
+        {
+            coveragePlanService.UpdateCoveragePlan(args);
+        }
+
+        return Result.Ok();
+    }
+
+    public async Task<Result> DeleteCoveragePlanServicesAsync(IReadOnlyCollection<Guid> coveragePlanIds)
+    {
+        var planIds = coveragePlanIds.ToList();
+        return await BulkDeleteAsync(await CoveragePlanServiceRepository.GetListAsync(s => planIds.Contains(s.CoveragePlan.Id)), planIds);
+    }
+
+    public async Task<Result> BulkDeleteAsync(List<CoveragePlanServiceEntity> coveragePlanServices, List<Guid> coveragePlanIds)
+    {
+        foreach (var coveragePlanService in coveragePlanServices)
+        {
+            await CoveragePlanServiceRepository.DeleteAsync(coveragePlanService);
+        }
+
+        return Result.Ok();
+    }
+
+    public async Task<Result> BulkInsertAsync(List<CoveragePlanServiceEntity> coveragePlanServices, List<Guid> coveragePlanIds)
+    {
+        foreach (var coveragePlanService in coveragePlanServices)
+        {
+            await CoveragePlanServiceRepository.InsertAsync(coveragePlanService);
+        }
+
+        return Result.Ok();
+    }
 
     public async Task<Result> CoveragePlanServicesUpdateDataAsync(CreateUpdateCoveragePlanServiceValueObjectArgs args)
     {

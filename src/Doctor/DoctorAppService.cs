@@ -1,11 +1,8 @@
 #pragma warning disable CA1822 // Mark members as static
 
-using gardenor.lims.AbpResultDtoExtensions;
 using gardenor.lims.adminpanel.AdditionalInfo;
 using gardenor.lims.adminpanel.Args.Doctor;
 using gardenor.lims.adminpanel.CustomIdentityManagement;
-using gardenor.lims.adminpanel.DomainErrors.EntityNotExist;
-using gardenor.lims.adminpanel.DomainErrors.Users;
 using gardenor.lims.adminpanel.LocalEventArgs.AdditionalInfo;
 using gardenor.lims.adminpanel.Localization;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;

@@ -1,16 +1,21 @@
 using gardenor.lims.adminpanel.AdditionalInfo;
 using gardenor.lims.adminpanel.AdditionalInfoType;
 using gardenor.lims.adminpanel.Announcement;
+using gardenor.lims.adminpanel.Branch;
 using gardenor.lims.adminpanel.City;
 using gardenor.lims.adminpanel.Country;
 using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.CoveragePlanService;
 using gardenor.lims.adminpanel.Currency;
+using gardenor.lims.adminpanel.Doctor;
+using gardenor.lims.adminpanel.GlabUser;
 using gardenor.lims.adminpanel.IdentityType;
+using gardenor.lims.adminpanel.InsuranceProvider;
 using gardenor.lims.adminpanel.MainPriceList;
 using gardenor.lims.adminpanel.MainPriceListService;
 using gardenor.lims.adminpanel.Nationality;
 using gardenor.lims.adminpanel.Organization;
+using gardenor.lims.adminpanel.Patient;
 using gardenor.lims.adminpanel.PatientLocation;
 using gardenor.lims.adminpanel.Phlebotomist;
 using gardenor.lims.adminpanel.ProviderCategory;
@@ -81,6 +86,16 @@ public class adminpanelDbContext : AbpDbContext<adminpanelDbContext>
 
     public DbSet<OrganizationEntity> Organizations { get; set; }
 
+    public DbSet<InsuranceProviderEntity> InsuranceProviders { get; set; }
+
+    public DbSet<BranchEntity> Branches { get; set; }
+
+    public DbSet<GlabUserEntity> GlabUsers { get; set; }
+
+    public DbSet<DoctorEntity> Doctors { get; set; }
+
+    public DbSet<PatientEntity> Patients { get; set; }
+
     public adminpanelDbContext(DbContextOptions<adminpanelDbContext> options) : base(options)
     {
     }
@@ -145,6 +160,9 @@ public class adminpanelDbContext : AbpDbContext<adminpanelDbContext>
             b.ComplexProperty(p => p.ParentCoveragePlan);
             b.ComplexProperty(p => p.ComplementaryCoveragePlan);
             b.ComplexProperty(p => p.LastComplementaryCoveragePlan);
+            b.ComplexProperty(p => p.InsuranceProvider);
+            b.ComplexProperty(p => p.LinkedRequirementsForm);
+            b.OwnsMany(p => p.AllowedBranches, a => a.ToJson());
             b.OwnsMany(p => p.CoveragePlanLogs, l => l.ToJson());
         });
         builder.Entity<CoveragePlanServiceEntity>(b =>
@@ -164,6 +182,60 @@ public class adminpanelDbContext : AbpDbContext<adminpanelDbContext>
         {
             b.ToTable("Organizations");
             b.ComplexProperty(o => o.Address);
+        });
+        builder.Entity<InsuranceProviderEntity>(b =>
+        {
+            b.ToTable("InsuranceProviders");
+            b.ComplexProperty(p => p.Address);
+            b.ComplexProperty(p => p.ProviderCategory);
+            b.ComplexProperty(p => p.LinkedRequirementsForm);
+            b.OwnsMany(p => p.AdditionalInfo, a => a.ToJson());
+            b.OwnsMany(p => p.InsuranceProviderLogs, l => l.ToJson());
+        });
+        // Testing units and HIS locations are rows of their own tables, loaded with their branch.
+        builder.Entity<BranchEntity>(b =>
+        {
+            b.ToTable("Branches");
+            b.ComplexProperty(r => r.Region);
+            b.ComplexProperty(r => r.InsuranceProvider);
+            b.ComplexProperty(r => r.CoveragePlan);
+            b.OwnsMany(r => r.AdditionalInfo, a => a.ToJson());
+            b.OwnsMany(r => r.WorkingTimes, w => w.ToJson());
+            b.OwnsMany(r => r.CoveragePlans, p => p.ToJson());
+            b.OwnsMany(r => r.BranchUsers, u => u.ToJson());
+            b.HasMany(r => r.TestingUnits).WithOne().HasForeignKey(t => t.BranchId);
+            b.HasMany(r => r.HISLocations).WithOne().HasForeignKey(h => h.BranchId);
+            b.Navigation(r => r.TestingUnits).AutoInclude();
+            b.Navigation(r => r.HISLocations).AutoInclude();
+        });
+        builder.Entity<BranchTestingUnitEntity>(b =>
+        {
+            b.ToTable("BranchTestingUnits");
+            b.OwnsMany(t => t.TestingUnitUsers, u => u.ToJson());
+        });
+        builder.Entity<BranchHISLocationsEntity>(b => b.ToTable("BranchHISLocations"));
+        builder.Entity<GlabUserEntity>(b =>
+        {
+            b.ToTable("GlabUsers");
+            b.OwnsMany(u => u.UserBranchRoles, r => r.ToJson());
+            b.OwnsMany(u => u.AdditionalInfo, a => a.ToJson());
+        });
+        builder.Entity<DoctorEntity>(b =>
+        {
+            b.ToTable("Doctors");
+            b.ComplexProperty(d => d.Address);
+            b.OwnsMany(d => d.Specialties, s => s.ToJson());
+            b.OwnsMany(d => d.GlabUsers, g => g.ToJson());
+            b.OwnsMany(d => d.AdditionalInfo, a => a.ToJson());
+        });
+        builder.Entity<PatientEntity>(b =>
+        {
+            b.ToTable("Patients");
+            b.ComplexProperty(p => p.Address);
+            b.ComplexProperty(p => p.IdentityType);
+            b.ComplexProperty(p => p.Nationality);
+            b.ComplexProperty(p => p.Title);
+            b.OwnsMany(p => p.AdditionalInfo, a => a.ToJson());
         });
         builder.ConfigureIdentity();
 

@@ -1,5 +1,6 @@
 using System.Security.Claims;
 using gardenor.lims.adminpanel.PritavikUser;
+using gardenor.lims.adminpanel.GlabUser;
 using gardenor.lims.adminpanel.Doctor;
 using gardenor.lims.adminpanel.Patient;
 using Microsoft.Extensions.Logging;
@@ -12,7 +13,6 @@ using Volo.Abp.MultiTenancy;
 using Volo.Abp.Security.Claims;
 using Volo.Abp.Threading;
 using Volo.Abp.Uow;
-using Volo.Abp.ObjectExtending;
 using Volo.Abp.Data;
 
 namespace gardenor.lims.adminpanel.GardenorUsers;
@@ -23,7 +23,7 @@ namespace gardenor.lims.adminpanel.GardenorUsers;
 public class GardenorUserLoginEventHandler :    IDistributedEventHandler<GardenorUserLoginEto>, ITransientDependency
 {    
     IAbpLazyServiceProvider LazyServiceProvider { get; }
-    private IPritavikUserManager PritavikUserManager  { get; }
+    private IGlabUserManager PritavikUserManager  { get; }
     private ILogger<GardenorUserLoginEventHandler> Logger { get; set; }
     private readonly PritavikUserOptions PritavikUserOptions;
     private readonly IPatientManager PatientManager;
@@ -34,7 +34,7 @@ public class GardenorUserLoginEventHandler :    IDistributedEventHandler<Gardeno
     public GardenorUserLoginEventHandler(ILogger<GardenorUserLoginEventHandler> logger,
         ICurrentTenant currentTenant,IAbpLazyServiceProvider lazyServiceProvider,
         ICurrentPrincipalAccessor currentPrincipalAccessor,IOptions<PritavikUserOptions> pritavikUserOptions,
-        IPritavikUserManager pritavikUserManager,IDoctorManager doctorManager
+        IGlabUserManager pritavikUserManager,IDoctorManager doctorManager
         ,IPatientManager patientManager)
     {
         Logger = logger;
@@ -80,7 +80,7 @@ public class GardenorUserLoginEventHandler :    IDistributedEventHandler<Gardeno
                     {
                         // One user can be staff, doctor and patient at once, so each lookup runs
                         // independently and a missing record skips just that update.
-                        var pritavikUser = (await PritavikUserManager.GetPritavikUserByUserIdAsync(eventData.UserId)).Value;
+                        var pritavikUser = (await PritavikUserManager.GetGlabUserByUserIdAsync(eventData.UserId)).Value;
                         if (pritavikUser is not null)
                         {
                             pritavikUser = (await PritavikUserManager.UpdateLastLoginDateAsync(pritavikUser,eventData.LoginDate)).Value;

@@ -14,7 +14,7 @@ using gardenor.lims.adminpanel.Localization;
 using gardenor.lims.adminpanel.PagedResultToSelectTwo;
 using GARDENOR.LIS.AntiCorruption.DTOs.InsuranceProviderMapping;
 using GARDENOR.LIS.AntiCorruption.Services;
-using Microsoft.AspNetCore.Identity;
+using IdentityOptions = Microsoft.AspNetCore.Identity.IdentityOptions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using gardenor.lims.adminpanel.Args.InsuranceProvider;
 using gardenor.lims.adminpanel.Args.LinkedRequirementsForm;
+using gardenor.lims.adminpanel.ProviderCategory;
 using gardenor.lims.adminpanel.Shared;
 
 namespace gardenor.lims.adminpanel.InsuranceProvider

@@ -1,6 +1,4 @@
 using gardenor.lims.adminpanel.Args.PatientArgs;
-using gardenor.lims.adminpanel.Models;
-using gardenor.lims.adminpanel.PatientDoctor;
 using gardenor.lims.adminpanel.Shared;
 
 namespace gardenor.lims.adminpanel.Patient;

@@ -1,5 +1,5 @@
 // Stand-in for the branch authority module (AbpExt.BranchAuthorityManagement), another team's
-// package that no registry serves. Its services join as the branch issues need them.
+// package that no registry serves. Its services and events are in BranchAuthorityAppServices.cs.
 using Volo.Abp.Modularity;
 
 namespace AbpExt.BranchAuthorityManagement

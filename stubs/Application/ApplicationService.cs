@@ -53,6 +53,8 @@ namespace Volo.Abp.Application.Services
 
         protected IObjectMapper ObjectMapper => LazyServiceProvider.LazyGetRequiredService<IObjectMapper>();
 
+        protected Volo.Abp.Settings.ISettingProvider SettingProvider => LazyServiceProvider.LazyGetRequiredService<Volo.Abp.Settings.ISettingProvider>();
+
         protected IUnitOfWork? CurrentUnitOfWork => UnitOfWorkManager?.Current;
 
         protected IStringLocalizer L => LazyServiceProvider.LazyGetService<IStringLocalizer>(provider =>

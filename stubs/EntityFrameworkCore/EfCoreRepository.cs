@@ -89,8 +89,11 @@ namespace Volo.Abp.EntityFrameworkCore
         public virtual async Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default) =>
             await FindAsync(id, includeDetails, cancellationToken) ?? throw new EntityNotFoundException(typeof(TEntity), id);
 
+        // An entity added in this unit of work and not saved yet is found too, as DbSet.Find finds it.
         public virtual async Task<TEntity?> FindAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default) =>
-            await (await GetDbSetAsync()).FirstOrDefaultAsync(IdEquals(id), cancellationToken);
+            GetDbContext().ChangeTracker.Entries<TEntity>()
+                .FirstOrDefault(e => e.State == EntityState.Added && EqualityComparer<TKey>.Default.Equals(e.Entity.Id, id))?.Entity
+            ?? await (await GetDbSetAsync()).FirstOrDefaultAsync(IdEquals(id), cancellationToken);
 
         private static Expression<Func<TEntity, bool>> IdEquals(TKey id)
         {

@@ -1,6 +1,7 @@
 // Stand-in for GLAB's anti-corruption coverage plan service (GARDENOR.LIS.AntiCorruption.Services
 // .IAntiCorruptionCoveragePlanService), another service of the product that no registry serves: it
-// keeps the patient and coverage price of each service of each GLAB price plan in memory.
+// keeps GLAB's price plans, each with the LIS id it was given, and the patient and coverage price of
+// each service of each plan in memory.
 using System.Collections.Concurrent;
 using FluentResults;
 using GARDENOR.LIS.AntiCorruption.DTOs.CoveragePlanMapping;
@@ -36,6 +37,36 @@ namespace GARDENOR.LIS.AntiCorruption.DTOs.CoveragePlanMapping
         public Guid ExternalServiceId { get; set; }
     }
 
+    public class ExternalCoveragePlanDto
+    {
+        public Guid ExternalCoveragePlanId { get; set; }
+
+        public string ExternalCoveragePlanCode { get; set; }
+
+        public string Name { get; set; }
+
+        public Guid? ExternalInsuranceProviderId { get; set; }
+
+        public bool IsDefault { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public bool NotificationSkipped { get; set; }
+
+        public bool LockSyncWithParent { get; set; }
+
+        public byte CoveragePercentage { get; set; }
+
+        public byte DefaultDiscountPercentage { get; set; }
+
+        public List<Guid> AllowedBranches { get; set; } = new();
+    }
+
+    public class CreateCoveragePlanResultDto
+    {
+        public int LisPricePlanId { get; set; }
+    }
+
     public class SyncCoveragePlanServicesResultDto
     {
         public int AddedCount { get; set; }
@@ -52,12 +83,34 @@ namespace GARDENOR.LIS.AntiCorruption.Services
 {
     public interface IAntiCorruptionCoveragePlanService
     {
+        Task<Result<CreateCoveragePlanResultDto>> CreateCoveragePlanAsync(ExternalCoveragePlanDto input);
+
+        Task<Result> UpdateCoveragePlanAsync(ExternalCoveragePlanDto input);
+
         Task<Result<SyncCoveragePlanServicesResultDto>> SyncCoveragePlanServicesAsync(SyncCoveragePlanServicesDto input);
     }
 
     public class AntiCorruptionCoveragePlanService : IAntiCorruptionCoveragePlanService, ISingletonDependency
     {
         private readonly ConcurrentDictionary<(Guid CoveragePlanId, Guid ServiceId), (decimal PatientPrice, decimal CoveragePrice)> Prices = new();
+        private readonly ConcurrentDictionary<Guid, (int LisPricePlanId, ExternalCoveragePlanDto Plan)> Plans = new();
+        private int LastLisPricePlanId;
+
+        // A plan created again keeps its LIS id.
+        public Task<Result<CreateCoveragePlanResultDto>> CreateCoveragePlanAsync(ExternalCoveragePlanDto input) =>
+            Task.FromResult(Result.Ok(new CreateCoveragePlanResultDto { LisPricePlanId = Upsert(input).LisPricePlanId }));
+
+        // A plan not created here before is created.
+        public Task<Result> UpdateCoveragePlanAsync(ExternalCoveragePlanDto input)
+        {
+            Upsert(input);
+            return Task.FromResult(Result.Ok());
+        }
+
+        private (int LisPricePlanId, ExternalCoveragePlanDto Plan) Upsert(ExternalCoveragePlanDto input) =>
+            Plans.AddOrUpdate(input.ExternalCoveragePlanId,
+                _ => (Interlocked.Increment(ref LastLisPricePlanId), input),
+                (_, stored) => (stored.LisPricePlanId, input));
 
         public Task<Result<SyncCoveragePlanServicesResultDto>> SyncCoveragePlanServicesAsync(SyncCoveragePlanServicesDto input)
         {

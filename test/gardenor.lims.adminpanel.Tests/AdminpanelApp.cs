@@ -6,7 +6,8 @@ namespace gardenor.lims.adminpanel.Tests;
 
 /// <summary>
 /// Starts the program itself, as the README's start command does, on a free port, and talks to it
-/// over HTTP. PostgreSQL and RabbitMQ must be running (scripts/start-services.sh).
+/// over HTTP, with its own event queue so that a program started by hand does not take its events.
+/// PostgreSQL and RabbitMQ must be running (scripts/start-services.sh).
 /// </summary>
 public sealed class AdminpanelApp : IAsyncLifetime
 {
@@ -31,7 +32,7 @@ public sealed class AdminpanelApp : IAsyncLifetime
     public async Task InitializeAsync()
     {
         var entryPoint = typeof(Program).Assembly.EntryPoint!;
-        var run = Task.Run(() => entryPoint.Invoke(null, new object[] { new[] { "--urls", Url } }));
+        var run = Task.Run(() => entryPoint.Invoke(null, new object[] { new[] { "--urls", Url, "--RabbitMQ:EventBus:ClientName=adminpanel.tests" } }));
         for (var attempt = 0; attempt < 120; attempt++)
         {
             if (run.IsCompleted)

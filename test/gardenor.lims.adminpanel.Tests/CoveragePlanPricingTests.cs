@@ -81,6 +81,19 @@ public class CoveragePlanPricingTests
     }
 
     [Fact]
+    public async Task An_uploaded_price_list_reprices_the_plans()
+    {
+        var (list, plan, _, service, _) = await PricedPlanAsync();
+
+        var upload = await AdminpanelApp.ReadAsync(await MainPriceListServiceTests.UploadAsync(Client,
+            MainPriceListServiceTests.Workbook(new[] { Name(list), Name(service), "300", Pricing.Id(service) })));
+
+        Assert.True(upload.GetProperty("isSuccess").GetBoolean(), upload.ToString());
+        var (price, covered, patient, _) = (await Pricing.CoveragePlanPricesAsync(plan))[Name(service)];
+        Assert.Equal((270m, 216m, 54m), (price, covered, patient));
+    }
+
+    [Fact]
     public async Task A_service_removed_from_the_list_leaves_the_plans()
     {
         var (_, plan, _, _, pricedId) = await PricedPlanAsync();
@@ -125,7 +138,7 @@ public class CoveragePlanPricingTests
         var currency = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/currency",
             new { code = "C1", name = Pricing.Unique("Currency"), exchangeRate = 2, description = "", isActive = true, isDefault = false }));
         var list = await Pricing.PriceListAsync();
-        var plan = await Pricing.CoveragePlanAsync((list, 0, 0), currency: (Guid.Parse(Pricing.Id(currency)), "C1", Name(currency)));
+        var plan = await Pricing.CoveragePlanAsync((list, 0, 0), currencyId: Pricing.Id(currency));
         var renamed = Pricing.Unique("Renamed");
 
         await AdminpanelApp.ValueAsync(await Client.PutAsJsonAsync($"/api/app/currency/{Pricing.Id(currency)}",

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text.Json;
 using Xunit;
 
@@ -31,7 +32,7 @@ public class GlabAnalysisTests
 
     // What read returns once it meets the condition, reading for up to ten seconds while the event
     // is handled.
-    private static async Task<T> EventuallyAsync<T>(Func<Task<T>> read, Func<T, bool> done)
+    public static async Task<T> EventuallyAsync<T>(Func<Task<T>> read, Func<T, bool> done)
     {
         for (var attempt = 0; ; attempt++)
         {
@@ -43,6 +44,34 @@ public class GlabAnalysisTests
 
             await Task.Delay(200);
         }
+    }
+
+    // The main price list or coverage plan named "System Default", made when missing.
+    private async Task<string> SystemDefaultAsync(string url, Func<Task<string>> create)
+    {
+        var found = await Client.GetAsync($"{url}?name=System%20Default");
+        return found.IsSuccessStatusCode ? Pricing.Id(await AdminpanelApp.ValueAsync(found)) : await create();
+    }
+
+    [Fact]
+    public async Task A_created_analysis_becomes_a_service_on_the_system_default_price_list_and_coverage_plan()
+    {
+        var list = await SystemDefaultAsync("/api/app/main-price-list/main-price-list-by-name", async () => Pricing.Id(await AdminpanelApp.ValueAsync(
+            await Client.PostAsJsonAsync("/api/app/main-price-list", new { code = "SystemDefault", name = "System Default", note = "", activeStatus = true }))));
+        var plan = await SystemDefaultAsync("/api/app/coverage-plan/coverage-plan-by-name", async () =>
+            (await Pricing.CoveragePlanAsync((await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/main-price-list/{list}")), 0, 0),
+                name: "System Default")).ToString());
+        var analysisId = NewAnalysisId();
+        var name = Pricing.Unique("Created");
+
+        await EventQueue.PublishAsync(Events + "GlabCreateAnalysisEto", Analysis(analysisId, name));
+        var service = await EventuallyAsync(async () => await Client.GetAsync($"/api/app/service-service/by-code?code={analysisId}"),
+            r => r.IsSuccessStatusCode);
+        var priced = await AdminpanelApp.ValueAsync(await Client.GetAsync(
+            $"/api/app/main-price-list-service?MainPriceListId={list}&ServiceId={Pricing.Id(await AdminpanelApp.ValueAsync(service))}"));
+
+        Assert.Equal(1m, Assert.Single(priced.GetProperty("items").EnumerateArray()).GetProperty("servicePrice").GetDecimal());
+        Assert.Equal(1m, (await Pricing.CoveragePlanPricesAsync(Guid.Parse(plan)))[name].Patient);
     }
 
     [Fact]

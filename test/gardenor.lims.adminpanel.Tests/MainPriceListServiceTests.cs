@@ -28,15 +28,15 @@ public class MainPriceListServiceTests
 
     private static string Name(JsonElement value) => value.GetProperty("name").GetString()!;
 
-    private async Task<HttpResponseMessage> UploadAsync(byte[] workbook)
+    public static async Task<HttpResponseMessage> UploadAsync(HttpClient client, byte[] workbook)
     {
         var file = new ByteArrayContent(workbook);
         file.Headers.ContentType = new("application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
-        return await Client.PostAsync($"{Url}/upload", new MultipartFormDataContent { { file, "excelSheet", "prices.xlsx" } });
+        return await client.PostAsync($"{Url}/upload", new MultipartFormDataContent { { file, "excelSheet", "prices.xlsx" } });
     }
 
     // A workbook whose first sheet holds the header row and then the given rows.
-    private static byte[] Workbook(params string[][] rows)
+    public static byte[] Workbook(params string[][] rows)
     {
         using var workbook = new XSSFWorkbook();
         var sheet = workbook.CreateSheet("Prices");
@@ -166,7 +166,7 @@ public class MainPriceListServiceTests
         using var edited = new MemoryStream();
         workbook.Write(edited);
 
-        var result = await AdminpanelApp.ReadAsync(await UploadAsync(edited.ToArray()));
+        var result = await AdminpanelApp.ReadAsync(await UploadAsync(Client, edited.ToArray()));
         var prices = await PricesAsync(list);
 
         Assert.True(result.GetProperty("isSuccess").GetBoolean(), result.ToString());
@@ -181,10 +181,10 @@ public class MainPriceListServiceTests
         await Pricing.PriceAsync(list, service, 10);
         var unknown = Pricing.Unique("Unknown");
 
-        var twoLists = await AdminpanelApp.ReadAsync(await UploadAsync(Workbook(
+        var twoLists = await AdminpanelApp.ReadAsync(await UploadAsync(Client, Workbook(
             new[] { Name(list), Name(service), "20", Pricing.Id(service) }, new[] { "Other", Name(service), "20", Pricing.Id(service) })));
-        var unknownList = await AdminpanelApp.ReadAsync(await UploadAsync(Workbook(new[] { unknown, Name(service), "20", Pricing.Id(service) })));
-        var noId = await UploadAsync(Workbook(new[] { Name(list), Name(service), "20", "#N/A" }));
+        var unknownList = await AdminpanelApp.ReadAsync(await UploadAsync(Client, Workbook(new[] { unknown, Name(service), "20", Pricing.Id(service) })));
+        var noId = await UploadAsync(Client, Workbook(new[] { Name(list), Name(service), "20", "#N/A" }));
 
         Assert.True(twoLists.GetProperty("isFailed").GetBoolean());
         Assert.Equal($"Main price list with Name: {unknown} was not found.", unknownList.GetProperty("errors")[0].GetProperty("message").GetString());

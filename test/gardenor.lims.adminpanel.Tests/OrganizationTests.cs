@@ -42,12 +42,13 @@ public class OrganizationTests
     // 07 and eight digits, as AllowMobileNumbersAsync allows.
     private static string PhoneNumber(string suffix) => "07" + Math.Abs(suffix.GetHashCode() % 100000000).ToString("D8");
 
-    // The mobile number pattern is a setting that SettingsTests changes too.
-    private static async Task AllowMobileNumbersAsync(HttpClient client)
+    // The mobile number pattern is a setting that SettingsTests changes too. It also allows 01 and nine
+    // digits, the number that GLAB sync gives insurance providers.
+    public static async Task AllowMobileNumbersAsync(HttpClient client)
     {
         var form = new FormUrlEncodedContent(new Dictionary<string, string>
         {
-            ["resetImage"] = "false", ["rolesCommaSeparated"] = "admin", ["mobileNumberRegex"] = "^07[0-9]{8}$",
+            ["resetImage"] = "false", ["rolesCommaSeparated"] = "admin", ["mobileNumberRegex"] = "^0(7[0-9]{8}|1[0-9]{9})$",
         });
         Assert.Equal(HttpStatusCode.NoContent, (await client.PutAsync("/api/app/adminpanel-settings/admin-panel-settings", form)).StatusCode);
     }
@@ -65,10 +66,10 @@ public class OrganizationTests
     public static async Task<JsonElement> UsersAsync(HttpClient client, object filter) =>
         await AdminpanelApp.ReadAsync(await client.PostAsJsonAsync("/api/app/gardenor-identity-user/gardenor-get-list", filter));
 
-    public static async Task<string> OrganizationRoleIdAsync(HttpClient client)
+    public static async Task<string> OrganizationRoleIdAsync(HttpClient client, string roleName = "organization")
     {
-        var roles = await AdminpanelApp.ReadAsync(await client.GetAsync("/api/app/identity-role?Filter=organization&MaxResultCount=1000"));
-        return roles.GetProperty("items").EnumerateArray().Single(r => r.GetProperty("name").GetString() == "organization")
+        var roles = await AdminpanelApp.ReadAsync(await client.GetAsync($"/api/app/identity-role?Filter={Uri.EscapeDataString(roleName)}&MaxResultCount=1000"));
+        return roles.GetProperty("items").EnumerateArray().Single(r => r.GetProperty("name").GetString() == roleName)
             .GetProperty("id").GetString()!;
     }
 

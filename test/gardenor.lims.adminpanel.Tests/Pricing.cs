@@ -4,8 +4,9 @@ using System.Text.Json;
 namespace gardenor.lims.adminpanel.Tests;
 
 /// <summary>
-/// Services, main price lists and priced services made over HTTP, and coverage plans, which no
-/// endpoint serves yet, written to and read from the program's database.
+/// Services, main price lists, priced services, insurance providers and coverage plans made over
+/// HTTP, branches, which no endpoint serves yet, written to the program's database, and coverage
+/// plans' prices read from it.
 /// </summary>
 public sealed class Pricing
 {
@@ -41,39 +42,61 @@ public sealed class Pricing
 
     public static string Id(JsonElement value) => value.GetProperty("id").GetString()!;
 
-    // A coverage plan in the currency, taking prices from a parent list and, when given, a
-    // complementary one, each with its discount and coverage percentages.
-    public static async Task<Guid> CoveragePlanAsync((JsonElement List, decimal Discount, decimal Coverage) parent,
-        (JsonElement List, decimal Discount, decimal Coverage)? complementary = null, bool lockSynchronization = false,
-        (Guid Id, string Code, string Name)? currency = null)
+    // An insurance provider with a login user, whose user name is its code ("I" and the number).
+    public async Task<JsonElement> InsuranceProviderAsync(string? name = null)
+    {
+        await OrganizationTests.AllowMobileNumbersAsync(Client);
+        return await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/insurance-provider", InsuranceProviderBody(name ?? Unique("Provider"))));
+    }
+
+    public static object InsuranceProviderBody(string name, string? code = null, string phoneNumber = "01211111111", int contractDays = 365) => new
+    {
+        name, code = code ?? NewCode(), phoneNumber, paymentType = 1, isActive = true,
+        contractStartDate = DateTime.Today, contractExpireDate = DateTime.Today.AddDays(contractDays), providerCategoryId = Guid.NewGuid(),
+        providerCategoryName = "Category", portalLoginPassword = OrganizationTests.Password, visitMinimumPaidPercentage = 10,
+        maximumServicesNumber = 5, maximumRequestLimitPerPatient = 3, maximumCoverageLimitPerRequest = 1000,
+        address = new { regionId = Guid.NewGuid(), regionName = "Region", cityName = "City", stateName = "State", countryName = "Country" },
+    };
+
+    // An insurance provider's GLAB number.
+    public static string NewCode() => Random.Shared.Next(100_000_000, int.MaxValue).ToString();
+
+    // A branch, which no endpoint serves yet.
+    public static async Task<Guid> BranchAsync()
     {
         var id = Guid.NewGuid();
-        var (currencyId, currencyCode, currencyName) = currency ?? (Guid.NewGuid(), "CUR", "Currency");
-        object Or(Func<(JsonElement List, decimal Discount, decimal Coverage), object> value) =>
-            complementary.HasValue ? value(complementary.Value) : DBNull.Value;
         await TestDatabase.ExecuteAsync("""
-            insert into "CoveragePlans" ("Id", "EntityVersion", "Code", "Name", "LockSynchronization",
-                "Currency_CurrencyId", "Currency_CurrencyCode", "Currency_CurrencyName",
-                "ParentCoveragePlan_PriceListId", "ParentCoveragePlan_PriceListCode", "ParentCoveragePlan_PriceListName",
-                "ParentCoveragePlan_DiscountPercentage", "ParentCoveragePlan_CoveragePercentage",
-                "ComplementaryCoveragePlan_PriceListId", "ComplementaryCoveragePlan_PriceListCode", "ComplementaryCoveragePlan_PriceListName",
-                "ComplementaryCoveragePlan_DiscountPercentage", "ComplementaryCoveragePlan_CoveragePercentage")
-            values (@id, 0, @code, @code, @locked, @currencyId, @currencyCode, @currencyName,
-                @parentId, @parentCode, @parentName, @parentDiscount, @parentCoverage,
-                @secondId::uuid, @secondCode::text, @secondName::text, @secondDiscount::numeric, @secondCoverage::numeric)
-            """,
-            ("id", id), ("code", Unique("Plan")), ("locked", lockSynchronization),
-            ("currencyId", currencyId), ("currencyCode", currencyCode), ("currencyName", currencyName),
-            ("parentId", Guid.Parse(Id(parent.List))), ("parentCode", Code(parent.List)), ("parentName", Name(parent.List)),
-            ("parentDiscount", parent.Discount), ("parentCoverage", parent.Coverage),
-            ("secondId", Or(c => Guid.Parse(Id(c.List)))), ("secondCode", Or(c => Code(c.List))), ("secondName", Or(c => Name(c.List))),
-            ("secondDiscount", Or(c => c.Discount)), ("secondCoverage", Or(c => c.Coverage)));
+            insert into "Branches" ("Id", "EntityVersion", "BranchCode", "Name", "Address", "Latitude", "Longitude", "ActiveStatus",
+                "LinkToAllPricePlans", "Region_RegionId", "Region_RegionName", "Region_CityName", "Region_StateName", "Region_CountryName",
+                "AdditionalInfo", "WorkingTimes", "CoveragePlans", "BranchUsers")
+            values (@id, 0, @code, @code, 'Address', 30, 31, true, false, @id, 'Region', 'City', 'State', 'Country', '[]', '[]', '[]', '[]')
+            """, ("id", id), ("code", Unique("BT")));
         return id;
     }
 
-    private static string Code(JsonElement value) => value.GetProperty("code").GetString()!;
+    // A plan's insurance provider, currency and branch, unless a test gives its own.
+    private static (string ProviderId, string CurrencyId, Guid BranchId)? PlanOwner;
 
-    private static string Name(JsonElement value) => value.GetProperty("name").GetString()!;
+    // A coverage plan at a branch, taking prices from a parent list and, when given, a complementary
+    // one, each with its discount and coverage percentages.
+    public async Task<Guid> CoveragePlanAsync((JsonElement List, decimal Discount, decimal Coverage) parent,
+        (JsonElement List, decimal Discount, decimal Coverage)? complementary = null, bool lockSynchronization = false,
+        string? currencyId = null, string? providerId = null, string? name = null)
+    {
+        PlanOwner ??= (Id(await InsuranceProviderAsync()), Id(await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/currency",
+            new { code = "1", name = Unique("Currency"), exchangeRate = 1, description = "", isActive = true, isDefault = false }))), await BranchAsync());
+        var (ownerProviderId, ownerCurrencyId, branchId) = PlanOwner.Value;
+        object PriceList((JsonElement List, decimal Discount, decimal Coverage) p) =>
+            new { priceListId = Id(p.List), discountPercentage = p.Discount, coveragePercentage = p.Coverage };
+        name ??= Unique("Plan");
+        var plan = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/coverage-plan", new
+        {
+            code = name, name, providerId = providerId ?? ownerProviderId, currencyId = currencyId ?? ownerCurrencyId, branchIds = new[] { branchId },
+            active = true, lockSynchronization, parentCoveragePlan = PriceList(parent),
+            complementaryCoveragePlan = complementary.HasValue ? PriceList(complementary.Value) : null,
+        }));
+        return Guid.Parse(Id(plan));
+    }
 
     public static async Task<Dictionary<string, object>> CoveragePlanRowAsync(Guid id) =>
         (await TestDatabase.QueryAsync("""select * from "CoveragePlans" where "Id" = @id""", ("id", id))).Single();

@@ -1,13 +1,10 @@
 using FluentResults;
 using gardenor.lims.adminpanel.CoveragePlanService;
 using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlan;
-using gardenor.lims.BackgroundJobs.Entities;
-using gardenor.lims.LocalEventHandling.Entities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Volo.Abp.BackgroundJobs;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.CoveragePlan.EventHandlers;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using gardenor.lims.adminpanel.CoveragePlanService;
 using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlan;
-using gardenor.lims.BackgroundJobs.Entities;
-using gardenor.lims.LocalEventHandling.Entities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Uow;

@@ -42,7 +42,7 @@ public class GlabPatientUpdatedDistributedEventHandler : DistributedEventHandler
         IPatientMappingAppService patientMappingAppService = LazyServiceProvider.LazyGetRequiredService<IPatientMappingAppService>();
         // The event code must parse as an int; a non-numeric or null code throws here, before any
         // patient is touched.
-        ResultDto<PatientMappingDto> patientResult=await patientMappingAppService.GetByLisPatientIdAsync(int.Parse(eventData.Code));
+        Result<PatientMappingDto> patientResult=await patientMappingAppService.GetByLisPatientIdAsync(int.Parse(eventData.Code));
         // Title lookup runs only when the event carries a title id; otherwise titleResult stays
         // null and TitleId below ends up null.
         FluentResults.Result<Title.TitleEntity> titleResult = eventData.TitleId is not null ? 

@@ -1,9 +1,5 @@
 using gardenor.lims.adminpanel.LocalEventArgs.IdentityType;
 using gardenor.lims.adminpanel.Patient;
-using gardenor.lims.adminpanel.PatientIdentity;
-using gardenor.lims.PatientIdentity;
-using gardenor.lims.shared.Application.Services;
-using gardenor.lims.shared.Domain.Shared.Lookups;
 using Volo.Abp.Identity;
 using Volo.Abp.Uow;
 

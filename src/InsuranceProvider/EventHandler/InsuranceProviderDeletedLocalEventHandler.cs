@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using FluentResults;
 using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.LocalEventArgs.InsuranceProvider;
-using gardenor.lims.Extensions;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Domain.Entities.Events.Distributed;
 using Volo.Abp.EventBus;

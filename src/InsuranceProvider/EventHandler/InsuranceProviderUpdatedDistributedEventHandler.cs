@@ -4,7 +4,6 @@ using gardenor.lims.adminpanel.EventArgs.InsuranceProvider;
 using gardenor.lims.adminpanel.ProviderCategory;
 using gardenor.lims.adminpanel.Region;
 using gardenor.lims.adminpanel.State;
-using gardenor.lims.Extensions;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -39,7 +38,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
             {
                 // A failed lookup is treated as "not found" and leads to a create. This means a
                 // lookup failing for any other reason also results in a create attempt.
-                var existingProvider = await _insuranceProviderAppService.GetInsuranceProviderByPritavikCodeAsync(eventData.Code);
+                var existingProvider = await _insuranceProviderAppService.GetInsuranceProviderByGlabCodeAsync(eventData.Code);
                 if (existingProvider.IsFailed)
                 {
                     //Failed to get the Provider. Using Logger.
@@ -137,7 +136,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
 
 
                 // Updates by the stored provider's id, not by the incoming code.
-                var updateResult = await _insuranceProviderAppService.UpdateAsync(existingProvider.Value.Id, provider, replicateSync: true);
+                var updateResult = await _insuranceProviderAppService.UpdateAsync(existingProvider.Value.Id, provider, isGlabUpdate: true);
                 if (updateResult.IsFailed)
                 {
                     //Failed to update the Provider. Using Logger.

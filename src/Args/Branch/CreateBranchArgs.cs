@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Args.Branch;
+
+public class CreateBranchArgs : UpdateBranchArgs
+{
+    public Guid Id { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.Args.PatientArgs;
+
+public class CreatePatientArgs : UpdatePatientArgs
+{
+    public int? LisPatientId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace gardenor.lims.adminpanel.CoveragePlan;
+
+public class CoveragePlanLogGetListDto : PagedAndSortedResultRequestDto
+{
+    public Guid CoveragePlanId { get; set; }
+}

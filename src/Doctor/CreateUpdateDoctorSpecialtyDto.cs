@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.Doctor;
+
+public class CreateUpdateDoctorSpecialtyDto
+{
+    public Guid SpecialtyId { get; set; }
+
+    public string Specialty { get; set; }
+}

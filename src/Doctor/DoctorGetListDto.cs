@@ -1,0 +1,23 @@
+namespace gardenor.lims.adminpanel.Doctor;
+
+/// <summary>
+/// Filters of the doctor list; the texts match part of the field.
+/// </summary>
+public class DoctorGetListDto : PagedAndSortedResultRequestDto
+{
+    public List<Guid>? Ids { get; set; }
+
+    public List<Guid>? UserIds { get; set; }
+
+    public string? Code { get; set; }
+
+    public string? Name { get; set; }
+
+    public string? UserName { get; set; }
+
+    public string? Email { get; set; }
+
+    public string? PhoneNumber { get; set; }
+
+    public bool? IsActive { get; set; }
+}

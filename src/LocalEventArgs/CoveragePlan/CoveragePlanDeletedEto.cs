@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.LocalEventArgs.CoveragePlan;
+
+public class CoveragePlanDeletedEto
+{
+    public Guid TenantId { get; set; }
+
+    public Guid CoveragePlanId { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace gardenor.lims.adminpanel.LocalEventArgs.InsuranceProvider;
+
+public class InsuranceProviderDeletedEto
+{
+    public Guid TenantId { get; set; }
+
+    public Guid InsuranceProviderId { get; set; }
+}

@@ -1,0 +1,18 @@
+using gardenor.lims.adminpanel.Enums;
+
+namespace gardenor.lims.adminpanel.Patient;
+
+public class PatientAdditionalInfoEto
+{
+    public Guid PatientId { get; set; }
+
+    public Guid AdditionalInfoTypeId { get; set; }
+
+    public string AdditionalInfoTypeName { get; set; }
+
+    public string? AdditionalInfoValue { get; set; }
+
+    public string? ValidationRegex { get; set; }
+
+    public ObligatorinessEnum Obligatoriness { get; set; }
+}
