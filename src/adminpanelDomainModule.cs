@@ -1,6 +1,7 @@
 using gardenor.lims.EtoEventArgs;
 using gardenor.lims.adminpanel.AdditionalInfo;
 using gardenor.lims.adminpanel.AdditionalInfoType;
+using gardenor.lims.adminpanel.Branch;
 using gardenor.lims.adminpanel.City;
 using gardenor.lims.adminpanel.Country;
 using gardenor.lims.adminpanel.CoveragePlan;
@@ -50,6 +51,7 @@ public class adminpanelDomainModule : AbpModule
             options.Add<PatientEntity, PatientEto>();
             options.Add<InsuranceProviderEntity, InsuranceProviderEto>();
             options.Add<CoveragePlanEntity, CoveragePlanEto>();
+            options.Add<BranchEntity, BranchEto>();
         });
     }
 }

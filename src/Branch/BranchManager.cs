@@ -241,7 +241,14 @@ public class BranchManager : IBranchManager, ITransientDependency
 
     public async Task<Result> UpdateAdditionalInfoAsync(Guid branchId, UpdateAdditionalInfoValueObjectArgs args)
     {
-        var branch = await BranchRepository.GetAsync(branchId);
+        // An unknown branch is a failed result, as for the other owners, so one stray field does not
+        // stop a type change.
+        var branch = await BranchRepository.FindAsync(branchId);
+        if (branch == null)
+        {
+            return Result.Fail(Localizer["ErrorCode:Adminpanel:414", "Branch", $"Id: {branchId}"]);
+        }
+
         branch.UpdateAdditionalInfoType(args);
         return Result.Ok();
     }

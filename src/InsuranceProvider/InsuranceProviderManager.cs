@@ -153,9 +153,16 @@ public class InsuranceProviderManager : IInsuranceProviderManager, ITransientDep
 
     public async Task<Result> UpdateAdditionalInfoAsync(Guid insuranceProviderId, UpdateAdditionalInfoValueObjectArgs args)
     {
-        var insuranceProvider = await InsuranceProviderRepository.GetAsync(insuranceProviderId);
-        insuranceProvider.UpdateAdditionalInfoType(args);
-        await InsuranceProviderRepository.UpdateAsync(insuranceProvider);
+        // An unknown provider is a failed result, as for the other owners, so one stray field does not
+        // stop a type change.
+        var insuranceProvider = await FindAsync(p => p.Id == insuranceProviderId, $"Id: {insuranceProviderId}");
+        if (insuranceProvider.IsFailed)
+        {
+            return insuranceProvider.ToResult();
+        }
+
+        insuranceProvider.Value.UpdateAdditionalInfoType(args);
+        await InsuranceProviderRepository.UpdateAsync(insuranceProvider.Value);
         return Result.Ok();
     }
 

@@ -1,9 +1,10 @@
 // Stand-in for the branch authority module's services and events (AbpExt.BranchAuthority
 // .Abstractions), another team's package that no registry serves. The module's own screen gives a
-// user branches, with roles and a default branch, in each; the stand-in keeps these assignments in
-// memory only, so they are lost when the program stops, and sends BranchAuthorityEto for each as the
-// module does. Branch names come from the AuthorityBranchCreatedEto and AuthorityBranchUpdatedEto that
-// adminpanel sends for its branches.
+// user branches, with roles and a default branch, in each, and sends BranchAuthorityEto with the
+// user's branches; the stand-in keeps the assignments from those events in memory only, so they are
+// lost when the program stops, and as the event carries no roles or default branch, it has none.
+// Branch names come from the AuthorityBranchCreatedEto and AuthorityBranchUpdatedEto that adminpanel
+// sends for its branches.
 using System.Collections.Concurrent;
 using AbpExt.BranchAuthority.Abstractions;
 using Volo.Abp.Application.Services;
@@ -33,9 +34,6 @@ namespace AbpExt.BranchAuthority.Abstractions
 
         // Null for a user with no branches.
         Task<UserBranchAuthoritiesDto?> GetUserBranchAuthoritiesAsync(Guid userId);
-
-        // What the module's screen does; nothing in adminpanel calls it.
-        Task<UserBranchAuthoritiesDto> UpdateUserBranchAuthoritiesAsync(Guid userId, UserBranchAuthoritiesDto input);
     }
 
     public interface IAbpExtBranchAuthorityAppService : IApplicationService
@@ -87,12 +85,10 @@ namespace AbpExt.BranchAuthorityManagement
     public class BranchAuthorityAppService : ApplicationService, IBranchAuthorityAppService
     {
         private readonly BranchAuthorityStore Store;
-        private readonly IDistributedEventBus DistributedEventBus;
 
-        public BranchAuthorityAppService(BranchAuthorityStore store, IDistributedEventBus distributedEventBus)
+        public BranchAuthorityAppService(BranchAuthorityStore store)
         {
             Store = store;
-            DistributedEventBus = distributedEventBus;
         }
 
         public Task<bool> IsDefaultBranchAsync(Guid branchId) => Task.FromResult(Store.UserBranches.Values
@@ -100,18 +96,6 @@ namespace AbpExt.BranchAuthorityManagement
 
         public Task<UserBranchAuthoritiesDto?> GetUserBranchAuthoritiesAsync(Guid userId) =>
             Task.FromResult(Store.UserBranches.GetValueOrDefault(userId));
-
-        public async Task<UserBranchAuthoritiesDto> UpdateUserBranchAuthoritiesAsync(Guid userId, UserBranchAuthoritiesDto input)
-        {
-            Store.UserBranches[userId] = input;
-            await DistributedEventBus.PublishAsync(new BranchAuthorityEto
-            {
-                TenantId = CurrentTenant.Id,
-                UserId = userId,
-                BranchIds = input.UserAuthorityBranchConfigurations.Select(c => c.AuthorityBranchId).ToList()
-            });
-            return input;
-        }
     }
 
     public class AbpExtBranchAuthorityAppService : ApplicationService, IAbpExtBranchAuthorityAppService
@@ -131,7 +115,7 @@ namespace AbpExt.BranchAuthorityManagement
     }
 
     public class AuthorityBranchEventHandler : IDistributedEventHandler<AuthorityBranchCreatedEto>,
-        IDistributedEventHandler<AuthorityBranchUpdatedEto>, ITransientDependency
+        IDistributedEventHandler<AuthorityBranchUpdatedEto>, IDistributedEventHandler<BranchAuthorityEto>, ITransientDependency
     {
         private readonly BranchAuthorityStore Store;
 
@@ -149,6 +133,16 @@ namespace AbpExt.BranchAuthorityManagement
         public Task HandleEventAsync(AuthorityBranchUpdatedEto eventData)
         {
             Store.BranchNames[eventData.Id] = eventData.Name;
+            return Task.CompletedTask;
+        }
+
+        // The user's branches are the ones the event lists.
+        public Task HandleEventAsync(BranchAuthorityEto eventData)
+        {
+            Store.UserBranches[eventData.UserId] = new UserBranchAuthoritiesDto
+            {
+                UserAuthorityBranchConfigurations = eventData.BranchIds.Select(b => new UserAuthorityBranchConfigurationDto { AuthorityBranchId = b }).ToList()
+            };
             return Task.CompletedTask;
         }
     }

@@ -33,12 +33,13 @@ public class DoctorTests
     // A GLAB doctor id that no other test uses.
     private static string NewCode() => Random.Shared.Next(1_000_000, int.MaxValue).ToString();
 
-    private static object Body(string suffix, string? code = null, string? userName = null, string? email = null, decimal patientDiscount = 10) => new
+    internal static object Body(string suffix, string? code = null, string? userName = null, string? email = null, decimal patientDiscount = 10,
+        object? address = null, object? additionalInfo = null) => new
     {
         code, name = "Doc" + suffix, surName = "Tor", userName = userName ?? "doc" + suffix, email = email ?? $"doc{suffix}@example.com",
         password = "1q2w3E*", phoneNumber = "0700000000", isActive = true, patientDiscount, medicalLicenseNumber = "ML" + suffix,
         specialties = new[] { new { specialtyId = SpecialtyId, specialty = "Cardiology" } },
-        glabUsers = new[] { new { glabUserId = GlabUserId, glabUserName = "glab" } },
+        glabUsers = new[] { new { glabUserId = GlabUserId, glabUserName = "glab" } }, address, additionalInfo,
     };
 
     private async Task<JsonElement> CreateAsync(string? suffix = null, string? code = null) =>

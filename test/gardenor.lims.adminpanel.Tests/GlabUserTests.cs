@@ -216,37 +216,34 @@ public class GlabUserTests
     }
 
     [Fact]
-    public async Task Branch_roles_come_from_the_branch_authority_module()
+    public async Task Branches_come_from_the_branch_authority_module()
     {
         var staff = await CreateAsync(Client);
-        var (main, other) = (Guid.NewGuid(), Guid.NewGuid());
-        await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"/api/app/branch-authority/user-branch-authorities?userId={staff.UserId}", new
-        {
-            userAuthorityBranchConfigurations = new object[]
-            {
-                new { authorityBranchId = main, roles = new[] { "cashier", "doctor" }, isDefault = true },
-                new { authorityBranchId = other, roles = new[] { "nurse" }, isDefault = false },
-            },
-        }));
+        var (main, other) = (await BranchTests.CreateAsync(Client, "Main" + staff.Suffix), await BranchTests.CreateAsync(Client));
 
-        // The branch authority module learns the branch name from the event that the branch app service sends.
+        // The branch authority module sends the user's branches, and learns the branch names from the events that the branch app
+        // service sends.
         var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(
                 await Client.PutAsync($"{Url}/glab-user-authority-branch-roles?userId={staff.UserId}", null)), v => v.GetRawText().Contains("Main" + staff.Suffix),
-            () => EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.AuthorityBranchCreatedEto", new { id = main, name = "Main" + staff.Suffix }));
+            async () =>
+            {
+                await EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.AuthorityBranchCreatedEto", new { id = main, name = "Main" + staff.Suffix });
+                await EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.BranchAuthorityEto", new { userId = staff.UserId, branchIds = new[] { main, other } });
+            });
 
         var roles = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}/{staff.Id}/glab-user-branch-role-dto-list"));
         var byUserId = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}/{staff.UserId}/glab-user-branch-role-dto-list-by-user-id"));
         var defaults = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}/glab-user-default-branch-roles-by-user-id?userId={staff.UserId}"));
-        var byRole = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}?Roles=nurse&BranchIds={other}"));
+        var byBranch = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}?BranchIds={other}"));
         var sentToGlab = await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"{Url}/user-branches-in-glab", new { userId = staff.UserId, branchIds = new[] { main } }));
 
         Assert.Equal(2, updated.GetProperty("userBranchRoles").GetArrayLength());
         Assert.Equal(2, roles.GetProperty("totalCount").GetInt32());
-        var mainRoles = roles.GetProperty("items").EnumerateArray().Single(r => r.GetProperty("authorityBranchId").GetGuid() == main);
+        var mainRoles = roles.GetProperty("items").EnumerateArray().Single(r => r.GetProperty("authorityBranchId").GetString() == main);
         Assert.Equal("Main" + staff.Suffix, mainRoles.GetProperty("authorityBranchName").GetString());
         Assert.Equal(roles.GetRawText(), byUserId.GetRawText());
-        Assert.Equal(new[] { "cashier", "doctor" }, defaults.EnumerateArray().Select(r => r.GetString()));
-        Assert.Equal(staff.Id, Id(Assert.Single(byRole.GetProperty("items").EnumerateArray())));
+        Assert.Empty(defaults.EnumerateArray());
+        Assert.Equal(staff.Id, Id(Assert.Single(byBranch.GetProperty("items").EnumerateArray())));
         Assert.True(sentToGlab.GetProperty("isSuccess").GetBoolean());
     }
 

@@ -1,4 +1,4 @@
-using gardenor.lims.adminpanel.PritavikUser;
+using gardenor.lims.adminpanel.GlabUser;
 using gardenor.lims.adminpanel.LocalEventArgs.Branch;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Identity.Integration;
@@ -10,7 +10,7 @@ public class BranchAuthorityUserDistributedEventHandler(
     IBranchManager branchManager,
     ILogger<BranchAuthorityUserDistributedEventHandler> logger,
     IIdentityUserIntegrationService identityUserIntegrationService,
-    IPritavikUserAppService pritavikUserAppService)
+    IGlabUserAppService glabUserAppService)
     : DistributedEventHandlerBase<BranchAuthorityUserDistributedEventHandler, BranchAuthorityEto>
 {
 
@@ -39,7 +39,7 @@ public class BranchAuthorityUserDistributedEventHandler(
             logger.LogInformation("Added User {UserId} to Branch {BranchId}", eventData.UserId, branchId);
         }
 
-        var branchesDto = new UpdatePritavikUserBranchesDto()
+        var branchesDto = new UpdateGlabUserBranchesDto()
         {
             UserId = eventData.UserId,
             BranchIds = eventData.BranchIds
@@ -47,7 +47,7 @@ public class BranchAuthorityUserDistributedEventHandler(
         
         // Runs after all branches are added, and sends the same full branch id list from the
         // event.
-        var updateBranch = await pritavikUserAppService.UpdateUserBranchesInPritavikAsync(branchesDto);
+        var updateBranch = await glabUserAppService.UpdateUserBranchesInGlabAsync(branchesDto);
 
         if (updateBranch.IsFailed)
         {

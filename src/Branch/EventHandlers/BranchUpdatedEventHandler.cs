@@ -1,5 +1,5 @@
 using gardenor.lims.adminpanel.CoveragePlan;
-using gardenor.lims.adminpanel.PritavikUser;
+using gardenor.lims.adminpanel.GlabUser;
 using gardenor.lims.adminpanel.LocalEventArgs.Branch;
 using Microsoft.Extensions.Logging;
 using Volo.Abp.Uow;
@@ -11,7 +11,7 @@ namespace gardenor.lims.adminpanel.Branch.EventHandlers;
 /// status changes.
 /// </summary>
 public class BranchUpdatedEventHandler(
-    IPritavikUserManager pritavikUserManager, ICoveragePlanManager coveragePlanManager) : LocalEventHandlerBase<BranchUpdatedEventHandler, BranchUpdatedLocalEto>
+    IGlabUserManager glabUserManager, ICoveragePlanManager coveragePlanManager) : LocalEventHandlerBase<BranchUpdatedEventHandler, BranchUpdatedLocalEto>
 {
 
     /// <summary>
