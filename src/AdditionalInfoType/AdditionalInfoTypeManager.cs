@@ -1,7 +1,5 @@
 using FluentResults;
 using gardenor.lims.adminpanel.Args.AdditionalInfoType;
-using gardenor.lims.adminpanel.Localization;
-using Microsoft.Extensions.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 
@@ -10,13 +8,10 @@ namespace gardenor.lims.adminpanel.AdditionalInfoType;
 public class AdditionalInfoTypeManager : IAdditionalInfoTypeManager, ITransientDependency
 {
     private readonly IRepository<AdditionalInfoTypeEntity, Guid> AdditionalInfoTypeRepository;
-    private readonly IStringLocalizer<adminpanelResource> Localizer;
 
-    public AdditionalInfoTypeManager(IRepository<AdditionalInfoTypeEntity, Guid> additionalInfoTypeRepository,
-        IStringLocalizer<adminpanelResource> localizer)
+    public AdditionalInfoTypeManager(IRepository<AdditionalInfoTypeEntity, Guid> additionalInfoTypeRepository)
     {
         AdditionalInfoTypeRepository = additionalInfoTypeRepository;
-        Localizer = localizer;
     }
 
     // An unknown id throws EntityNotFoundException from the repository.
@@ -45,27 +40,13 @@ public class AdditionalInfoTypeManager : IAdditionalInfoTypeManager, ITransientD
     public Task<IQueryable<AdditionalInfoTypeEntity>> GetQueryableAsync(string entityType) =>
         AdditionalInfoTypeRepository.GetQueryableAsync();
 
-    public async Task<Result<AdditionalInfoTypeEntity>> CreateAsync(AdditionalInfoTypeEntity additionalInfoType)
-    {
-        if (await AdditionalInfoTypeRepository.AnyAsync(t => t.Name == additionalInfoType.Name))
-        {
-            return Result.Fail<AdditionalInfoTypeEntity>(NameTaken(additionalInfoType.Name));
-        }
-
-        return Result.Ok(await AdditionalInfoTypeRepository.InsertAsync(additionalInfoType));
-    }
+    public async Task<Result<AdditionalInfoTypeEntity>> CreateAsync(AdditionalInfoTypeEntity additionalInfoType) =>
+        Result.Ok(await AdditionalInfoTypeRepository.InsertAsync(additionalInfoType));
 
     public async Task<Result<AdditionalInfoTypeEntity>> UpdateAsync(AdditionalInfoTypeEntity additionalInfoType,
         UpdateAdditionalInfoTypeArgs args)
     {
-        if (await AdditionalInfoTypeRepository.AnyAsync(t => t.Name == args.Name && t.Id != additionalInfoType.Id))
-        {
-            return Result.Fail<AdditionalInfoTypeEntity>(NameTaken(args.Name));
-        }
-
         additionalInfoType.Update(args);
         return Result.Ok(await AdditionalInfoTypeRepository.UpdateAsync(additionalInfoType));
     }
-
-    private string NameTaken(string name) => Localizer["ErrorCode:Adminpanel:410", "AdditionalInfoType", $"Name: {name}"];
 }

@@ -16,7 +16,7 @@ public class CoveragePlanEntity : AggregateRoot<Guid>, IMultiTenant, IHasEntityV
 
     public int EntityVersion { get; private set; }
 
-    public string Code { get; private set; }
+    public string? Code { get; private set; }
 
     public string Name { get; private set; }
 
@@ -65,7 +65,7 @@ public class CoveragePlanEntity : AggregateRoot<Guid>, IMultiTenant, IHasEntityV
 
     private CoveragePlanEntity(CreateCoveragePlanArgs args) : base(args.Id)
     {
-        Code = args.Code ?? string.Empty;
+        Code = args.Code;
         InsuranceProvider = new CoveragePlanInsuranceProviderValueObject(args.Provider.Id, args.Provider.Code, args.Provider.Name);
         Update(args);
     }

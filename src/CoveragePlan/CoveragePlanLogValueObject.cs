@@ -19,7 +19,7 @@ public record CoveragePlanLogValueObject
 
     public Guid CoveragePlanId { get; init; }
 
-    public string CoveragePlanCode { get; init; }
+    public string? CoveragePlanCode { get; init; }
 
     public string CoveragePlanName { get; init; }
 

@@ -67,31 +67,12 @@ public class CoveragePlanManager : ICoveragePlanManager, ITransientDependency
         return Result.Ok(coveragePlan);
     }
 
-    // A plan needs a code, which its priced services copy. Names are unique: the Excel upload and GLAB
-    // sync find plans by name.
-    public async Task<Result<CoveragePlanEntity>> CreateAsync(CoveragePlanEntity coveragePlan)
-    {
-        if (string.IsNullOrWhiteSpace(coveragePlan.Code))
-        {
-            return Result.Fail<CoveragePlanEntity>(Localizer["ErrorCode:Adminpanel:412", "Code", "Coverage Plan"]);
-        }
-
-        if (await CoveragePlanRepository.AnyAsync(p => p.Name == coveragePlan.Name))
-        {
-            return NameInUse(coveragePlan.Name);
-        }
-
-        return Result.Ok(await CoveragePlanRepository.InsertAsync(coveragePlan));
-    }
+    public async Task<Result<CoveragePlanEntity>> CreateAsync(CoveragePlanEntity coveragePlan) =>
+        Result.Ok(await CoveragePlanRepository.InsertAsync(coveragePlan));
 
     // The local event copies the plan's new code, name and lock to its priced services.
     public async Task<Result<CoveragePlanEntity>> UpdateAsync(CoveragePlanEntity coveragePlan, UpdateCoveragePlanArgs args)
     {
-        if (await CoveragePlanRepository.AnyAsync(p => p.Name == args.Name && p.Id != coveragePlan.Id))
-        {
-            return NameInUse(args.Name);
-        }
-
         coveragePlan.Update(args);
         await CoveragePlanRepository.UpdateAsync(coveragePlan);
         await LocalEventBus.PublishAsync(new CoveragePlanUpdatedEto { TenantId = coveragePlan.TenantId ?? Guid.Empty, CoveragePlanId = coveragePlan.Id });
@@ -219,7 +200,4 @@ public class CoveragePlanManager : ICoveragePlanManager, ITransientDependency
 
         return Result.Ok();
     }
-
-    private Result<CoveragePlanEntity> NameInUse(string name) =>
-        Result.Fail<CoveragePlanEntity>(Localizer["ErrorCode:Adminpanel:410", "Coverage Plan", $"Name: {name}"]);
 }

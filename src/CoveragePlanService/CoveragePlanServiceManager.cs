@@ -4,7 +4,6 @@ using gardenor.lims.adminpanel.Args.CoveragePlanService;
 using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.Enums;
 using gardenor.lims.adminpanel.LocalEventArgs.CoveragePlanService;
-using gardenor.lims.adminpanel.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus.Local;
@@ -25,18 +24,16 @@ public class CoveragePlanServiceManager : ICoveragePlanServiceManager, ITransien
     private readonly ILocalEventBus LocalEventBus;
     private readonly ICurrentUser CurrentUser;
     private readonly ICurrentTenant CurrentTenant;
-    private readonly IStringLocalizer<adminpanelResource> Localizer;
 
     public CoveragePlanServiceManager(IRepository<CoveragePlanServiceEntity, Guid> coveragePlanServiceRepository,
         IRepository<CoveragePlanEntity, Guid> coveragePlanRepository, ILocalEventBus localEventBus, ICurrentUser currentUser,
-        ICurrentTenant currentTenant, IStringLocalizer<adminpanelResource> localizer)
+        ICurrentTenant currentTenant)
     {
         CoveragePlanServiceRepository = coveragePlanServiceRepository;
         CoveragePlanRepository = coveragePlanRepository;
         LocalEventBus = localEventBus;
         CurrentUser = currentUser;
         CurrentTenant = currentTenant;
-        Localizer = localizer;
     }
 
     // An unknown id throws EntityNotFoundException from the repository.
@@ -55,16 +52,8 @@ public class CoveragePlanServiceManager : ICoveragePlanServiceManager, ITransien
             .WhereIf(args.IsActive.HasValue, s => s.Service.IsActive == args.IsActive));
     }
 
-    // A plan prices a service once.
     public async Task<Result<CoveragePlanServiceEntity>> CreateAsync(CoveragePlanServiceEntity coveragePlanService)
     {
-        if (await CoveragePlanServiceRepository.AnyAsync(s =>
-                s.CoveragePlan.Id == coveragePlanService.CoveragePlan.Id && s.Service.Id == coveragePlanService.Service.Id))
-        {
-            return Result.Fail<CoveragePlanServiceEntity>(Localizer["ErrorCode:Adminpanel:410", "Coverage Plan Service",
-                $"Service: {coveragePlanService.Service.Name}"]);
-        }
-
         await CoveragePlanServiceRepository.InsertAsync(coveragePlanService);
         await PublishActionDoneAsync(coveragePlanService.CoveragePlan.Id, CoveragePlanLogActionEnum.AddService, coveragePlanService,
             updatedValue: Text(coveragePlanService.ServicePrice));

@@ -55,32 +55,17 @@ public class DoctorManager : IDoctorManager, ITransientDependency
             .WhereIf(args.IsActive.HasValue, d => d.IsActive == args.IsActive));
     }
 
-    // A given code must be new, with or without its "RD" prefix; a doctor without one gets the
-    // lowest free number from the count of doctors on.
+    // A doctor without a code gets the next number: the app service builds the login user's generated
+    // code and e-mail from it (HandleDuplicatedGeneratedCodeAsync).
     public async Task<Result<DoctorEntity>> CreateAsync(DoctorEntity doctor)
     {
-        if (!string.IsNullOrWhiteSpace(doctor.Code))
+        if (string.IsNullOrWhiteSpace(doctor.Code))
         {
-            if (await CodeIsUsedAsync(doctor.Code))
-            {
-                return Result.Fail<DoctorEntity>(Localizer["ErrorCode:Adminpanel:410", "Doctor", $"Code: {doctor.Code}"]);
-            }
-        }
-        else
-        {
-            var number = await DoctorRepository.GetCountAsync() + 1;
-            while (await CodeIsUsedAsync(number.ToString()))
-            {
-                number++;
-            }
-
-            doctor.SetCode(number.ToString());
+            doctor.SetCode((await DoctorRepository.GetCountAsync() + 1).ToString());
         }
 
         return Result.Ok(await DoctorRepository.InsertAsync(doctor));
     }
-
-    private Task<bool> CodeIsUsedAsync(string code) => DoctorRepository.AnyAsync(d => d.Code == code || d.Code == "RD" + code);
 
     public DoctorEntity SetDoctorUserInfo(DoctorEntity doctor, Guid userId, string userName, string email)
     {

@@ -57,17 +57,12 @@ public class InsuranceProviderManager : IInsuranceProviderManager, ITransientDep
     public async Task<Result<InsuranceProviderEntity?>> FirstOrDefaultAsync(Expression<Func<InsuranceProviderEntity, bool>> predicate) =>
         Result.Ok<InsuranceProviderEntity?>(await (await InsuranceProviderRepository.GetQueryableAsync()).FirstOrDefaultAsync(predicate));
 
-    // A provider without a code gets the next number, which the app service then prefixes with "I";
-    // a code in use, with or without that prefix, is refused.
+    // A provider without a code gets the next number, which the app service then prefixes with "I".
     public async Task<Result<InsuranceProviderEntity>> CreateAsync(InsuranceProviderEntity insuranceProvider)
     {
         if (string.IsNullOrWhiteSpace(insuranceProvider.Code))
         {
             insuranceProvider.SetCode((await InsuranceProviderRepository.GetCountAsync() + 1).ToString());
-        }
-        else if (await InsuranceProviderRepository.AnyAsync(p => p.Code == insuranceProvider.Code || p.Code == "I" + insuranceProvider.Code))
-        {
-            return Result.Fail<InsuranceProviderEntity>(Localizer["ErrorCode:Adminpanel:410", "Insurance Provider", $"Code: {insuranceProvider.Code}"]);
         }
 
         AddLog(insuranceProvider, "Create", "Insurance provider created");

@@ -57,30 +57,12 @@ public class MainPriceListManager : IMainPriceListManager, ITransientDependency
         return Result.Ok(mainPriceList.MainPriceListLogs.AsQueryable());
     }
 
-    // Code and name are unique: the name finds the list of an uploaded sheet.
-    public async Task<Result<MainPriceListEntity>> CreateAsync(MainPriceListEntity mainPriceList)
-    {
-        if (await MainPriceListRepository.AnyAsync(m => m.Code == mainPriceList.Code))
-        {
-            return Result.Fail<MainPriceListEntity>(Localizer["ErrorCode:Adminpanel:410", "Main price list", $"Code: {mainPriceList.Code}"]);
-        }
-
-        if (await MainPriceListRepository.AnyAsync(m => m.Name == mainPriceList.Name))
-        {
-            return Result.Fail<MainPriceListEntity>(Localizer["ErrorCode:Adminpanel:410", "Main price list", $"Name: {mainPriceList.Name}"]);
-        }
-
-        return Result.Ok(await MainPriceListRepository.InsertAsync(mainPriceList));
-    }
+    public async Task<Result<MainPriceListEntity>> CreateAsync(MainPriceListEntity mainPriceList) =>
+        Result.Ok(await MainPriceListRepository.InsertAsync(mainPriceList));
 
     // The local event carries the new name on to the coverage plans that take prices from the list.
     public async Task<Result<MainPriceListEntity>> UpdateAsync(MainPriceListEntity mainPriceList, string name, string note)
     {
-        if (await MainPriceListRepository.AnyAsync(m => m.Name == name && m.Id != mainPriceList.Id))
-        {
-            return Result.Fail<MainPriceListEntity>(Localizer["ErrorCode:Adminpanel:410", "Main price list", $"Name: {name}"]);
-        }
-
         mainPriceList.Update(name, note);
         await MainPriceListRepository.UpdateAsync(mainPriceList);
         await UpdatePricedServicesAsync(mainPriceList);

@@ -2,7 +2,6 @@ using System.Linq.Expressions;
 using FluentResults;
 using gardenor.lims.adminpanel.Args.AdditionalInfo;
 using gardenor.lims.adminpanel.Args.PatientArgs;
-using gardenor.lims.adminpanel.Localization;
 using gardenor.lims.adminpanel.Title;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
@@ -13,14 +12,11 @@ public class PatientManager : IPatientManager, ITransientDependency
 {
     private readonly IRepository<PatientEntity, Guid> PatientRepository;
     private readonly IRepository<TitleEntity, Guid> TitleRepository;
-    private readonly IStringLocalizer<adminpanelResource> Localizer;
 
-    public PatientManager(IRepository<PatientEntity, Guid> patientRepository, IRepository<TitleEntity, Guid> titleRepository,
-        IStringLocalizer<adminpanelResource> localizer)
+    public PatientManager(IRepository<PatientEntity, Guid> patientRepository, IRepository<TitleEntity, Guid> titleRepository)
     {
         PatientRepository = patientRepository;
         TitleRepository = titleRepository;
-        Localizer = localizer;
     }
 
     // An unknown id throws EntityNotFoundException from the repository.
@@ -30,14 +26,8 @@ public class PatientManager : IPatientManager, ITransientDependency
     public async Task<Result<PatientEntity?>> GetPatientByUserIdAsync(Guid userId) =>
         Result.Ok<PatientEntity?>(await (await PatientRepository.GetQueryableAsync()).FirstOrDefaultAsync(p => p.UserId == userId));
 
-    // A GLAB patient is kept once.
     public async Task<Result<PatientEntity>> CreateAsync(PatientEntity patient)
     {
-        if (patient.LisPatientId.HasValue && await PatientRepository.AnyAsync(p => p.LisPatientId == patient.LisPatientId))
-        {
-            return Result.Fail<PatientEntity>(Localizer["ErrorCode:Adminpanel:410", "Patient", $"LisPatientId: {patient.LisPatientId}"]);
-        }
-
         await FillTitleNameAsync(patient);
         return Result.Ok(await PatientRepository.InsertAsync(patient));
     }

@@ -1,7 +1,6 @@
 using FluentResults;
 using gardenor.lims.adminpanel.Args.Service;
 using gardenor.lims.adminpanel.LocalEventArgs.Service;
-using gardenor.lims.adminpanel.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus.Local;
@@ -11,18 +10,16 @@ namespace gardenor.lims.adminpanel.Service;
 public class ServiceManager : IServiceManager, ITransientDependency
 {
     private readonly IRepository<ServiceEntity, Guid> ServiceRepository;
-    private readonly IStringLocalizer<adminpanelResource> Localizer;
     private readonly ILocalEventBus LocalEventBus;
 
     // The GLAB handlers look several codes up at once (Task.WhenAll), while the unit of work's
     // DbContext runs one query at a time.
     private readonly SemaphoreSlim CodeLookupLock = new(1, 1);
 
-    public ServiceManager(IRepository<ServiceEntity, Guid> serviceRepository, IStringLocalizer<adminpanelResource> localizer,
+    public ServiceManager(IRepository<ServiceEntity, Guid> serviceRepository,
         ILocalEventBus localEventBus)
     {
         ServiceRepository = serviceRepository;
-        Localizer = localizer;
         LocalEventBus = localEventBus;
     }
 
@@ -71,24 +68,12 @@ public class ServiceManager : IServiceManager, ITransientDependency
 
     public Task<IQueryable<ServiceEntity>> GetQueryableAsync() => ServiceRepository.GetQueryableAsync();
 
-    public async Task<Result<ServiceEntity>> CreateAsync(ServiceEntity service)
-    {
-        if (await CodeIsTakenAsync(service.Code, service.Id))
-        {
-            return Result.Fail<ServiceEntity>(Localizer["ErrorCode:Adminpanel:410", "Service", $"Code: {service.Code}"]);
-        }
-
-        return Result.Ok(await ServiceRepository.InsertAsync(service));
-    }
+    public async Task<Result<ServiceEntity>> CreateAsync(ServiceEntity service) =>
+        Result.Ok(await ServiceRepository.InsertAsync(service));
 
     // The local event carries the change on to the price lists and coverage plans that copy the service.
     public async Task<Result<ServiceEntity>> UpdateAsync(ServiceEntity service, UpdateServiceArgs args)
     {
-        if (args.Code != service.Code && await CodeIsTakenAsync(args.Code, service.Id))
-        {
-            return Result.Fail<ServiceEntity>(Localizer["ErrorCode:Adminpanel:410", "Service", $"Code: {args.Code}"]);
-        }
-
         service.Update(args);
         await ServiceRepository.UpdateAsync(service);
         await LocalEventBus.PublishAsync(new ServiceUpdatedLocalEto
@@ -131,7 +116,4 @@ public class ServiceManager : IServiceManager, ITransientDependency
             ServiceId = service.Id
         });
     }
-
-    private async Task<bool> CodeIsTakenAsync(string? code, Guid serviceId) =>
-        !string.IsNullOrEmpty(code) && await ServiceRepository.AnyAsync(s => s.Code == code && s.Id != serviceId);
 }

@@ -1,8 +1,6 @@
 using FluentResults;
 using gardenor.lims.adminpanel.LocalEventArgs.Title;
-using gardenor.lims.adminpanel.Localization;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Localization;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus.Local;
@@ -12,14 +10,12 @@ namespace gardenor.lims.adminpanel.Title;
 public class TitleManager : ITitleManager, ITransientDependency
 {
     private readonly IRepository<TitleEntity, Guid> TitleRepository;
-    private readonly IStringLocalizer<adminpanelResource> Localizer;
     private readonly ILocalEventBus LocalEventBus;
 
-    public TitleManager(IRepository<TitleEntity, Guid> titleRepository, IStringLocalizer<adminpanelResource> localizer,
+    public TitleManager(IRepository<TitleEntity, Guid> titleRepository,
         ILocalEventBus localEventBus)
     {
         TitleRepository = titleRepository;
-        Localizer = localizer;
         LocalEventBus = localEventBus;
     }
 
@@ -41,15 +37,8 @@ public class TitleManager : ITitleManager, ITransientDependency
 
     public Task<IQueryable<TitleEntity>> GetQueryableAsync() => TitleRepository.GetQueryableAsync();
 
-    public async Task<Result<TitleEntity>> CreateAsync(TitleEntity title)
-    {
-        if (!string.IsNullOrEmpty(title.Code) && await TitleRepository.AnyAsync(t => t.Code == title.Code))
-        {
-            return Result.Fail<TitleEntity>(Localizer["ErrorCode:Adminpanel:410", "Title", $"Code: {title.Code}"]);
-        }
-
-        return Result.Ok(await TitleRepository.InsertAsync(title));
-    }
+    public async Task<Result<TitleEntity>> CreateAsync(TitleEntity title) =>
+        Result.Ok(await TitleRepository.InsertAsync(title));
 
     // The local event carries the new name on to the patients with this title.
     public async Task<Result<TitleEntity>> UpdateAsync(TitleEntity title, string name)

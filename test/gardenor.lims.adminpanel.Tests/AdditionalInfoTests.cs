@@ -61,20 +61,15 @@ public class AdditionalInfoTests
     }
 
     [Fact]
-    public async Task A_type_needs_a_name_that_no_other_type_has()
+    public async Task A_type_needs_a_name()
     {
         var type = await CreateTypeAsync();
-        var other = await CreateTypeAsync();
 
         var empty = await Client.PostAsJsonAsync(TypeUrl, TypeBody(""));
         var emptyUpdate = await Client.PutAsJsonAsync($"{TypeUrl}/{type.Id}", TypeBody(""));
-        var duplicate = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(TypeUrl, TypeBody(type.Name)));
-        var duplicateUpdate = await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"{TypeUrl}/{other.Id}", TypeBody(type.Name)));
 
         Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, emptyUpdate.StatusCode);
-        Assert.True(duplicate.GetProperty("isFailed").GetBoolean());
-        Assert.True(duplicateUpdate.GetProperty("isFailed").GetBoolean());
     }
 
     [Fact]

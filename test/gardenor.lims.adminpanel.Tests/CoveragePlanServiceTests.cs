@@ -68,14 +68,12 @@ public class CoveragePlanServiceTests
     }
 
     [Fact]
-    public async Task A_zero_patient_percentage_or_a_service_the_plan_already_prices_is_refused()
+    public async Task A_zero_patient_percentage_is_refused()
     {
         var (plan, service, _) = await PricedAsync();
 
         var zero = await Client.PostAsJsonAsync(Url, Body(plan, service, patientPercentage: 0));
-        var again = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, Body(plan, service)));
 
         Assert.Equal(HttpStatusCode.BadRequest, zero.StatusCode);
-        Assert.True(again.GetProperty("isFailed").GetBoolean());
     }
 }

@@ -179,6 +179,29 @@ public class CoveragePlanTests
     }
 
     [Fact]
+    public async Task A_plan_without_a_code_is_kept_with_its_priced_services_branches_and_log()
+    {
+        var list = await Pricing.PriceListAsync();
+        var service = await Pricing.ServiceAsync();
+        await Pricing.PriceAsync(list, service, 200);
+
+        var plan = await Pricing.CoveragePlanAsync((list, 0, 50), withCode: false);
+        var added = await Pricing.ServiceAsync();
+        await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/coverage-plan-service", new
+        {
+            coveragePlanId = plan, serviceId = Pricing.Id(added), servicePrice = 100, insuranceCoveragePrice = 60,
+            insuranceCoveragePercentage = 60, patientPrice = 40, patientPercentage = 40, refundablePercentage = 100,
+        }));
+        var value = await GetAsync($"/{plan}");
+        var log = await GetAsync($"/coverage-plan-log-list?CoveragePlanId={plan}");
+
+        Assert.Equal(JsonValueKind.Null, value.GetProperty("code").ValueKind);
+        Assert.Equal(JsonValueKind.Null, value.GetProperty("allowedBranches")[0].GetProperty("coveragePlanCode").ValueKind);
+        Assert.Equal((200m, 100m, 100m, Name(list)), (await Pricing.CoveragePlanPricesAsync(plan))[Name(service)]);
+        Assert.Equal(JsonValueKind.Null, Assert.Single(log.GetProperty("items").EnumerateArray()).GetProperty("coveragePlanCode").ValueKind);
+    }
+
+    [Fact]
     public async Task A_plan_without_name_or_branches_with_a_coverage_over_100_or_a_last_complementary_list_without_a_complementary_one_is_refused()
     {
         var list = Pricing.Id(await Pricing.PriceListAsync());

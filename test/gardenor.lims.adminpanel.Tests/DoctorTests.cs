@@ -171,22 +171,19 @@ public class DoctorTests
     }
 
     [Fact]
-    public async Task A_user_name_email_or_code_in_use_an_invalid_discount_or_an_update_without_email_is_refused()
+    public async Task A_user_name_or_email_in_use_an_invalid_discount_or_an_update_without_email_is_refused()
     {
-        var code = NewCode();
-        var taken = await CreateAsync(code: code);
+        var taken = await CreateAsync(code: NewCode());
         var s = Unique();
 
         var sameUserName = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync($"{Url}/doctor", Body(s, userName: Text(taken, "userName"))));
         var sameEmail = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync($"{Url}/doctor", Body(s, email: Text(taken, "email"))));
-        var sameCode = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync($"{Url}/doctor", Body(s, code: code)));
         var discount = await Client.PostAsJsonAsync($"{Url}/doctor", Body(s, patientDiscount: 101));
         var noEmail = await Client.PutAsJsonAsync($"{Url}/{Id(taken)}/doctor", Body(s, email: ""));
         var unknownCode = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/doctor-by-glab-code?code=none{s}"));
 
         Assert.Equal($"User with Username: {Text(taken, "userName")} already exists.", Text(sameUserName.GetProperty("errors")[0], "message"));
         Assert.Equal($"User with Email: {Text(taken, "email")} already exists.", Text(sameEmail.GetProperty("errors")[0], "message"));
-        Assert.Equal($"Doctor with Code: {code} already exists.", Text(sameCode.GetProperty("errors")[0], "message"));
         Assert.Equal(HttpStatusCode.BadRequest, discount.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, noEmail.StatusCode);
         Assert.True(unknownCode.GetProperty("isFailed").GetBoolean());

@@ -131,16 +131,14 @@ public class InsuranceProviderTests
     }
 
     [Fact]
-    public async Task A_missing_name_a_contract_ending_before_it_starts_a_phone_number_off_the_pattern_or_a_code_in_use_is_refused()
+    public async Task A_missing_name_a_contract_ending_before_it_starts_or_a_phone_number_off_the_pattern_is_refused()
     {
-        var taken = await Pricing.InsuranceProviderAsync();
         var (name, code) = (Pricing.Unique("Refused"), Pricing.NewCode());
 
         var noName = await Client.PostAsJsonAsync(Url, Pricing.InsuranceProviderBody("", code));
         var refused = new[]
         {
             Pricing.InsuranceProviderBody(name, code, contractDays: -1), Pricing.InsuranceProviderBody(name, code, phoneNumber: "12345"),
-            Pricing.InsuranceProviderBody(name, Text(taken, "code")[1..]),
         };
 
         Assert.Equal(HttpStatusCode.BadRequest, noName.StatusCode);

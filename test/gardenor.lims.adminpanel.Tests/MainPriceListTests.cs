@@ -117,21 +117,16 @@ public class MainPriceListTests
     }
 
     [Fact]
-    public async Task Empty_or_taken_code_and_name_are_refused()
+    public async Task Empty_code_and_name_are_refused()
     {
         var list = await Pricing.PriceListAsync();
-        var name = list.GetProperty("name").GetString();
 
         var empty = await Client.PostAsJsonAsync(Url, new { code = "", name = "" });
         var emptyUpdate = await Client.PutAsJsonAsync($"{Url}/{Pricing.Id(list)}", new { name = "" });
-        var takenCode = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, new { code = "C" + name, name = Pricing.Unique("Other") }));
-        var takenName = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, new { code = Pricing.Unique("Other"), name }));
 
         Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, emptyUpdate.StatusCode);
         Assert.Equal("Code is required for MainPriceList.",
             (await AdminpanelApp.ReadAsync(empty)).GetProperty("error").GetProperty("validationErrors")[0].GetProperty("message").GetString());
-        Assert.Equal($"Main price list with Code: C{name} already exists.", takenCode.GetProperty("errors")[0].GetProperty("message").GetString());
-        Assert.Equal($"Main price list with Name: {name} already exists.", takenName.GetProperty("errors")[0].GetProperty("message").GetString());
     }
 }

@@ -81,7 +81,7 @@ public sealed class Pricing
     // one, each with its discount and coverage percentages.
     public async Task<Guid> CoveragePlanAsync((JsonElement List, decimal Discount, decimal Coverage) parent,
         (JsonElement List, decimal Discount, decimal Coverage)? complementary = null, bool lockSynchronization = false,
-        string? currencyId = null, string? providerId = null, string? name = null)
+        string? currencyId = null, string? providerId = null, string? name = null, bool withCode = true)
     {
         PlanOwner ??= (Id(await InsuranceProviderAsync()), Id(await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/currency",
             new { code = "1", name = Unique("Currency"), exchangeRate = 1, description = "", isActive = true, isDefault = false }))), await BranchAsync());
@@ -91,7 +91,7 @@ public sealed class Pricing
         name ??= Unique("Plan");
         var plan = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/coverage-plan", new
         {
-            code = name, name, providerId = providerId ?? ownerProviderId, currencyId = currencyId ?? ownerCurrencyId, branchIds = new[] { branchId },
+            code = withCode ? name : null, name, providerId = providerId ?? ownerProviderId, currencyId = currencyId ?? ownerCurrencyId, branchIds = new[] { branchId },
             active = true, lockSynchronization, parentCoveragePlan = PriceList(parent),
             complementaryCoveragePlan = complementary.HasValue ? PriceList(complementary.Value) : null,
         }));

@@ -154,20 +154,15 @@ public class ServiceTests
     }
 
     [Fact]
-    public async Task Missing_fields_and_a_taken_code_are_refused()
+    public async Task Missing_fields_are_refused_and_an_unknown_code_is_not_mapped()
     {
-        var service = await Pricing.ServiceAsync();
-        var code = service.GetProperty("code").GetString()!;
-
         var empty = await Client.PostAsJsonAsync(Url, new { code = "X", name = "", hisCode = " " });
-        var taken = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, Pricing.ServiceBody(Pricing.Unique("Other"), code: code)));
         var unknownCode = await AdminpanelApp.ValueAsync(await Client.PostAsync($"{Url}/try-ensure-external-service-mapping-by-code?code={Pricing.Unique("None")}", null));
 
         Assert.Equal(HttpStatusCode.BadRequest, empty.StatusCode);
         var messages = (await AdminpanelApp.ReadAsync(empty)).GetProperty("error").GetProperty("validationErrors").EnumerateArray()
             .Select(e => e.GetProperty("message").GetString());
         Assert.Equal(new[] { "Name is required for Service.", "HISCode is required for Service.", "ServiceType is required for Service." }, messages);
-        Assert.Equal($"Service with Code: {code} already exists.", taken.GetProperty("errors")[0].GetProperty("message").GetString());
         Assert.False(unknownCode.GetBoolean());
     }
 }

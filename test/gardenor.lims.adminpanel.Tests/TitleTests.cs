@@ -57,17 +57,6 @@ public class TitleTests : NamedLookupTests
     }
 
     [Fact]
-    public async Task A_second_title_with_the_same_code_is_refused()
-    {
-        var title = await CreateAsync();
-
-        var second = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, new { name = "Other", code = title.Name }));
-
-        Assert.True(second.GetProperty("isFailed").GetBoolean());
-        Assert.Equal($"Title with Code: {title.Name} already exists.", second.GetProperty("errors")[0].GetProperty("message").GetString());
-    }
-
-    [Fact]
     public async Task A_page_larger_than_the_maximum_is_refused()
     {
         var response = await Client.GetAsync($"{Url}?MaxResultCount=1001");
