@@ -115,6 +115,7 @@ public class InsuranceProviderManager : IInsuranceProviderManager, ITransientDep
         {
             TenantId = insuranceProvider.TenantId ?? Guid.Empty,
             InsuranceProviderId = insuranceProvider.Id,
+            InsuranceProviderCode = insuranceProvider.Code,
             InsuranceProviderName = insuranceProvider.Name,
             LinkedRequirementsFormId = insuranceProvider.LinkedRequirementsForm?.LinkedRequirementsFormId,
             LinkedRequirementsFormName = insuranceProvider.LinkedRequirementsForm?.LinkedRequirementsFormName

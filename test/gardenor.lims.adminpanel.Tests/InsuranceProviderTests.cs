@@ -70,7 +70,7 @@ public class InsuranceProviderTests
 
         Assert.Equal(renamed, Text(await GetAsync("/" + Pricing.Id(provider)), "name"));
         Assert.Equal(renamed, Text(await UserAsync(provider), "name"));
-        Assert.Equal(renamed, Text(planValue.GetProperty("insuranceProvider"), "name"));
+        Assert.Equal((Text(provider, "code"), renamed), (Text(planValue.GetProperty("insuranceProvider"), "code"), Text(planValue.GetProperty("insuranceProvider"), "name")));
     }
 
     [Fact]

@@ -29,8 +29,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
         [UnitOfWork]
         public override async Task ProcessEventAsync(InsuranceProviderUpdatedEto eventData, string tenantName)
         {
-            // The provider name is passed for both the second and third arguments.
-            var result = await CoveragePlanManager.UpdateCoveragePlanInsuranceProviderAsync(eventData.InsuranceProviderId, eventData.InsuranceProviderName, eventData.InsuranceProviderName);
+            var result = await CoveragePlanManager.UpdateCoveragePlanInsuranceProviderAsync(eventData.InsuranceProviderId, eventData.InsuranceProviderCode, eventData.InsuranceProviderName);
             // A failed result is not logged or rethrown. Processing continues to the form update
             // either way.
             if (result.IsSuccess)
