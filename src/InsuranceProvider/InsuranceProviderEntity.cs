@@ -84,31 +84,37 @@ public class InsuranceProviderEntity : AggregateRoot<Guid>, IMultiTenant, IHasEn
     // the stored one, as the login user does.
     public void Update(UpdateInsuranceProviderArgs args)
     {
-        Name = args.Name;
+        UpdateFromGlab(args);
         AddressLine = args.AddressLine;
         PhoneNumber = args.PhoneNumber;
         PaymentType = args.PaymentType;
-        IsActive = args.IsActive;
-        AutoRenewal = args.AutoRenewal;
-        ContractStartDate = args.ContractStartDate;
-        ContractExpireDate = args.ContractExpireDate;
         ProviderCategory = new InsuranceProviderCategoryValueObject(args.ProviderCategoryId, args.ProviderCategoryName ?? string.Empty);
         Address = new InsuranceProviderAddressValueObject(args.RegionId, args.RegionName ?? string.Empty, args.CityName ?? string.Empty,
             args.StateName ?? string.Empty, args.CountryName ?? string.Empty);
-        VisitMinimumPaidPercentage = args.VisitMinimumPaidPercentage;
-        MaximumServicesNumber = args.MaximumServicesNumber;
-        MaximumRequestLimitPerPatient = args.MaximumRequestLimitPerPatient;
-        MaximumCoverageLimitPatientPerMonth = args.MaximumCoverageLimitPatientPerMonth;
         MaximumCoverageLimitPatientPerYear = args.MaximumCoverageLimitPatientPerYear;
-        MaximumCoverageLimitPerRequest = args.MaximumCoverageLimitPerRequest;
         NotificationSkipped = args.NotificationSkipped;
         PortalLoginAccess = args.PortalLoginAccess;
         PortalLoginUserName = string.IsNullOrWhiteSpace(args.PortalLoginUserName) ? PortalLoginUserName : args.PortalLoginUserName;
-        PortalLoginPassword = string.IsNullOrWhiteSpace(args.PortalLoginPassword) ? PortalLoginPassword : args.PortalLoginPassword;
         LinkedRequirementsForm = args.LinkedRequirementsForm == null
             ? null
             : new InsuranceProviderLinkedRequirementsFormValueObject(args.LinkedRequirementsForm.LinkedRequirementsFormId,
                 args.LinkedRequirementsForm.LinkedRequirementsFormName);
+    }
+
+    // GLAB keeps only a provider's name, state, contract, portal password and limits.
+    public void UpdateFromGlab(UpdateInsuranceProviderArgs args)
+    {
+        Name = args.Name;
+        IsActive = args.IsActive;
+        AutoRenewal = args.AutoRenewal;
+        ContractStartDate = args.ContractStartDate;
+        ContractExpireDate = args.ContractExpireDate;
+        VisitMinimumPaidPercentage = args.VisitMinimumPaidPercentage;
+        MaximumServicesNumber = args.MaximumServicesNumber;
+        MaximumRequestLimitPerPatient = args.MaximumRequestLimitPerPatient;
+        MaximumCoverageLimitPatientPerMonth = args.MaximumCoverageLimitPatientPerMonth;
+        MaximumCoverageLimitPerRequest = args.MaximumCoverageLimitPerRequest;
+        PortalLoginPassword = string.IsNullOrWhiteSpace(args.PortalLoginPassword) ? PortalLoginPassword : args.PortalLoginPassword;
     }
 
     public void SetUser(Guid userId, string userName)

@@ -105,10 +105,19 @@ public class InsuranceProviderManager : IInsuranceProviderManager, ITransientDep
         return InsuranceProviderRepository.UpdateAsync(insuranceProvider);
     }
 
+    // GLAB's update changes only what GLAB keeps of a provider.
     public async Task<Result<InsuranceProviderEntity>> UpdateAsync(InsuranceProviderEntity insuranceProvider, UpdateInsuranceProviderArgs args,
         bool? isGlabUpdate)
     {
-        insuranceProvider.Update(args);
+        if (isGlabUpdate == true)
+        {
+            insuranceProvider.UpdateFromGlab(args);
+        }
+        else
+        {
+            insuranceProvider.Update(args);
+        }
+
         AddLog(insuranceProvider, "Update", isGlabUpdate == true ? "Insurance provider updated from GLAB" : "Insurance provider updated");
         await InsuranceProviderRepository.UpdateAsync(insuranceProvider);
         await LocalEventBus.PublishAsync(new InsuranceProviderUpdatedEto

@@ -179,5 +179,7 @@ public class InsuranceProviderTests
         Assert.Equal(renamed, Text(updated, "name"));
         Assert.Equal((7, 500m), (updated.GetProperty("maximumServicesNumber").GetInt32(), updated.GetProperty("maximumCoverageLimitPerRequest").GetDecimal()));
         Assert.Equal(Text(provider, "code"), Text(updated, "code"));
+        Assert.Equal(("Region", "Category", "01211111111", 1), (Text(updated.GetProperty("address"), "regionName"),
+            Text(updated.GetProperty("providerCategory"), "name"), Text(updated, "phoneNumber"), updated.GetProperty("paymentType").GetInt32()));
     }
 }
