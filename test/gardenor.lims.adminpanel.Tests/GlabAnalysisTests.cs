@@ -6,8 +6,8 @@ using Xunit;
 namespace gardenor.lims.adminpanel.Tests;
 
 /// <summary>
-/// GLAB sync's analysis events sent to the program through RabbitMQ. Services here are External, so
-/// they keep the GLAB analysis id they are given as code.
+/// GLAB sync's analysis events sent to the program through RabbitMQ. A service made from one keeps
+/// the GLAB analysis id as its code.
 /// </summary>
 [Collection(AppCollection.Name)]
 public class GlabAnalysisTests
@@ -24,10 +24,10 @@ public class GlabAnalysisTests
 
     private static int NewAnalysisId() => Random.Shared.Next(1_000_000_000, int.MaxValue);
 
-    private static object Analysis(int analysisId, string name) => new
+    private static object Analysis(int analysisId, string name, int analysisType = Pricing.External, params int[] childAnalyses) => new
     {
-        analysisId, analysisName = name, hisCode = "GH" + analysisId, analysisType = Pricing.External, childAnalyses = Array.Empty<int>(),
-        isActive = true, isPrintable = true, isProfile = false, tenantName = "",
+        analysisId, analysisName = name, hisCode = "GH" + analysisId, analysisType, childAnalyses,
+        isActive = true, isPrintable = true, isProfile = childAnalyses.Length > 0, tenantName = "",
     };
 
     // What read returns once it meets the condition, reading for up to ten seconds while the event
@@ -53,14 +53,28 @@ public class GlabAnalysisTests
         return found.IsSuccessStatusCode ? Pricing.Id(await AdminpanelApp.ValueAsync(found)) : await create();
     }
 
-    [Fact]
-    public async Task A_created_analysis_becomes_a_service_on_the_system_default_price_list_and_coverage_plan()
+    private async Task<(string List, string Plan)> SystemDefaultListAndPlanAsync()
     {
         var list = await SystemDefaultAsync("/api/app/main-price-list/main-price-list-by-name", async () => Pricing.Id(await AdminpanelApp.ValueAsync(
             await Client.PostAsJsonAsync("/api/app/main-price-list", new { code = "SystemDefault", name = "System Default", note = "", activeStatus = true }))));
         var plan = await SystemDefaultAsync("/api/app/coverage-plan/coverage-plan-by-name", async () =>
             (await Pricing.CoveragePlanAsync((await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/main-price-list/{list}")), 0, 0),
                 name: "System Default")).ToString());
+        return (list, plan);
+    }
+
+    // The service with the code, once the event that makes it is handled.
+    private async Task<JsonElement> CreatedAsync(int analysisId, object analysis)
+    {
+        await EventQueue.PublishAsync(Events + "GlabCreateAnalysisEto", analysis);
+        return await AdminpanelApp.ValueAsync(await EventuallyAsync(async () => await Client.GetAsync($"/api/app/service-service/by-code?code={analysisId}"),
+            r => r.IsSuccessStatusCode));
+    }
+
+    [Fact]
+    public async Task A_created_analysis_becomes_a_service_on_the_system_default_price_list_and_coverage_plan()
+    {
+        var (list, plan) = await SystemDefaultListAndPlanAsync();
         var analysisId = NewAnalysisId();
         var name = Pricing.Unique("Created");
 
@@ -72,6 +86,25 @@ public class GlabAnalysisTests
 
         Assert.Equal(1m, Assert.Single(priced.GetProperty("items").EnumerateArray()).GetProperty("servicePrice").GetDecimal());
         Assert.Equal(1m, (await Pricing.CoveragePlanPricesAsync(Guid.Parse(plan)))[name].Patient);
+    }
+
+    [Fact]
+    public async Task Laboratory_analyses_and_profiles_created_in_GLAB_keep_their_ids_as_codes_and_are_found_by_a_later_update()
+    {
+        await SystemDefaultListAndPlanAsync();
+        var (external, laboratory, profile) = (NewAnalysisId(), NewAnalysisId(), NewAnalysisId());
+        var renamed = Pricing.Unique("Renamed");
+
+        await CreatedAsync(external, Analysis(external, Pricing.Unique("External")));
+        var created = await CreatedAsync(laboratory, Analysis(laboratory, Pricing.Unique("Laboratory"), Pricing.Laboratory));
+        var profiled = await CreatedAsync(profile, Analysis(profile, Pricing.Unique("Profile"), Pricing.Laboratory, external, laboratory));
+        await EventQueue.PublishAsync(Events + "GlabUpdateAnalysisEto", Analysis(laboratory, renamed, Pricing.Laboratory));
+        var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/service-service/{Pricing.Id(created)}")),
+            s => s.GetProperty("name").GetString() == renamed);
+
+        Assert.Equal(laboratory.ToString(), created.GetProperty("code").GetString());
+        Assert.Equal(2, profiled.GetProperty("childServices").GetArrayLength());
+        Assert.Equal(renamed, updated.GetProperty("name").GetString());
     }
 
     [Fact]

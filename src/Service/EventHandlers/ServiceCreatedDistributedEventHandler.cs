@@ -86,9 +86,10 @@ public class ServiceCreatedDistributedEventHandler
         var createUpdateServiceDto = CreateCreateUpdateServiceDto(eventData, childServices);
         
         // The service and its price-list and coverage-plan links are created in a single call,
-        // inside this handler's unit of work.
+        // inside this handler's unit of work. The analysis already exists in GLAB, so the migrator
+        // mode only maps it, keeping its id as the code.
         var serviceCreateResult = await CoveragePlanServiceAppService
-            .CreateServiceWithMainPriceListAndCoveragePlanAsync(createUpdateServiceDto,mainPriceListResult.Id, coveragePlanResult.Id);
+            .CreateServiceWithMainPriceListAndCoveragePlanAsync(createUpdateServiceDto,mainPriceListResult.Id, coveragePlanResult.Id, isMigrator: true);
 
         // A failed result is only logged; the event is not retried from here.
         if (serviceCreateResult.IsSuccess)
