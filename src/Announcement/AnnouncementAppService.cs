@@ -89,7 +89,7 @@ namespace gardenor.lims.adminpanel.Announcement
         public async Task<AnnouncementDto> CreateAnnouncementWithImageAsync(CreateAnnouncementDto input)
         {
 
-            if (input.Image?.ContentLength != 0)
+            if (input.Image != null && input.Image.ContentLength != 0)
             {
                 FileUploadDto upload = await FilesAppService.Upload(input.Image);
                 FilesDto file = await FilesAppService.CreateAsync(
@@ -114,7 +114,7 @@ namespace gardenor.lims.adminpanel.Announcement
         public async Task<AnnouncementDto> UpdateAnnouncementWithImageAsync(UpdateAnnouncementDto input)
         {
 
-            if (((CreateAnnouncementDto)input).Image?.ContentLength != 0)
+            if (((CreateAnnouncementDto)input).Image != null && ((CreateAnnouncementDto)input).Image.ContentLength != 0)
             {
                 FileUploadDto upload = await FilesAppService.Upload(((CreateAnnouncementDto)input).Image);
                 FilesDto file = await FilesAppService.CreateAsync(

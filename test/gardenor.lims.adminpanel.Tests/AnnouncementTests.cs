@@ -15,9 +15,9 @@ public class AnnouncementTests
         Client = app.Client;
     }
 
-    private static MultipartFormDataContent Form(byte[] image, string title, string? id = null)
+    private static MultipartFormDataContent Form(byte[]? image, string title, string? id = null)
     {
-        var form = StoredFiles.Image("Image", image);
+        var form = image == null ? new MultipartFormDataContent() : StoredFiles.Image("Image", image);
         form.Add(new StringContent(title), "Title");
         form.Add(new StringContent("Description of " + title), "Description");
         form.Add(new StringContent("Content of " + title), "Content");
@@ -81,6 +81,21 @@ public class AnnouncementTests
         Assert.Equal(id, value.GetProperty("id").GetString());
         Assert.Equal(title, value.GetProperty("title").GetString());
         StoredFiles.AssertStored(value.GetProperty("imagePath").GetString()!, image);
+    }
+
+    [Fact]
+    public async Task Create_and_update_without_an_image_have_no_image_or_keep_the_old_one()
+    {
+        var old = await CreateAsync();
+        var form = Form(null, "Updated " + Guid.NewGuid().ToString("N"), old.GetProperty("id").GetString());
+        form.Add(new StringContent(old.GetProperty("imagePath").GetString()!), "ImagePath");
+
+        var created = await Client.PostAsync($"{Url}/announcement-with-image", Form(null, "News " + Guid.NewGuid().ToString("N")));
+        var updated = await Client.PutAsync($"{Url}/announcement-with-image", form);
+
+        Assert.Equal((HttpStatusCode.OK, HttpStatusCode.OK), (created.StatusCode, updated.StatusCode));
+        Assert.Equal(JsonValueKind.Null, (await AdminpanelApp.ReadAsync(created)).GetProperty("imagePath").ValueKind);
+        Assert.Equal(old.GetProperty("imagePath").GetString(), (await AdminpanelApp.ReadAsync(updated)).GetProperty("imagePath").GetString());
     }
 
     [Fact]
