@@ -342,6 +342,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
                 return Result.Fail<DoctorDto>("Failed to update user").ToResultDto();
             }
 
+            var (oldUserPhoto, oldSignatureImage) = (entity.UserPhoto, entity.SignatureImage);
             var updatedEntityResult = await DoctorManager.UpdateAsync(entity, DoctorMapper.ToUpdateDoctorArgs(input), isGlabUpdate);
 
             if (updatedEntityResult.IsFailed)
@@ -358,8 +359,8 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
             if (isGlabUpdate is null || isGlabUpdate == false)
             {
                
-                await DeleteOldImageAsync(entity.UserPhoto, input.UserPhoto);
-                await DeleteOldImageAsync(entity.SignatureImage, input.SignatureImage);
+                await DeleteOldImageAsync(oldUserPhoto, input.UserPhoto);
+                await DeleteOldImageAsync(oldSignatureImage, input.SignatureImage);
 
                 // Handle additional info
                 if (input.AdditionalInfo is not null && input.AdditionalInfo.Count > 0)

@@ -34,10 +34,10 @@ public class DoctorTests
     private static string NewCode() => Random.Shared.Next(1_000_000, int.MaxValue).ToString();
 
     internal static object Body(string suffix, string? code = null, string? userName = null, string? email = null, decimal patientDiscount = 10,
-        object? address = null, object? additionalInfo = null) => new
+        object? address = null, object? additionalInfo = null, string? userPhoto = null, string? signatureImage = null) => new
     {
         code, name = "Doc" + suffix, surName = "Tor", userName = userName ?? "doc" + suffix, email = email ?? $"doc{suffix}@example.com",
-        password = "1q2w3E*", phoneNumber = "0700000000", isActive = true, patientDiscount, medicalLicenseNumber = "ML" + suffix,
+        password = "1q2w3E*", phoneNumber = "0700000000", isActive = true, patientDiscount, medicalLicenseNumber = "ML" + suffix, userPhoto, signatureImage,
         specialties = new[] { new { specialtyId = SpecialtyId, specialty = "Cardiology" } },
         glabUsers = new[] { new { glabUserId = GlabUserId, glabUserName = "glab" } }, address, additionalInfo,
     };
@@ -125,6 +125,19 @@ public class DoctorTests
         Assert.Equal(Text(doctor, "userId"), Text(user, "id"));
         Assert.Equal($"doc{s}@example.com", Text(user, "email"));
         Assert.Equal("Doc" + s, Text(user, "name"));
+    }
+
+    [Fact]
+    public async Task Update_deletes_the_photo_and_signature_it_replaces()
+    {
+        var (oldPhoto, oldSignature, newPhoto, newSignature) = (GlabUserTests.StoreFile(), GlabUserTests.StoreFile(), GlabUserTests.StoreFile(), GlabUserTests.StoreFile());
+        var s = Unique();
+        var doctor = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync($"{Url}/doctor", Body(s, userPhoto: oldPhoto, signatureImage: oldSignature)));
+
+        await AdminpanelApp.ValueAsync(await Client.PutAsJsonAsync($"{Url}/{Id(doctor)}/doctor", Body(s, userPhoto: newPhoto, signatureImage: newSignature)));
+
+        Assert.False(GlabUserTests.FileExists(oldPhoto) || GlabUserTests.FileExists(oldSignature));
+        Assert.True(GlabUserTests.FileExists(newPhoto) && GlabUserTests.FileExists(newSignature));
     }
 
     [Fact]

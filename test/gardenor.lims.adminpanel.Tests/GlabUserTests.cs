@@ -132,7 +132,7 @@ public class GlabUserTests
     private static readonly string FilesFolder = Path.GetFullPath(JsonDocument.Parse(File.ReadAllText("appsettings.json"))
         .RootElement.GetProperty("FileManagement").GetProperty("Folder").GetString()!);
 
-    private static string StoreFile()
+    internal static string StoreFile()
     {
         var id = Guid.NewGuid();
         Directory.CreateDirectory(FilesFolder);
@@ -142,7 +142,7 @@ public class GlabUserTests
         return id.ToString();
     }
 
-    private static bool FileExists(string id) => File.Exists(Path.Combine(FilesFolder, id + ".json"));
+    internal static bool FileExists(string id) => File.Exists(Path.Combine(FilesFolder, id + ".json"));
 
     [Fact]
     public async Task Update_changes_the_user_and_its_login_user_and_deletes_the_files_it_replaces()
