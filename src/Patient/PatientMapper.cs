@@ -127,7 +127,7 @@ public static class PatientMapper
         {
             Id = id,
             UserName = input.UserName,
-            Email = input.Email??input.UserName+"@local.local",
+            Email = input.Email ?? (string.IsNullOrWhiteSpace(input.UserName) ? null : input.UserName + "@local.local"),
             LockoutEnabled = input.LockoutEnabled,
             IsActive = input.IsActive,
             SignatureImage = input.SignatureImage,

@@ -74,6 +74,20 @@ public class GlabPatientTests
     }
 
     [Fact]
+    public async Task GLABs_update_keeps_the_patients_email()
+    {
+        var (code, title) = (NewId(), await TitleAsync());
+        await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/patient/patient", new
+        {
+            lisPatientId = code, code = code.ToString(), givenName = "First", dateOfBirth = new DateTime(1990, 5, 6), userName = "p" + code, email = $"p{code}@x.com",
+        }));
+
+        await EventQueue.PublishAsync(Events + "GlabPatientUpdatedEto", Patient(code, "Second", title.Code));
+
+        Assert.Equal($"p{code}@x.com", (await PatientAsync(code, p => (string)p["GivenName"] == "Second"))["Email"]);
+    }
+
+    [Fact]
     public async Task A_title_renamed_or_deleted_over_HTTP_is_renamed_or_cleared_on_its_patients()
     {
         var (code, title) = await CreatedPatientAsync();
