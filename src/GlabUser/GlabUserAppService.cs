@@ -594,6 +594,7 @@ public class GlabUserAppService(
             {
                 Logger.LogError($"Failed to remove old password for user: {user.UserName}");
                 var errors = string.Join(", ", removeResult.Errors.Select(e => e.Description));
+                await UnitOfWorkManager.Current!.RollbackAsync();
                 return ResultDto.Fail<GlabUserDto>($"Failed to remove old password: {errors}");
             }
             
@@ -604,6 +605,7 @@ public class GlabUserAppService(
             {
                 Logger.LogError($"Failed to set new password for user: {user.UserName}");
                 var errors = string.Join(", ", addResult.Errors.Select(e => e.Description));
+                await UnitOfWorkManager.Current!.RollbackAsync();
                 return ResultDto.Fail<GlabUserDto>($"Failed to set new password: {errors}");
             }
             

@@ -216,6 +216,18 @@ public class GlabUserTests
     }
 
     [Fact]
+    public async Task A_refused_new_password_keeps_the_old_one()
+    {
+        var staff = await CreateAsync(Client);
+        var hash = await PasswordHashAsync(staff.UserId);
+
+        var refused = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync($"{Url}/reset-password", new { id = staff.Id, newPassword = "abc", confirmPassword = "abc" }));
+
+        Assert.True(refused.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(hash, await PasswordHashAsync(staff.UserId));
+    }
+
+    [Fact]
     public async Task Branches_come_from_the_branch_authority_module()
     {
         var staff = await CreateAsync(Client);
