@@ -364,7 +364,7 @@ public class GlabUserAppService(
         if(!isGlabUpdate) await DeleteOldImageAsync(entity.SignatureImage, input.SignatureImage);
         
         Logger.LogDebug("Updating user information");
-        var updatedUserResult = await UpdateIdentityUserAsync(input, entity);
+        var updatedUserResult = await UpdateIdentityUserAsync(input, entity, isGlabUpdate);
         
         if (updatedUserResult.IsFailed)
         {
@@ -698,8 +698,9 @@ public class GlabUserAppService(
      /// </summary>
      /// <param name="input">Update input.</param>
      /// <param name="entity">GlabUser entity.</param>
+     /// <param name="isGlabUpdate">A GLAB update carries no middle or last name: the staff record's stay.</param>
      /// <returns>Result of the update.</returns>
-     private async Task<ResultDto<IdentityUser>> UpdateIdentityUserAsync(UpdateGlabUserDto input, GlabUserEntity entity)
+     private async Task<ResultDto<IdentityUser>> UpdateIdentityUserAsync(UpdateGlabUserDto input, GlabUserEntity entity, bool isGlabUpdate)
      {
          IdentityUser user = await IdentityUserManager.GetByIdAsync(entity.UserId);
          if (user == null)
@@ -709,8 +710,9 @@ public class GlabUserAppService(
 
          await IdentityOptions.SetAsync();
 
-         user.Name = !string.IsNullOrWhiteSpace(input.MiddleName) ? input.GivenName + " " + input.MiddleName : input.GivenName;
-         user.Surname = input.LastName;
+         var middleName = isGlabUpdate ? entity.MiddleName : input.MiddleName;
+         user.Name = !string.IsNullOrWhiteSpace(middleName) ? input.GivenName + " " + middleName : input.GivenName;
+         user.Surname = isGlabUpdate ? entity.LastName : input.LastName;
          user.SetIsActive(input.IsActive);
 
          if (!string.IsNullOrWhiteSpace(input.UserName) && !string.Equals(entity.UserName, input.UserName, StringComparison.Ordinal))

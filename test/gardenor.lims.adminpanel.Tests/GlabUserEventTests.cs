@@ -62,6 +62,17 @@ public class GlabUserEventTests
     }
 
     [Fact]
+    public async Task A_GLAB_update_keeps_the_login_users_middle_and_last_name()
+    {
+        var staff = await GlabUserTests.CreateAsync(Client);
+
+        await ByCodeAsync(staff.Code, v => v.GetProperty("givenName").GetString() == "Bobby", "GlabUserUpdatedEto", GlabUser(staff.Code, staff.Suffix, "Bobby"));
+        var user = (await OrganizationTests.UsersAsync(Client, new { userName = "glab" + staff.Suffix })).GetProperty("items")[0];
+
+        Assert.Equal(("Bobby Middle", "Last"), (user.GetProperty("name").GetString(), user.GetProperty("surname").GetString()));
+    }
+
+    [Fact]
     public async Task A_GLAB_password_reset_resets_the_staff_users_password()
     {
         var staff = await GlabUserTests.CreateAsync(Client);
