@@ -187,7 +187,7 @@ public class GlabUserAppService(
                 if (email.Contains("@local.local")) email = input.UserName + "@local.local";
             }
 
-            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, input, roleResult.Value);
+            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, email, input, roleResult.Value);
 
             if (identityUserResult.IsFailed)
             {
@@ -885,11 +885,11 @@ public class GlabUserAppService(
     /// <summary>
     /// Creates the identity user internally.
     /// </summary>
-    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, CreateGlabUserDto input, IdentityRole role)
+    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, string email, CreateGlabUserDto input, IdentityRole role)
     {
         await IdentityOptions.SetAsync();
         
-        var user = new IdentityUser(GuidGenerator.Create(), userName, input.Email, CurrentTenant?.Id)
+        var user = new IdentityUser(GuidGenerator.Create(), userName, email, CurrentTenant?.Id)
         {
             Name = input.GivenName,
             Surname = input.LastName

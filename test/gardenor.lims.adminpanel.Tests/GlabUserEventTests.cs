@@ -18,10 +18,10 @@ public class GlabUserEventTests
         Client = app.Client;
     }
 
-    private static object GlabUser(string code, string suffix, string name) => new
+    private static object GlabUser(string code, string suffix, string name, string? email = null) => new
     {
         code, userName = "glab" + suffix, name, phoneNumber = (string?)null, password = OrganizationTests.Password,
-        email = $"glab{suffix}@example.com", isActive = true, tenantName = "",
+        email = email ?? $"glab{suffix}@example.com", isActive = true, tenantName = "",
     };
 
     // The staff user with the GLAB code once done holds, sending the event until then.
@@ -59,6 +59,17 @@ public class GlabUserEventTests
         Assert.Equal("0700000000", updated.GetProperty("phoneNumber").GetString());
         Assert.Equal("Middle", updated.GetProperty("middleName").GetString());
         Assert.Equal("Unknown", created.GetProperty("givenName").GetString());
+    }
+
+    [Fact]
+    public async Task A_created_GLAB_user_without_an_email_gets_a_local_one()
+    {
+        var (code, suffix) = (GlabUserTests.NewCode(), Guid.NewGuid().ToString("N"));
+
+        var value = await ByCodeAsync(code, _ => true, "GlabUserCreatedEto", GlabUser(code, suffix, "NoEmail", ""));
+        var user = (await OrganizationTests.UsersAsync(Client, new { userName = "glab" + suffix })).GetProperty("items")[0];
+
+        Assert.Equal(($"glab{suffix}@local.local", $"glab{suffix}@local.local"), (value.GetProperty("email").GetString(), user.GetProperty("email").GetString()));
     }
 
     [Fact]
