@@ -546,6 +546,7 @@ public class GlabUserAppService(
         var entityResult = await GlabUserManager.GetGlabUserByUserIdAsync(userId);
         
         if(entityResult.IsFailed) return ResultDto.Fail<GlabUserDto>(entityResult.Errors);
+        if(entityResult.Value is null) return ResultDto.Fail<GlabUserDto>(Localizer["ErrorCode:Adminpanel:414", "GlabUser", $"UserId: {userId}"]);
         var userBranchAuthorities = await BranchAuthorityAppService.GetUserBranchAuthoritiesAsync(userId);
         var branches = await  AbpExtBranchAuthorityAppService.GetUserAuthorityBranchConfigurationsAsync(userId);
         if (userBranchAuthorities == null) return ResultDto.Ok(entityResult.Value.ToGlabUserDto());
@@ -633,6 +634,7 @@ public class GlabUserAppService(
     {
         var glabUser = await GlabUserManager.GetGlabUserByUserIdAsync(input.UserId);
         if (glabUser.IsFailed) return ResultDto.Fail<GlabUserDto>(glabUser.Errors);
+        if (glabUser.Value is null) return ResultDto.Fail<GlabUserDto>(Localizer["ErrorCode:Adminpanel:414", "GlabUser", $"UserId: {input.UserId}"]);
          var dto = new UpdateBranchToGlabUser
         {
             ExternalUserId = glabUser.Value.Id,

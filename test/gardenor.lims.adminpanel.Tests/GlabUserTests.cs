@@ -228,6 +228,21 @@ public class GlabUserTests
     }
 
     [Fact]
+    public async Task A_login_user_who_is_no_staff_user_gets_a_failed_result_and_still_joins_its_branches()
+    {
+        var doctor = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/doctor/doctor", DoctorTests.Body(Guid.NewGuid().ToString("N"))));
+        var (userId, branch) = (doctor.GetProperty("userId").GetString(), await BranchTests.CreateAsync(Client));
+
+        var roles = await AdminpanelApp.ReadAsync(await Client.PutAsync($"{Url}/glab-user-authority-branch-roles?userId={userId}", null));
+        var users = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"{BranchTests.Url}/branch-users?branchId={branch}")),
+            v => v.GetArrayLength() > 0,
+            () => EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.BranchAuthorityEto", new { userId, branchIds = new[] { branch } }));
+
+        Assert.True(roles.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(userId, Assert.Single(users.EnumerateArray()).GetProperty("userId").GetString());
+    }
+
+    [Fact]
     public async Task Branches_come_from_the_branch_authority_module()
     {
         var staff = await CreateAsync(Client);
