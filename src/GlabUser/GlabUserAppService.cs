@@ -187,7 +187,7 @@ public class GlabUserAppService(
                 if (email.Contains("@local.local")) email = input.UserName + "@local.local";
             }
 
-            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, input, roleResult.Value);
+            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, email, input, roleResult.Value);
 
             if (identityUserResult.IsFailed)
             {
@@ -364,7 +364,7 @@ public class GlabUserAppService(
         if(!isGlabUpdate) await DeleteOldImageAsync(entity.SignatureImage, input.SignatureImage);
         
         Logger.LogDebug("Updating user information");
-        var updatedUserResult = await UpdateIdentityUserAsync(input, entity);
+        var updatedUserResult = await UpdateIdentityUserAsync(input, entity, isGlabUpdate);
         
         if (updatedUserResult.IsFailed)
         {
@@ -546,6 +546,7 @@ public class GlabUserAppService(
         var entityResult = await GlabUserManager.GetGlabUserByUserIdAsync(userId);
         
         if(entityResult.IsFailed) return ResultDto.Fail<GlabUserDto>(entityResult.Errors);
+        if(entityResult.Value is null) return ResultDto.Fail<GlabUserDto>(Localizer["ErrorCode:Adminpanel:414", "GlabUser", $"UserId: {userId}"]);
         var userBranchAuthorities = await BranchAuthorityAppService.GetUserBranchAuthoritiesAsync(userId);
         var branches = await  AbpExtBranchAuthorityAppService.GetUserAuthorityBranchConfigurationsAsync(userId);
         if (userBranchAuthorities == null) return ResultDto.Ok(entityResult.Value.ToGlabUserDto());
@@ -594,6 +595,7 @@ public class GlabUserAppService(
             {
                 Logger.LogError($"Failed to remove old password for user: {user.UserName}");
                 var errors = string.Join(", ", removeResult.Errors.Select(e => e.Description));
+                await UnitOfWorkManager.Current!.RollbackAsync();
                 return ResultDto.Fail<GlabUserDto>($"Failed to remove old password: {errors}");
             }
             
@@ -604,6 +606,7 @@ public class GlabUserAppService(
             {
                 Logger.LogError($"Failed to set new password for user: {user.UserName}");
                 var errors = string.Join(", ", addResult.Errors.Select(e => e.Description));
+                await UnitOfWorkManager.Current!.RollbackAsync();
                 return ResultDto.Fail<GlabUserDto>($"Failed to set new password: {errors}");
             }
             
@@ -631,6 +634,7 @@ public class GlabUserAppService(
     {
         var glabUser = await GlabUserManager.GetGlabUserByUserIdAsync(input.UserId);
         if (glabUser.IsFailed) return ResultDto.Fail<GlabUserDto>(glabUser.Errors);
+        if (glabUser.Value is null) return ResultDto.Fail<GlabUserDto>(Localizer["ErrorCode:Adminpanel:414", "GlabUser", $"UserId: {input.UserId}"]);
          var dto = new UpdateBranchToGlabUser
         {
             ExternalUserId = glabUser.Value.Id,
@@ -696,8 +700,9 @@ public class GlabUserAppService(
      /// </summary>
      /// <param name="input">Update input.</param>
      /// <param name="entity">GlabUser entity.</param>
+     /// <param name="isGlabUpdate">A GLAB update carries no middle or last name: the staff record's stay.</param>
      /// <returns>Result of the update.</returns>
-     private async Task<ResultDto<IdentityUser>> UpdateIdentityUserAsync(UpdateGlabUserDto input, GlabUserEntity entity)
+     private async Task<ResultDto<IdentityUser>> UpdateIdentityUserAsync(UpdateGlabUserDto input, GlabUserEntity entity, bool isGlabUpdate)
      {
          IdentityUser user = await IdentityUserManager.GetByIdAsync(entity.UserId);
          if (user == null)
@@ -707,8 +712,9 @@ public class GlabUserAppService(
 
          await IdentityOptions.SetAsync();
 
-         user.Name = !string.IsNullOrWhiteSpace(input.MiddleName) ? input.GivenName + " " + input.MiddleName : input.GivenName;
-         user.Surname = input.LastName;
+         var middleName = isGlabUpdate ? entity.MiddleName : input.MiddleName;
+         user.Name = !string.IsNullOrWhiteSpace(middleName) ? input.GivenName + " " + middleName : input.GivenName;
+         user.Surname = isGlabUpdate ? entity.LastName : input.LastName;
          user.SetIsActive(input.IsActive);
 
          if (!string.IsNullOrWhiteSpace(input.UserName) && !string.Equals(entity.UserName, input.UserName, StringComparison.Ordinal))
@@ -881,11 +887,11 @@ public class GlabUserAppService(
     /// <summary>
     /// Creates the identity user internally.
     /// </summary>
-    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, CreateGlabUserDto input, IdentityRole role)
+    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, string email, CreateGlabUserDto input, IdentityRole role)
     {
         await IdentityOptions.SetAsync();
         
-        var user = new IdentityUser(GuidGenerator.Create(), userName, input.Email, CurrentTenant?.Id)
+        var user = new IdentityUser(GuidGenerator.Create(), userName, email, CurrentTenant?.Id)
         {
             Name = input.GivenName,
             Surname = input.LastName

@@ -132,7 +132,7 @@ public class GlabUserTests
     private static readonly string FilesFolder = Path.GetFullPath(JsonDocument.Parse(File.ReadAllText("appsettings.json"))
         .RootElement.GetProperty("FileManagement").GetProperty("Folder").GetString()!);
 
-    private static string StoreFile()
+    internal static string StoreFile()
     {
         var id = Guid.NewGuid();
         Directory.CreateDirectory(FilesFolder);
@@ -142,7 +142,7 @@ public class GlabUserTests
         return id.ToString();
     }
 
-    private static bool FileExists(string id) => File.Exists(Path.Combine(FilesFolder, id + ".json"));
+    internal static bool FileExists(string id) => File.Exists(Path.Combine(FilesFolder, id + ".json"));
 
     [Fact]
     public async Task Update_changes_the_user_and_its_login_user_and_deletes_the_files_it_replaces()
@@ -213,6 +213,33 @@ public class GlabUserTests
 
         Assert.Equal("2w3e4R$", value.GetProperty("password").GetString());
         Assert.NotEqual(hash, await PasswordHashAsync(staff.UserId));
+    }
+
+    [Fact]
+    public async Task A_refused_new_password_keeps_the_old_one()
+    {
+        var staff = await CreateAsync(Client);
+        var hash = await PasswordHashAsync(staff.UserId);
+
+        var refused = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync($"{Url}/reset-password", new { id = staff.Id, newPassword = "abc", confirmPassword = "abc" }));
+
+        Assert.True(refused.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(hash, await PasswordHashAsync(staff.UserId));
+    }
+
+    [Fact]
+    public async Task A_login_user_who_is_no_staff_user_gets_a_failed_result_and_still_joins_its_branches()
+    {
+        var doctor = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/doctor/doctor", DoctorTests.Body(Guid.NewGuid().ToString("N"))));
+        var (userId, branch) = (doctor.GetProperty("userId").GetString(), await BranchTests.CreateAsync(Client));
+
+        var roles = await AdminpanelApp.ReadAsync(await Client.PutAsync($"{Url}/glab-user-authority-branch-roles?userId={userId}", null));
+        var users = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"{BranchTests.Url}/branch-users?branchId={branch}")),
+            v => v.GetArrayLength() > 0,
+            () => EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.BranchAuthorityEto", new { userId, branchIds = new[] { branch } }));
+
+        Assert.True(roles.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(userId, Assert.Single(users.EnumerateArray()).GetProperty("userId").GetString());
     }
 
     [Fact]
