@@ -159,8 +159,9 @@ namespace Volo.Abp.AspNetCore.Mvc
 
             if (typeof(IRemoteStreamContent).IsAssignableFrom(type))
             {
-                var form = await context.Request.ReadFormAsync(context.RequestAborted);
-                var file = form.Files.GetFile(parameter.Name!) ?? form.Files.FirstOrDefault();
+                // A request that is not a form binds no file.
+                var form = context.Request.HasFormContentType ? await context.Request.ReadFormAsync(context.RequestAborted) : null;
+                var file = form?.Files.GetFile(parameter.Name!) ?? form?.Files.FirstOrDefault();
                 return file == null ? null : new RemoteStreamContent(file.OpenReadStream(), file.FileName, file.ContentType, file.Length);
             }
 

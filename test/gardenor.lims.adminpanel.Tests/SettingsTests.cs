@@ -81,6 +81,16 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task Admin_panel_settings_update_that_is_no_form_binds_no_image()
+    {
+        var update = await Client.PutAsync("/api/app/adminpanel-settings/admin-panel-settings?resetImage=true&rolesCommaSeparated=lab,nurse&mobileNumberRegex=^09", null);
+        var read = await AdminpanelApp.ReadAsync(await Client.GetAsync("/api/app/adminpanel-settings/admin-panel-settings"));
+
+        Assert.Equal(HttpStatusCode.NoContent, update.StatusCode);
+        Assert.Equal("", read.GetProperty("loginImagePath").GetString());
+    }
+
+    [Fact]
     public async Task Patient_portal_banner_ad_is_uploaded_and_its_url_returned()
     {
         var bytes = Guid.NewGuid().ToByteArray();
