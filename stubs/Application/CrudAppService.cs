@@ -69,6 +69,13 @@ namespace Volo.Abp.Application.Services
         public virtual async Task<TEntityDto> UpdateAsync(TKey id, TUpdateInput input)
         {
             var entity = await Repository.GetAsync(id);
+            // The entity named by the path is updated: an update DTO that carries an id gets the path's id
+            // before it is mapped.
+            if (input != null && typeof(TUpdateInput).GetProperty(nameof(IEntity<TKey>.Id)) is { CanWrite: true } idProperty && idProperty.PropertyType == typeof(TKey))
+            {
+                idProperty.SetValue(input, id);
+            }
+
             ObjectMapper.Map(input, entity);
             await Repository.UpdateAsync(entity, autoSave: true);
             return ObjectMapper.Map<TEntity, TEntityDto>(entity);

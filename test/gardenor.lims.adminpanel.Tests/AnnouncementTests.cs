@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text.Json;
 using Xunit;
 
@@ -81,6 +82,19 @@ public class AnnouncementTests
         Assert.Equal(id, value.GetProperty("id").GetString());
         Assert.Equal(title, value.GetProperty("title").GetString());
         StoredFiles.AssertStored(value.GetProperty("imagePath").GetString()!, image);
+    }
+
+    [Fact]
+    public async Task Update_changes_the_announcement_named_by_the_path()
+    {
+        var id = (await CreateAsync()).GetProperty("id").GetString();
+        var title = "Updated " + Guid.NewGuid().ToString("N");
+
+        var update = await Client.PutAsJsonAsync($"{Url}/{id}", new { title, description = "d", active = true });
+        var value = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/{id}"));
+
+        Assert.Equal(HttpStatusCode.OK, update.StatusCode);
+        Assert.Equal(title, value.GetProperty("title").GetString());
     }
 
     [Fact]
