@@ -1,8 +1,8 @@
 // Stand-in for the branch authority module's services and events (AbpExt.BranchAuthority
 // .Abstractions), another team's package that no registry serves. The module's own screen gives a
 // user branches, with roles and a default branch, in each, and sends BranchAuthorityEto with the
-// user's branches; the stand-in keeps the assignments from those events in memory only, so they are
-// lost when the program stops, and as the event carries no roles or default branch, it has none.
+// user's branches and their configuration; the stand-in keeps the assignments from those events in
+// memory only, so they are lost when the program stops.
 // Branch names come from the AuthorityBranchCreatedEto and AuthorityBranchUpdatedEto that adminpanel
 // sends for its branches.
 using System.Collections.Concurrent;
@@ -70,6 +70,9 @@ namespace AbpExt.BranchAuthority.Abstractions
         public Guid UserId { get; set; }
 
         public List<Guid> BranchIds { get; set; } = new();
+
+        // The roles and default branch of each branch; a branch not listed here has none.
+        public List<UserAuthorityBranchConfigurationDto> UserAuthorityBranchConfigurations { get; set; } = new();
     }
 }
 
@@ -136,12 +139,13 @@ namespace AbpExt.BranchAuthorityManagement
             return Task.CompletedTask;
         }
 
-        // The user's branches are the ones the event lists.
+        // The user's branches are the ones the event lists, each with its configuration from the event.
         public Task HandleEventAsync(BranchAuthorityEto eventData)
         {
             Store.UserBranches[eventData.UserId] = new UserBranchAuthoritiesDto
             {
-                UserAuthorityBranchConfigurations = eventData.BranchIds.Select(b => new UserAuthorityBranchConfigurationDto { AuthorityBranchId = b }).ToList()
+                UserAuthorityBranchConfigurations = eventData.BranchIds.Select(b => eventData.UserAuthorityBranchConfigurations
+                    .FirstOrDefault(c => c.AuthorityBranchId == b) ?? new UserAuthorityBranchConfigurationDto { AuthorityBranchId = b }).ToList()
             };
             return Task.CompletedTask;
         }

@@ -247,6 +247,35 @@ public class GlabUserTests
         Assert.True(sentToGlab.GetProperty("isSuccess").GetBoolean());
     }
 
+    [Fact]
+    public async Task Roles_and_the_default_branch_come_from_the_branch_authority_module()
+    {
+        var staff = await CreateAsync(Client);
+        var (main, other) = (await BranchTests.CreateAsync(Client), await BranchTests.CreateAsync(Client));
+        var role = "cashier" + staff.Suffix;
+
+        var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(
+                await Client.PutAsync($"{Url}/glab-user-authority-branch-roles?userId={staff.UserId}", null)), v => v.GetRawText().Contains(role),
+            () => EventQueue.PublishAsync("AbpExt.BranchAuthority.Abstractions.BranchAuthorityEto", new
+            {
+                userId = staff.UserId, branchIds = new[] { main, other }, userAuthorityBranchConfigurations = new object[]
+                {
+                    new { authorityBranchId = main, roles = new[] { "admin", role }, isDefault = true },
+                    new { authorityBranchId = other, roles = new[] { "nurse" }, isDefault = false },
+                },
+            }));
+        var defaults = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}/glab-user-default-branch-roles-by-user-id?userId={staff.UserId}"));
+        var byRole = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}?Roles={role}"));
+        var isDefault = await AdminpanelApp.ValueAsync(await Client.PostAsync($"{BranchTests.Url}/is-default-branch?branchId={main}", null));
+        var otherIsDefault = await AdminpanelApp.ValueAsync(await Client.PostAsync($"{BranchTests.Url}/is-default-branch?branchId={other}", null));
+
+        Assert.Equal(2, updated.GetProperty("userBranchRoles").GetArrayLength());
+        Assert.Equal(new[] { "admin", role }, defaults.EnumerateArray().Select(r => r.GetString()));
+        Assert.Equal(staff.Id, Id(Assert.Single(byRole.GetProperty("items").EnumerateArray())));
+        Assert.True(isDefault.GetBoolean());
+        Assert.False(otherIsDefault.GetBoolean());
+    }
+
     private async Task<JsonElement> SyncAsync() =>
         await AdminpanelApp.ValueAsync(await Client.PostAsync($"{Url}/compare-glab-users-count-in-glab-and-admin-panel", null));
 
