@@ -1,10 +1,13 @@
 // Stand-in for ABP's Volo.Abp.EntityFrameworkCore package (not served by NuGet): a DbContext base
 // that filters IMultiTenant entities by the current tenant, sets TenantId on insert and raises
 // EntityVersion on update and publishes the entity change events of the entities that
-// AbpDistributedEntityEventOptions lists; the module registers the generic repositories.
+// AbpDistributedEntityEventOptions lists, one per entity and kind in a unit of work; an entity whose
+// child rows changed counts as updated. The module registers the generic repositories.
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Metadata;
 using Microsoft.Extensions.Options;
 using Volo.Abp.Auditing;
 using Volo.Abp.Domain.Entities.Events.Distributed;
@@ -12,6 +15,7 @@ using Volo.Abp.EventBus.Distributed;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Modularity;
 using Volo.Abp.MultiTenancy;
+using Volo.Abp.Uow;
 
 namespace Volo.Abp.EntityFrameworkCore
 {
@@ -22,6 +26,9 @@ namespace Volo.Abp.EntityFrameworkCore
         }
 
         private ICurrentTenant? _currentTenant;
+
+        // The entity events queued in this context's unit of work, by entity and kind.
+        private readonly HashSet<(object Entity, Type EventType)> QueuedEntityEvents = new();
 
         protected IServiceProvider ApplicationServiceProvider =>
             this.GetService<IDbContextOptions>().FindExtension<CoreOptionsExtension>()!.ApplicationServiceProvider!;
@@ -67,9 +74,31 @@ namespace Volo.Abp.EntityFrameworkCore
             return result;
         }
 
+        private Dictionary<Type, Type> EtoMappings =>
+            ApplicationServiceProvider.GetRequiredService<IOptions<AbpDistributedEntityEventOptions>>().Value.EtoMappings;
+
+        // Unchanged mapped entities with a child row (of a collection of theirs, owned ones too) that
+        // is added, changed or removed.
+        private HashSet<object> GetEntitiesWithChangedChildren()
+        {
+            var mappings = EtoMappings;
+            var entries = ChangeTracker.Entries().ToList();
+            var parents = entries.Where(e => e.State == EntityState.Unchanged && mappings.ContainsKey(e.Entity.GetType())).ToList();
+            return entries.Where(e => e.State != EntityState.Unchanged)
+                .SelectMany(child => child.Metadata.GetForeignKeys().Where(k => k.PrincipalToDependent != null)
+                    .SelectMany(k => parents.Where(p => k.PrincipalEntityType.IsAssignableFrom(p.Metadata)
+                        && KeyValues(p, k.PrincipalKey.Properties).SequenceEqual(KeyValues(child, k.Properties)))))
+                .Select(p => p.Entity)
+                .ToHashSet();
+        }
+
+        private static IEnumerable<object?> KeyValues(EntityEntry entry, IEnumerable<IProperty> properties) =>
+            properties.Select(p => entry.Property(p.Name).CurrentValue);
+
         private List<(object Entity, Type EtoType, Type EventType)> GetEntityChanges()
         {
-            var mappings = ApplicationServiceProvider.GetRequiredService<IOptions<AbpDistributedEntityEventOptions>>().Value.EtoMappings;
+            var mappings = EtoMappings;
+            var withChangedChildren = GetEntitiesWithChangedChildren();
             var changes = new List<(object Entity, Type EtoType, Type EventType)>();
             foreach (var entry in ChangeTracker.Entries())
             {
@@ -80,6 +109,7 @@ namespace Volo.Abp.EntityFrameworkCore
                         EntityState.Added => typeof(EntityCreatedEto<>),
                         EntityState.Modified => typeof(EntityUpdatedEto<>),
                         EntityState.Deleted => typeof(EntityDeletedEto<>),
+                        _ when withChangedChildren.Contains(entry.Entity) => typeof(EntityUpdatedEto<>),
                         _ => null,
                     };
                     if (eventType != null)
@@ -92,7 +122,8 @@ namespace Volo.Abp.EntityFrameworkCore
             return changes;
         }
 
-        // Each change goes out through the entity's IObjectMapper<TEntity, TEto>, after the unit of work commits.
+        // In a unit of work, one event per entity and kind goes out after it commits, mapped from the
+        // entity as it stands then; outside one, each change goes out at once.
         private async Task PublishEntityEventsAsync(List<(object Entity, Type EtoType, Type EventType)> changes)
         {
             if (changes.Count == 0)
@@ -100,18 +131,33 @@ namespace Volo.Abp.EntityFrameworkCore
                 return;
             }
 
-            var eventBus = ApplicationServiceProvider.GetRequiredService<IDistributedEventBus>();
+            var unitOfWork = ApplicationServiceProvider.GetRequiredService<IUnitOfWorkManager>().Current;
             foreach (var (entity, etoType, eventType) in changes)
             {
-                var mapperType = typeof(Volo.Abp.ObjectMapping.IObjectMapper<,>).MakeGenericType(entity.GetType(), etoType);
-                var mapper = ApplicationServiceProvider.GetRequiredService(mapperType);
-                var eto = mapperType.GetMethod("Map", new[] { entity.GetType() })!.Invoke(mapper, new[] { entity });
-                await eventBus.PublishAsync(eventType, Activator.CreateInstance(eventType, eto)!);
+                if (unitOfWork == null)
+                {
+                    await PublishEntityEventAsync(entity, etoType, eventType);
+                }
+                else if (QueuedEntityEvents.Add((entity, eventType)))
+                {
+                    unitOfWork.OnCompleted(() => PublishEntityEventAsync(entity, etoType, eventType));
+                }
             }
+        }
+
+        // Through the entity's IObjectMapper<TEntity, TEto>.
+        private Task PublishEntityEventAsync(object entity, Type etoType, Type eventType)
+        {
+            var mapperType = typeof(Volo.Abp.ObjectMapping.IObjectMapper<,>).MakeGenericType(entity.GetType(), etoType);
+            var mapper = ApplicationServiceProvider.GetRequiredService(mapperType);
+            var eto = mapperType.GetMethod("Map", new[] { entity.GetType() })!.Invoke(mapper, new[] { entity });
+            return ApplicationServiceProvider.GetRequiredService<IDistributedEventBus>()
+                .PublishAsync(eventType, Activator.CreateInstance(eventType, eto)!, onUnitOfWorkComplete: false);
         }
 
         protected virtual void ApplyConcepts()
         {
+            var withChangedChildren = GetEntitiesWithChangedChildren();
             foreach (var entry in ChangeTracker.Entries().ToList())
             {
                 if (entry.State == EntityState.Added && entry.Entity is IMultiTenant { TenantId: null } && CurrentTenantId.HasValue)
@@ -119,7 +165,7 @@ namespace Volo.Abp.EntityFrameworkCore
                     entry.Property(nameof(IMultiTenant.TenantId)).CurrentValue = CurrentTenantId;
                 }
 
-                if (entry.State == EntityState.Modified && entry.Entity is IHasEntityVersion)
+                if ((entry.State == EntityState.Modified || withChangedChildren.Contains(entry.Entity)) && entry.Entity is IHasEntityVersion)
                 {
                     var version = entry.Property(nameof(IHasEntityVersion.EntityVersion));
                     version.CurrentValue = (int)version.CurrentValue! + 1;

@@ -140,14 +140,12 @@ public class BranchTests
         await SendAsync(HttpMethod.Put, $"/{location}/branch-hISLocation", new { branchId = id, hisLocationName = "Ward B", priority = 1 });
         var read = await GetAsync($"/branch-hISLocation?branchId={id}&HISLocationId={location}");
         var page = await GetAsync($"/branch-hISLocations-list?BranchId={id}&HISLocationName=Ward");
-        // Only a change of the branch itself sends its entity event, with the HIS locations it has.
-        (await Client.PostAsync($"{Url}/{id}/deactivate-branch", null)).EnsureSuccessStatusCode();
         var removed = await SendAsync(HttpMethod.Delete, $"/branch-hISLocation?branchId={id}&HISLocationId={location}");
 
         Assert.Equal(("Ward B", 1), (read.GetProperty("hisLocationName").GetString(), read.GetProperty("priority").GetInt32()));
         Assert.Equal(1, page.GetProperty("totalCount").GetInt32());
         Assert.Empty(removed.GetProperty("hisLocations").EnumerateArray());
-        var sent = (await updated.NextAsync(e => IsBranch(e, id))).GetProperty("entity").GetProperty("branchHISLocations")[0];
+        var sent = (await updated.NextAsync(e => IsBranch(e, id) && e.GetRawText().Contains("Ward B"))).GetProperty("entity").GetProperty("branchHISLocations")[0];
         Assert.Equal((location, "Ward B"), (sent.GetProperty("branchHISLocationId").GetInt64(), sent.GetProperty("hisLocationName").GetString()));
     }
 

@@ -105,6 +105,21 @@ public class OrganizationTests
     }
 
     [Fact]
+    public async Task Update_sends_one_login_user_event_with_the_new_email_and_phone()
+    {
+        var organization = await CreateAsync(Client);
+        await using var updated = await EventQueue.BindAsync("gardenor.lims.EtoEventArgs.GardenorUserEto.Updated");
+        var (email, phoneNumber) = ($"new{organization.Suffix}@example.com", "0712345678");
+        bool IsUser(JsonElement e) => e.GetProperty("entity").GetProperty("id").GetString() == organization.UserId;
+
+        await AdminpanelApp.ValueAsync(await Client.PutAsJsonAsync($"{Url}/{organization.Id}", Body(organization.Suffix, true, email: email, phoneNumber: phoneNumber)));
+
+        var sent = (await updated.NextAsync(IsUser)).GetProperty("entity");
+        Assert.Equal((email, phoneNumber), (sent.GetProperty("email").GetString(), sent.GetProperty("phoneNumber").GetString()));
+        await Assert.ThrowsAsync<TimeoutException>(() => updated.NextAsync(IsUser));
+    }
+
+    [Fact]
     public async Task Lists_filter_sort_and_page_and_the_select_list_and_edit_form_hold_it()
     {
         var prefix = "List" + Guid.NewGuid().ToString("N");
