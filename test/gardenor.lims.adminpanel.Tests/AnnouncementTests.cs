@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Text.Json;
 using Xunit;
 
@@ -96,6 +97,19 @@ public class AnnouncementTests
         Assert.Equal((HttpStatusCode.OK, HttpStatusCode.OK), (created.StatusCode, updated.StatusCode));
         Assert.Equal(JsonValueKind.Null, (await AdminpanelApp.ReadAsync(created)).GetProperty("imagePath").ValueKind);
         Assert.Equal(old.GetProperty("imagePath").GetString(), (await AdminpanelApp.ReadAsync(updated)).GetProperty("imagePath").GetString());
+    }
+
+    [Fact]
+    public async Task Update_changes_the_announcement_named_by_the_path()
+    {
+        var id = (await CreateAsync()).GetProperty("id").GetString();
+        var title = "Updated " + Guid.NewGuid().ToString("N");
+
+        var update = await Client.PutAsJsonAsync($"{Url}/{id}", new { title, description = "d", active = true });
+        var value = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/{id}"));
+
+        Assert.Equal(HttpStatusCode.OK, update.StatusCode);
+        Assert.Equal(title, value.GetProperty("title").GetString());
     }
 
     [Fact]
