@@ -58,8 +58,9 @@ namespace Volo.Abp.EntityFrameworkCore
 
         public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
         {
-            ApplyConcepts();
-            var changes = GetEntityChanges();
+            var withChangedChildren = GetEntitiesWithChangedChildren();
+            ApplyConcepts(withChangedChildren);
+            var changes = GetEntityChanges(withChangedChildren);
             var result = await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
             await PublishEntityEventsAsync(changes);
             return result;
@@ -67,8 +68,9 @@ namespace Volo.Abp.EntityFrameworkCore
 
         public override int SaveChanges(bool acceptAllChangesOnSuccess)
         {
-            ApplyConcepts();
-            var changes = GetEntityChanges();
+            var withChangedChildren = GetEntitiesWithChangedChildren();
+            ApplyConcepts(withChangedChildren);
+            var changes = GetEntityChanges(withChangedChildren);
             var result = base.SaveChanges(acceptAllChangesOnSuccess);
             PublishEntityEventsAsync(changes).GetAwaiter().GetResult();
             return result;
@@ -95,10 +97,9 @@ namespace Volo.Abp.EntityFrameworkCore
         private static IEnumerable<object?> KeyValues(EntityEntry entry, IEnumerable<IProperty> properties) =>
             properties.Select(p => entry.Property(p.Name).CurrentValue);
 
-        private List<(object Entity, Type EtoType, Type EventType)> GetEntityChanges()
+        private List<(object Entity, Type EtoType, Type EventType)> GetEntityChanges(HashSet<object> withChangedChildren)
         {
             var mappings = EtoMappings;
-            var withChangedChildren = GetEntitiesWithChangedChildren();
             var changes = new List<(object Entity, Type EtoType, Type EventType)>();
             foreach (var entry in ChangeTracker.Entries())
             {
@@ -155,9 +156,8 @@ namespace Volo.Abp.EntityFrameworkCore
                 .PublishAsync(eventType, Activator.CreateInstance(eventType, eto)!, onUnitOfWorkComplete: false);
         }
 
-        protected virtual void ApplyConcepts()
+        protected virtual void ApplyConcepts(HashSet<object> withChangedChildren)
         {
-            var withChangedChildren = GetEntitiesWithChangedChildren();
             foreach (var entry in ChangeTracker.Entries().ToList())
             {
                 if (entry.State == EntityState.Added && entry.Entity is IMultiTenant { TenantId: null } && CurrentTenantId.HasValue)
