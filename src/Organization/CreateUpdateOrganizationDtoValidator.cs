@@ -19,8 +19,8 @@ public sealed class CreateUpdateOrganizationDtoValidator : AbstractValidator<Cre
 
         RuleFor(o => o.Email)
             .NotEmpty()
-            .MaximumLength(IdentityUserConsts.MaxEmailLength)
             .WithMessage(localizer["ErrorCode:Adminpanel:412", "Email", "Organization"])
+            .MaximumLength(IdentityUserConsts.MaxEmailLength)
             .WithName("Email");
 
         RuleFor(o => o.PhoneNumber)

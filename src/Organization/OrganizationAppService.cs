@@ -49,7 +49,9 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
             return Result.Fail<OrganizationDto>(Localizer["Organization:NorValidPhoneNumber"]).ToResultDto();
 
         // The portal login is created before the organization, so its id can be stored on the
-        // entity; if the organization insert then fails, the login account stays behind.
+        // entity; if the organization insert then fails, the login account stays behind. Without
+        // portal access the organization has no login, whatever user id the caller sent.
+        input.UserId = null;
         if (input.AccessPortal)
         {
             Guid createdUserId = await CreateOrganizationUserAsync(input);
@@ -130,9 +132,13 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
         if (!await MobileNumberValidationAsync(input.PhoneNumber))
             return Result.Fail<OrganizationDto>(Localizer["Organization:NorValidPhoneNumber"]).ToResultDto();
 
-        // The lookup result is read through Value without checking IsFailed, so an unknown id does
-        // not reach the failed-result path used by GetAsync and DeleteAsync.
-        var organizationEntity = (await OrganizationManager.GetAsync(id)).Value;
+        var organizationResult = await OrganizationManager.GetAsync(id);
+        if (organizationResult.IsFailed) return Result.Fail<OrganizationDto>(organizationResult.Errors).ToResultDto();
+
+        var organizationEntity = organizationResult.Value;
+        // The stored user id overrides whatever the caller sent, so a request cannot point the
+        // organization at another account.
+        input.UserId = organizationEntity.UserId;
         // A login is created only when portal access is switched on for an organization that has
         // none yet; turning access off keeps the existing login.
         if (input.AccessPortal && !organizationEntity.UserId.HasValue)
@@ -144,8 +150,6 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
             input.UserId = createdUserId;
         }
 
-        // The stored user id overrides whatever the caller sent, so a request cannot repoint the
-        // organization at another account.
         if (organizationEntity.UserId.HasValue)
         {
             input.UserId = organizationEntity.UserId;

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Authorization;
 using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Settings;
@@ -5,6 +6,7 @@ using Volo.Abp.SettingManagement;
 
 namespace gardenor.lims.adminpanel.Settings.Autovalidation
 {
+    [Authorize("Adminpanel.AutovalidationSettings")]
     public class AutovalidationSettingsAppService : adminpanelAppService, IAutovalidationSettingsAppService, ITransientDependency
     {
         private readonly ISettingManager SettingManager;

@@ -1,4 +1,5 @@
 using gardenor.lims.adminpanel.Enums;
+using Microsoft.AspNetCore.Authorization;
 using System;
 using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
@@ -7,6 +8,7 @@ using Volo.Abp.SettingManagement;
 
 namespace gardenor.lims.adminpanel.Settings.Registration
 {
+    [Authorize("Adminpanel.RegistrationSettings")]
     public class RegistrationSettingsAppService : adminpanelAppService, IRegistrationSettingsAppService, ITransientDependency
     {
         private readonly ISettingManager SettingManager;
