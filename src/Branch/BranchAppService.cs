@@ -648,7 +648,7 @@ namespace gardenor.lims.adminpanel.Branch
                 // Step 1: Fetch only IDs from AdminPanel (lightweight query)
                 Logger.LogDebug("Getting AdminPanel branches (Id and Code only)");
                 var branchQuery = await BranchManager.GetQueryableAsync();
-                // Only ids are loaded first so the count comparison stays cheap before full
+                // Only ids are loaded first so the mapping check stays cheap before full
                 // entities are fetched.
                 var adminBranchList = await AsyncExecuter.ToListAsync(
                     branchQuery.Select(b => new { b.Id })
@@ -672,8 +672,8 @@ namespace gardenor.lims.adminpanel.Branch
                     Logger.LogInformation("Found {Count} mapped branches in ACL", summary.GlabBranchCount);
                 }
 
-                // Step 3: Check if sync is needed (compare counts)
-                if (summary.AdminPanelBranchCount <= summary.GlabBranchCount)
+                // Step 3: Check if sync is needed (every branch here has a mapping)
+                if (adminBranchList.All(b => mappedBranchIds.Contains(b.Id)))
                 {
                     Logger.LogInformation("Sync not needed. AdminPanel has {AdminCount} branches, GLAB has {GlabCount} branches",
                         summary.AdminPanelBranchCount, summary.GlabBranchCount);

@@ -339,6 +339,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             var updatedUser = await UpdateIdentityUserAsync(input, entity);
             if (updatedUser is null || updatedUser.IsFailed) {
+                await UnitOfWorkManager.Current.RollbackAsync();
                 return Result.Fail<DoctorDto>("Failed to update user").ToResultDto();
             }
 
@@ -347,6 +348,8 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             if (updatedEntityResult.IsFailed)
             {
+                await UnitOfWorkManager.Current.RollbackAsync();
+
                 // Combine all error messages into a single string
                 var combinedErrorMessage = string.Join(" ", updatedEntityResult.Errors.Select(e => e.Message));
 
@@ -510,12 +513,10 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
      public async Task<IRemoteStreamContent> ExportDoctorAsync(DoctorGetListDto input)
     {
-        LimitedResultRequestDto.MaxMaxResultCount = int.MaxValue;
+        // The call runs in process, so the shared page-size cap of other requests is left as it is.
         input.MaxResultCount = int.MaxValue;
         
         var data = (await GetListAsync(input)).Value;
-        
-        LimitedResultRequestDto.MaxMaxResultCount = 1000;  // Restore initial value
 
         var fileName = Path.GetTempPath() + Guid.NewGuid() + ".xlsx";
 
@@ -524,7 +525,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
         CoveragePlanExcelHelper.ExportListToExcel(data.Items, Localizer, fileName, skipColumns);
 
-        Stream dataStream = new FileStream(fileName, FileMode.Open);
+        Stream dataStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
 
         return new RemoteStreamContent(dataStream, "data.xlsx");
     }
@@ -734,7 +735,11 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             if (!string.IsNullOrWhiteSpace(input.Password) && !string.Equals(entity.Password, input.Password))
             {
-               var changePasswordResult = await IdentityUserManager.ChangePasswordAsync(user, entity.Password, input.Password);
+               // The login's password is replaced, not changed from the doctor's copy, which is stale
+               // once the password was changed elsewhere.
+               var removePasswordResult = await IdentityUserManager.RemovePasswordAsync(user);
+               if (!removePasswordResult.Succeeded) return Result.Fail<IdentityUser>(removePasswordResult.Errors.Select(x => x.Description).JoinAsString(",")).ToResultDto();
+               var changePasswordResult = await IdentityUserManager.AddPasswordAsync(user, input.Password);
                 if (!changePasswordResult.Succeeded) return Result.Fail<IdentityUser>(changePasswordResult.Errors.Select(x => x.Description).JoinAsString(",")).ToResultDto();
             }
 

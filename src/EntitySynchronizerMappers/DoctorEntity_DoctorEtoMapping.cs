@@ -56,8 +56,7 @@ public class DoctorEntity_DoctorEtoMapping : IObjectMapper<DoctorEntity, DoctorE
     }
 
     /// <summary>
-    /// Unlike the creating overload, this one dereferences Address without a null check. A doctor
-    /// without an Address throws here, so callers must load it first.
+    /// As the creating overload, a doctor without an Address gets no region names.
     /// </summary>
     public DoctorEto Map(DoctorEntity source, DoctorEto destination)
     {
@@ -82,11 +81,11 @@ public class DoctorEntity_DoctorEtoMapping : IObjectMapper<DoctorEntity, DoctorE
         destination.PatientDiscount= source.PatientDiscount;
         
         
-        destination.RegionId = source.Address.RegionId;
-        destination.RegionName = source.Address.RegionName;
-        destination.CityName = source.Address.CityName;
-        destination.StateName = source.Address.StateName;
-        destination.CountryName = source.Address.CountryName;
+        destination.RegionId = source.Address?.RegionId;
+        destination.RegionName = source.Address?.RegionName;
+        destination.CityName = source.Address?.CityName;
+        destination.StateName = source.Address?.StateName;
+        destination.CountryName = source.Address?.CountryName;
 
         // Both collections are rebuilt as new lists, so the destination never keeps entries from
         // an earlier mapping.

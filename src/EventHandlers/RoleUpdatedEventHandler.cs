@@ -60,9 +60,8 @@ public class RoleUpdatedEventHandler :
         {
             string assignedRolesObj =role.GetProperty<string>("ChangesOnOtherRolePermissions");
 
-            // Substring test: a role holding only a longer name that contains oldName passes too,
-            // and gets roleName appended even though nothing is removed.
-            if (assignedRolesObj?.Contains(oldName) == true)
+            // Only a role whose list holds oldName itself gets it renamed.
+            if (assignedRolesObj?.Split(',').Contains(oldName) == true)
             {
                 List<string> changesOnOtherRolePermissions = !assignedRolesObj.IsNullOrWhiteSpace() ?
                     assignedRolesObj.Split(',').ToList()

@@ -187,7 +187,7 @@ public class GlabUserAppService(
                 if (email.Contains("@local.local")) email = input.UserName + "@local.local";
             }
 
-            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, email, input, roleResult.Value);
+            Result<IdentityUser> identityUserResult = await CreateIdentityUserInternalAsync(input.UserName, email, input, roleResult.Value, isMigrator);
 
             if (identityUserResult.IsFailed)
             {
@@ -359,9 +359,7 @@ public class GlabUserAppService(
         await CheckEmailIsUniqueAsync(input.Email, entity.UserId);
         await CheckUserNameIsUniqueAsync(input.UserName, entity.UserId);
         
-        Logger.LogDebug("Processing image updates");
-        await DeleteOldImageAsync(entity.UserPhoto, input.UserPhoto);
-        if(!isGlabUpdate) await DeleteOldImageAsync(entity.SignatureImage, input.SignatureImage);
+        var (oldUserPhoto, oldSignatureImage) = (entity.UserPhoto, entity.SignatureImage);
         
         Logger.LogDebug("Updating user information");
         var updatedUserResult = await UpdateIdentityUserAsync(input, entity, isGlabUpdate);
@@ -369,6 +367,7 @@ public class GlabUserAppService(
         if (updatedUserResult.IsFailed)
         {
             Logger.LogError("Failed to update user information: {Errors}", updatedUserResult.Errors);
+            await UnitOfWorkManager.Current!.RollbackAsync();
             return ResultDto.Fail<GlabUserDto>(updatedUserResult.Errors);
         }
         
@@ -378,6 +377,7 @@ public class GlabUserAppService(
         if (updatedEntity.IsFailed)
         {
             Logger.LogError("Failed to update Glab User: {Errors}", updatedEntity.Errors);
+            await UnitOfWorkManager.Current!.RollbackAsync();
             return ResultDto.Fail<GlabUserDto>(updatedEntity.Errors);
         }
         Logger.LogDebug("GlabUser Entity with UserName: {username} Updated Successfully", input.UserName);
@@ -402,6 +402,11 @@ public class GlabUserAppService(
             await UnitOfWorkManager.Current!.RollbackAsync();
             return ResultDto.Fail<GlabUserDto>(aclResult.Errors);
         }
+
+        // The replaced images are deleted only once the update has gone through.
+        Logger.LogDebug("Processing image updates");
+        await DeleteOldImageAsync(oldUserPhoto, input.UserPhoto);
+        if(!isGlabUpdate) await DeleteOldImageAsync(oldSignatureImage, input.SignatureImage);
 
         await PublishGlabUserUpdatedEventAsync(updatedEntity.Value);
 
@@ -887,7 +892,7 @@ public class GlabUserAppService(
     /// <summary>
     /// Creates the identity user internally.
     /// </summary>
-    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, string email, CreateGlabUserDto input, IdentityRole role)
+    private async Task<Result<IdentityUser>> CreateIdentityUserInternalAsync(string userName, string email, CreateGlabUserDto input, IdentityRole role, bool isMigrator)
     {
         await IdentityOptions.SetAsync();
         
@@ -903,7 +908,7 @@ public class GlabUserAppService(
         IdentityResult createResult;
         
         // For migrator with hashed password, use direct password manager approach
-        if (!string.IsNullOrEmpty(input.Password) && input.Password.Contains(":"))
+        if (isMigrator && !string.IsNullOrEmpty(input.Password) && input.Password.Contains(":"))
         {
             // Create user without password first
             createResult = await IdentityUserManager.CreateAsync(user);

@@ -13,7 +13,9 @@ namespace gardenor.lims.adminpanel.Validators
         public CreateAnnouncementDtoValidator(IRepository<AnnouncementEntity, Guid> announcementRepository, IStringLocalizer<adminpanelResource> localizer)
         {
             AnnouncementRepository = announcementRepository;
-            RuleFor(x => x.Title).Must(NotExistsAnnouncementTitle).WithMessage(localizer["ErrorCode:Adminpanel:410", "Announcement", "Title"]);
+            RuleFor(x => x.Title).Cascade(CascadeMode.Stop)
+                .NotNull().WithMessage(localizer["ErrorCode:Adminpanel:412", "Title", "Announcement"])
+                .Must(NotExistsAnnouncementTitle).WithMessage(localizer["ErrorCode:Adminpanel:410", "Announcement", "Title"]);
         }
         private bool NotExistsAnnouncementTitle(string title)
         {

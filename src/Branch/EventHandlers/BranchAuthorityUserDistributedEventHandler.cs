@@ -32,10 +32,13 @@ public class BranchAuthorityUserDistributedEventHandler(
 
         foreach (var branchId in eventData.BranchIds)
         {
-            // The result of AddBranchUserAsync is not checked, and the success log that follows is
-            // written whatever it returned.
             var result = await branchManager.AddBranchUserAsync(branchId, eventData.UserId, userName);
-            
+            if (result.IsFailed)
+            {
+                logger.LogError("Adding User {UserId} to Branch {BranchId} failed", eventData.UserId, branchId);
+                return;
+            }
+
             logger.LogInformation("Added User {UserId} to Branch {BranchId}", eventData.UserId, branchId);
         }
 

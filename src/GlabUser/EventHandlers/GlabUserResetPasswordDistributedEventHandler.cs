@@ -23,7 +23,7 @@ public class GlabUserResetPasswordDistributedEventHandler
         var glabUser = await GlabUserAppService.GetGlabUserByGlabUserNameAsync(eventData.UserName);
 
         if (!glabUser.IsSuccess
-         && glabUser.Value is null)
+         || glabUser.Value is null)
         {
             Logger.LogDebug("Glab User With username: {username} Exists, Service : {service}, Method : {method}", eventData.UserName,
              nameof(GlabUserCreatedDistributedEventHandler), nameof(HandleEventAsync));
