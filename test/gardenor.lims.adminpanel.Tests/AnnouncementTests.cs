@@ -152,6 +152,18 @@ public class AnnouncementTests
     }
 
     [Fact]
+    public async Task An_announcement_without_a_title_is_refused_with_the_validator_message()
+    {
+        var form = new MultipartFormDataContent { { new StringContent("Description"), "Description" }, { new StringContent("true"), "Active" } };
+
+        var response = await Client.PostAsync($"{Url}/announcement-with-image", form);
+
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        var error = (await AdminpanelApp.ReadAsync(response)).GetProperty("error");
+        Assert.Equal("Title is required for Announcement.", error.GetProperty("validationErrors")[0].GetProperty("message").GetString());
+    }
+
+    [Fact]
     public async Task Create_publishes_the_create_announcement_event()
     {
         await using var queue = await EventQueue.BindAsync("gardenor.lims.adminpanel.EventArgs.Announcement.CreateAnnouncementEto");

@@ -190,10 +190,14 @@ public class BranchTests
     [Fact]
     public async Task The_GLAB_sync_sends_GLAB_the_branches_it_lacks()
     {
-        // A copy of a new branch, made in the database, is a branch that GLAB (the stand-in) lacks.
+        // Once every branch has its mapping, a copy of a new branch, made in the database, is a
+        // branch that GLAB (the stand-in) lacks; a branch deleted here keeps its mapping, so the
+        // counts alone would match.
         var id = await CreateAsync(Client);
+        await SyncAsync();
         await TestDatabase.ExecuteAsync("CREATE TEMP TABLE copied AS SELECT * FROM \"Branches\" WHERE \"Id\" = @id; UPDATE copied SET \"Id\" = @copy; " +
             "INSERT INTO \"Branches\" SELECT * FROM copied", ("id", Guid.Parse(id)), ("copy", Guid.NewGuid()));
+        await TestDatabase.ExecuteAsync("DELETE FROM \"Branches\" WHERE \"Id\" = @id", ("id", Guid.Parse(await CreateAsync(Client))));
 
         var synced = await SyncAsync();
         var again = await SyncAsync();

@@ -34,10 +34,10 @@ public class DoctorTests
     private static string NewCode() => Random.Shared.Next(1_000_000, int.MaxValue).ToString();
 
     internal static object Body(string suffix, string? code = null, string? userName = null, string? email = null, decimal patientDiscount = 10,
-        object? address = null, object? additionalInfo = null, string? userPhoto = null, string? signatureImage = null) => new
+        object? address = null, object? additionalInfo = null, string? userPhoto = null, string? signatureImage = null, string password = "1q2w3E*") => new
     {
         code, name = "Doc" + suffix, surName = "Tor", userName = userName ?? "doc" + suffix, email = email ?? $"doc{suffix}@example.com",
-        password = "1q2w3E*", phoneNumber = "0700000000", isActive = true, patientDiscount, medicalLicenseNumber = "ML" + suffix, userPhoto, signatureImage,
+        password, phoneNumber = "0700000000", isActive = true, patientDiscount, medicalLicenseNumber = "ML" + suffix, userPhoto, signatureImage,
         specialties = new[] { new { specialtyId = SpecialtyId, specialty = "Cardiology" } },
         glabUsers = new[] { new { glabUserId = GlabUserId, glabUserName = "glab" } }, address, additionalInfo,
     };
@@ -125,6 +125,22 @@ public class DoctorTests
         Assert.Equal(Text(doctor, "userId"), Text(user, "id"));
         Assert.Equal($"doc{s}@example.com", Text(user, "email"));
         Assert.Equal("Doc" + s, Text(user, "name"));
+    }
+
+    [Fact]
+    public async Task Update_replaces_a_password_changed_elsewhere_and_a_refused_one_changes_no_login_user()
+    {
+        var s = Unique();
+        var doctor = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync($"{Url}/doctor", Body(s)));
+        await Client.PutAsJsonAsync($"/api/app/identity-user/{Text(doctor, "userId")}",
+            new { userName = "doc" + s, email = $"doc{s}@example.com", phoneNumber = "0700000000", password = "3e4R5t%" });
+
+        var replaced = await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"{Url}/{Id(doctor)}/doctor", Body(s, password: "9o8I7u&")));
+        var refused = await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"{Url}/{Id(doctor)}/doctor", Body(s, userName: "other" + s, password: "abc")));
+
+        Assert.True(replaced.GetProperty("isSuccess").GetBoolean(), replaced.ToString());
+        Assert.True(refused.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(Text(doctor, "userId"), Text(await UserAsync("doc" + s), "id"));
     }
 
     [Fact]

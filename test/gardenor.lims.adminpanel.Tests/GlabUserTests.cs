@@ -216,6 +216,16 @@ public class GlabUserTests
     }
 
     [Fact]
+    public async Task A_password_with_a_colon_is_hashed_as_any_other()
+    {
+        var s = Guid.NewGuid().ToString("N");
+
+        var value = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync($"{Url}/glab-user", Body(s, NewCode(), password: "1q2w:3E*")));
+
+        Assert.NotEqual("1q2w:3E*", await PasswordHashAsync(value.GetProperty("userId").GetString()!));
+    }
+
+    [Fact]
     public async Task A_refused_new_password_keeps_the_old_one()
     {
         var staff = await CreateAsync(Client);

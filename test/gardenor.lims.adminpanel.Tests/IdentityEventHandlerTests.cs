@@ -108,11 +108,15 @@ public class IdentityEventHandlerTests
     public async Task A_renamed_role_is_renamed_in_the_lists()
     {
         var role = await CreateRoleAsync();
+        // A role whose name holds the renamed one keeps its list.
+        var longer = await CreateRoleAsync(role.Name + "Senior");
         await EventuallyAsync(async () => await ChangesOnOtherRolePermissionsAsync(role.Id) == role.Name);
+        await EventuallyAsync(async () => await ChangesOnOtherRolePermissionsAsync(longer.Id) == longer.Name);
 
         await EventQueue.PublishAsync("Volo.Abp.Identity.IdentityRoleNameChangedEto",
             new { tenantId = (Guid?)null, name = "Renamed" + role.Name, oldName = role.Name });
 
         await EventuallyAsync(async () => await ChangesOnOtherRolePermissionsAsync(role.Id) == "Renamed" + role.Name);
+        Assert.Equal(longer.Name, await ChangesOnOtherRolePermissionsAsync(longer.Id));
     }
 }

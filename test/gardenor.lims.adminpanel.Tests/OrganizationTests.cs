@@ -22,7 +22,7 @@ public class OrganizationTests
     public record Organization(string Id, string Suffix, string Name, string Email, string PhoneNumber, string LoginUserName, string? UserId);
 
     public static object Body(string suffix, bool accessPortal, string? name = null, string? email = null, string? phoneNumber = null,
-        string? loginUserName = null, Guid? regionId = null) => new
+        string? loginUserName = null, Guid? regionId = null, Guid? userId = null) => new
     {
         name = name ?? "Org" + suffix,
         email = email ?? $"org{suffix}@example.com",
@@ -37,6 +37,7 @@ public class OrganizationTests
         cityName = "City",
         stateName = "State",
         countryName = "Country",
+        userId,
     };
 
     // 07 and eight digits, as AllowMobileNumbersAsync allows.
@@ -166,6 +167,19 @@ public class OrganizationTests
         Assert.True(deleted.GetBoolean());
         Assert.Equal(HttpStatusCode.NotFound, (await Client.GetAsync($"{Url}/{organization.Id}")).StatusCode);
         Assert.Equal(0, (await UsersAsync(Client, new { userName = organization.LoginUserName })).GetProperty("totalCount").GetInt64());
+    }
+
+    [Fact]
+    public async Task Without_portal_access_it_keeps_no_login_whatever_user_id_the_request_carries()
+    {
+        var other = Guid.Parse((await CreateAsync(Client)).UserId!);
+        var s = Guid.NewGuid().ToString("N");
+
+        var created = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync(Url, Body(s, false, userId: other)));
+        var updated = await AdminpanelApp.ValueAsync(await Client.PutAsJsonAsync($"{Url}/{created.GetProperty("id").GetString()}", Body(s, false, userId: other)));
+
+        Assert.Equal(JsonValueKind.Null, created.GetProperty("userId").ValueKind);
+        Assert.Equal(JsonValueKind.Null, updated.GetProperty("userId").ValueKind);
     }
 
     [Fact]
