@@ -86,8 +86,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
         public async Task<ResultDto<CoveragePlanDto>> GetCoveragePlanByNameAsync(string name)
         {
-            // The lookup result is not checked for failure; Value is mapped directly.
-            return Result.Ok(CoveragePlanMapper.ToCoveragePlanDto((await CoveragePlanManager.GetByNameAsync(name)).Value)).ToResultDto();
+            var entity = await CoveragePlanManager.GetByNameAsync(name);
+            if (entity.IsFailed) return Result.Fail<CoveragePlanDto>(entity.Errors).ToResultDto();
+            return Result.Ok(CoveragePlanMapper.ToCoveragePlanDto(entity.Value)).ToResultDto();
         }
 
         public async Task<ResultDto<UpdateCoveragePlanDto>> GetForUpdateAsync(Guid id)
@@ -527,8 +528,8 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
         public async Task<ResultDto> DeleteAsync(Guid id)
         {
-            // The result of the delete is not inspected; success is always returned.
-            await CoveragePlanManager.DeleteAsync(id);
+            var result = await CoveragePlanManager.DeleteAsync(id);
+            if (result.IsFailed) return Result.Fail<bool>(result.Errors).ToResultDto();
             return Result.Ok().ToResultDto();
 
         }
@@ -654,9 +655,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             var providerName = excelSheetData.Where(x => !string.IsNullOrWhiteSpace(x[Localizer["InsuranceProviderName"]]?.ToString()))
                                                     .Select(x => x[Localizer["InsuranceProviderName"]].ToString()).Distinct().First();
 
-            // The plan is matched by name only. Validation checked that a plan with this name
-            // exists for the sheet's provider.
-            var coveragePlan = await (await CoveragePlanManager.GetQueryableAsync()).Where(cp => String.Equals(cp.Name, coveragePlanName))
+            // The plan is matched by name and provider, as validation checked it exists.
+            var coveragePlan = await (await CoveragePlanManager.GetQueryableAsync()).Where(cp => String.Equals(cp.Name, coveragePlanName)
+                                                                        && String.Equals(cp.InsuranceProvider.InsuranceProviderName, providerName))
                                                                     .FirstOrDefaultAsync();
 
             // For plans that are not locked, the upload changes nothing and still reports success.
@@ -922,6 +923,11 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                 .Where(s => s.MainPriceList != null && s.MainPriceList.Id == plan.PriceListId)
                 .Select(s =>
                 {
+                    // The stored price has the old discount taken off; the new one applies to the
+                    // price before it (a 100 % discount leaves nothing to go back to).
+                    var oldDiscount = s.MainPriceList.DiscountPercentage;
+                    var listPrice = oldDiscount == 100 ? s.ServicePrice : s.ServicePrice * 100 / (100 - oldDiscount);
+
                     // These setters mutate tracked entities in place. The new percentages and
                     // prices are persisted with the unit of work even before
                     // UpdateManyCoveragePlanServicesAsync runs.
@@ -929,7 +935,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     s.MainPriceList.SetDiscountPercentage(plan.DiscountPercentage);
 
                     var (patientPrice, coveragePrice, originalPrice, patientPercentage) =
-                        CalCulateServicePrices(s.ServicePrice, plan.DiscountPercentage, plan.CoveragePercentage);
+                        CalCulateServicePrices(listPrice, plan.DiscountPercentage, plan.CoveragePercentage);
 
                     s.SetPatientPrice(patientPrice);
                     s.SetInsuranceCoveragePrice(coveragePrice);

@@ -85,6 +85,24 @@ public class CoveragePlanTests
     }
 
     [Fact]
+    public async Task A_locked_plan_s_new_percentages_apply_to_its_price_before_the_old_discount()
+    {
+        var (_, service, plan) = await PlanAsync(locked: true);
+        var form = (await GetAsync($"/{plan}/for-update")).Deserialize<Dictionary<string, object>>()!;
+        var listId = ((JsonElement)form["parentCoveragePlan"]).GetProperty("priceListId").GetGuid();
+        var prices = new List<(decimal, decimal, decimal, string?)>();
+
+        foreach (var (discount, coverage) in new[] { (10, 50), (20, 50) })
+        {
+            form["parentCoveragePlan"] = new { priceListId = listId, discountPercentage = discount, coveragePercentage = coverage };
+            await AdminpanelApp.ValueAsync(await Client.PutAsJsonAsync($"{Url}/{plan}", form));
+            prices.Add((await Pricing.CoveragePlanPricesAsync(plan))[Name(service)] with { List = null });
+        }
+
+        Assert.Equal(new (decimal, decimal, decimal, string?)[] { (180m, 90m, 90m, null), (160m, 80m, 80m, null) }, prices);
+    }
+
+    [Fact]
     public async Task A_locked_plan_s_export_downloads_its_prices_and_an_edited_upload_changes_them()
     {
         var (_, service, plan) = await PlanAsync(locked: true);
@@ -118,6 +136,32 @@ public class CoveragePlanTests
         Assert.Contains("Unknown plan", message);
         Assert.Contains("ServiceName", message);
         Assert.Equal(36m, (await Pricing.CoveragePlanPricesAsync(plan))[Name(service)].Patient);
+    }
+
+    [Fact]
+    public async Task An_upload_changes_the_plan_of_the_sheet_s_provider_when_another_provider_has_one_of_that_name()
+    {
+        var (list, service, other) = await PlanAsync(locked: true);
+        var name = Name(await GetAsync($"/{other}"));
+        var provider = await Pricing.InsuranceProviderAsync();
+        var plan = await Pricing.CoveragePlanAsync((list, 10, 80), lockSynchronization: true, providerId: Pricing.Id(provider), name: name);
+        var workbook = await ExportAsync(plan);
+        workbook.GetSheetAt(0).GetRow(1).GetCell(4).SetCellValue("50");
+        workbook.GetSheetAt(0).GetRow(1).GetCell(5).SetCellValue("150");
+
+        var upload = await AdminpanelApp.ReadAsync(await UploadAsync(workbook));
+
+        Assert.True(upload.GetProperty("isSuccess").GetBoolean());
+        Assert.Equal((200m, 150m, 50m, (string?)null), (await Pricing.CoveragePlanPricesAsync(plan))[Name(service)] with { List = null });
+        Assert.Equal((180m, 144m, 36m, Name(list)), (await Pricing.CoveragePlanPricesAsync(other))[Name(service)]);
+    }
+
+    [Fact]
+    public async Task A_lookup_by_a_name_no_plan_has_answers_a_failed_result()
+    {
+        var byName = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/coverage-plan-by-name?name={Pricing.Unique("Unknown")}"));
+
+        Assert.True(byName.GetProperty("isFailed").GetBoolean());
     }
 
     [Fact]
