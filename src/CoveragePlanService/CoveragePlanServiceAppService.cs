@@ -299,6 +299,9 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
             // If several rows match the service and plan pair, only the first one returned by the
             // query is used.
             var coveragePlanService = query.FirstOrDefault(x => x.Service.Id == serviceId && x.CoveragePlan.Id == coveraegPlanId);
+            if (coveragePlanService is null)
+                return FluentResults.Result.Fail<CoveragePlanServiceDto>(Localizer["ErrorCode:Adminpanel:414", "Coverage Plan Service",
+                    $"ServiceId: {serviceId}, CoveragePlanId: {coveraegPlanId}"]).ToResultDto();
 
             return FluentResults.Result.Ok(coveragePlanService.ToCoveragePlanServiceDto(service)).ToResultDto();
         }

@@ -197,8 +197,8 @@ public static class CoveragePlanServiceMapper {
       PriceListId = source.PriceListId,
       PriceListCode = source.PriceListCode,
       PriceListName = source.PriceListName,
-      DiscountPercentage = newCoveragePercentage,
-      CoveragePercentage = newDiscountPercentage,
+      DiscountPercentage = newDiscountPercentage,
+      CoveragePercentage = newCoveragePercentage,
     };
   }
 }

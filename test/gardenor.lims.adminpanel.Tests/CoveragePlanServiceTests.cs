@@ -68,12 +68,25 @@ public class CoveragePlanServiceTests
     }
 
     [Fact]
-    public async Task A_zero_patient_percentage_is_refused()
+    public async Task A_fully_covered_service_is_saved_and_a_patient_percentage_over_100_is_refused()
     {
         var (plan, service, _) = await PricedAsync();
 
-        var zero = await Client.PostAsJsonAsync(Url, Body(plan, service, patientPercentage: 0));
+        var zero = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, Body(plan, await Pricing.ServiceAsync(), patientPercentage: 0)));
+        var over = await Client.PostAsJsonAsync(Url, Body(plan, service, patientPercentage: 120));
 
-        Assert.Equal(HttpStatusCode.BadRequest, zero.StatusCode);
+        Assert.True(zero.GetProperty("isSuccess").GetBoolean(), zero.ToString());
+        Assert.Equal(HttpStatusCode.BadRequest, over.StatusCode);
+    }
+
+    [Fact]
+    public async Task A_lookup_of_a_service_the_plan_does_not_price_answers_a_failed_result()
+    {
+        var (plan, _, _) = await PricedAsync();
+        var unpriced = await Pricing.ServiceAsync();
+
+        var found = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/by-service-and-coverage-plan-id?serviceId={Pricing.Id(unpriced)}&coveraegPlanId={plan}"));
+
+        Assert.True(found.GetProperty("isFailed").GetBoolean());
     }
 }
