@@ -192,7 +192,8 @@ public class InsuranceProviderAppService(
                        isTransactional: true))
             {
                 //MobileNumberValidation
-                if (!await MobileNumberValidationAsync(input.PhoneNumber))
+                if (!string.IsNullOrWhiteSpace(input.PhoneNumber) &&
+                    !await MobileNumberValidationAsync(input.PhoneNumber))
                 {
                     return Result
                         .Fail<InsuranceProviderDto>(Localizer[
@@ -803,6 +804,16 @@ public class InsuranceProviderAppService(
         if (userNameResult.IsFailed)
             return userNameResult;
 
+        // A reused user must not be another provider's login, which that provider's delete removes.
+        if (userNameResult.Value is not null &&
+            (await InsuranceProviderManager.GetInsuranceProviderByUserIdAsync(userNameResult.Value.Id)).IsSuccess)
+        {
+            return Result.Fail<UserData?>(Localizer[
+                "ErrorCode:Adminpanel:410",
+                $"Insurance Provider",
+                $"UserId:{userNameResult.Value.Id}"]);
+        }
+
         return userNameResult;
     }
 
@@ -1049,10 +1060,11 @@ public class InsuranceProviderAppService(
             if (!string.IsNullOrWhiteSpace(input.PortalLoginPassword) &&
                 !string.Equals(entity.PortalLoginPassword, input.PortalLoginPassword))
             {
-                var changePasswordResult =
-                    await IdentityUserManager.ChangePasswordAsync(user,
-                        entity.PortalLoginPassword,
-                        input.PortalLoginPassword);
+                // Set, not changed: the stored copy need not be the login user's password still.
+                var changePasswordResult = await IdentityUserManager.RemovePasswordAsync(user);
+                if (changePasswordResult.Succeeded)
+                    changePasswordResult =
+                        await IdentityUserManager.AddPasswordAsync(user, input.PortalLoginPassword);
 
                 if (!changePasswordResult.Succeeded)
                     return Result

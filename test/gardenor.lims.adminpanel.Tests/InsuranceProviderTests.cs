@@ -28,6 +28,10 @@ public class InsuranceProviderTests
     private async Task<JsonElement> UserAsync(JsonElement provider) =>
         (await OrganizationTests.UsersAsync(Client, new { userName = Text(provider, "code") })).GetProperty("items")[0];
 
+    // A request body whose fields a test can change.
+    private static Dictionary<string, object?> Editable(object body) =>
+        JsonSerializer.SerializeToElement(body).Deserialize<Dictionary<string, object?>>()!;
+
     private async Task<JsonElement> GetAsync(string query) => await AdminpanelApp.ValueAsync(await Client.GetAsync(Url + query));
 
     private static object GlabCompany(string code, string name) => new
@@ -148,6 +152,47 @@ public class InsuranceProviderTests
         }
 
         Assert.Equal(0, (await OrganizationTests.UsersAsync(Client, new { userName = "I" + code })).GetProperty("totalCount").GetInt64());
+    }
+
+    [Fact]
+    public async Task Made_without_a_phone_number_it_is_created_though_a_mobile_number_pattern_is_set()
+    {
+        await OrganizationTests.AllowMobileNumbersAsync(Client);
+
+        var created = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, Pricing.InsuranceProviderBody(Pricing.Unique("NoPhone"), phoneNumber: null!)));
+
+        Assert.True(created.GetProperty("isSuccess").GetBoolean(), created.ToString());
+    }
+
+    [Fact]
+    public async Task A_numeric_login_name_that_another_provider_has_is_refused()
+    {
+        await OrganizationTests.AllowMobileNumbersAsync(Client);
+        var userName = Random.Shared.Next(10_000_000, int.MaxValue).ToString();
+        var (first, second) = (Editable(Pricing.InsuranceProviderBody(Pricing.Unique("First"))), Editable(Pricing.InsuranceProviderBody(Pricing.Unique("Second"))));
+        first["portalLoginUserName"] = second["portalLoginUserName"] = userName;
+
+        var firstProvider = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync(Url, first));
+        var refused = await AdminpanelApp.ReadAsync(await Client.PostAsJsonAsync(Url, second));
+
+        Assert.True(refused.GetProperty("isFailed").GetBoolean());
+        Assert.Equal(Text(firstProvider, "userId"), Text((await OrganizationTests.UsersAsync(Client, new { userName })).GetProperty("items")[0], "id"));
+    }
+
+    [Fact]
+    public async Task A_new_portal_password_is_set_though_the_login_user_s_password_was_changed_since()
+    {
+        var provider = await Pricing.InsuranceProviderAsync();
+        var (code, userId) = (Text(provider, "code"), Text(provider, "userId"));
+        (await Client.PutAsJsonAsync($"/api/app/identity-user/{userId}", new { userName = code, email = code + "@local.local", phoneNumber = "01211111111", password = "Other1q2w3E*" })).EnsureSuccessStatusCode();
+        var hash = await GlabUserTests.PasswordHashAsync(userId);
+        var body = Editable(Pricing.InsuranceProviderBody(Text(provider, "name"), code));
+        body["portalLoginPassword"] = "New1q2w3E*";
+
+        var updated = await AdminpanelApp.ReadAsync(await Client.PutAsJsonAsync($"{Url}/{Pricing.Id(provider)}", body));
+
+        Assert.True(updated.GetProperty("isSuccess").GetBoolean(), updated.ToString());
+        Assert.NotEqual(hash, await GlabUserTests.PasswordHashAsync(userId));
     }
 
     [Fact]
