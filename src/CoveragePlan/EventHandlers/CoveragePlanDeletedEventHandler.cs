@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Volo.Abp;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.CoveragePlan.EventHandlers;
@@ -26,10 +27,9 @@ public class CoveragePlanDeletedEventHandler : gardenor.lims.LocalEventHandlerBa
           // The single id is wrapped in a one-element collection so it can share the bulk delete
           // path.
           var result = await CoveragePlanServiceManager.DeleteCoveragePlanServicesAsync([eventData.CoveragePlanId]);
-        // A failed result is only left unlogged; processing goes on to reconciliation either way.
-        if(result.IsSuccess)
-        Logger.LogInformation("Coverage Plan Service Deleted {service}", "CoveragePlanManyDeletedEventHandler");
-        // Reconciliation runs even when the delete failed, so the sync sees every deleted plan id.
+        // A failure is raised, so the plan's delete rolls back with it and nothing is reconciled.
+        if (result.IsFailed) throw new BusinessException(message: result.Errors.JoinAsString(","));
+        Logger.LogInformation("Coverage Plan Service Deleted {service}", "CoveragePlanDeletedEventHandler");
         var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
         sync.ReconcileOnCompleted([eventData.CoveragePlanId]);
     }

@@ -5,6 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Volo.Abp;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.CoveragePlan.EventHandlers;
@@ -25,10 +26,10 @@ public class CoveragePlanManyDeletedEventHandler : gardenor.lims.LocalEventHandl
           // All ids go to one call, so the services are removed in a single operation within this
           // unit of work.
           var result = await CoveragePlanServiceManager.DeleteCoveragePlanServicesAsync(eventData.CoveragePlanIds);
-        if(result.IsSuccess)
+        // A failure is raised, so the plans' delete rolls back with it and nothing is reconciled.
+        if (result.IsFailed) throw new BusinessException(message: result.Errors.JoinAsString(","));
         Logger.LogInformation("Coverage Plan Services Deleted {service}", "CoveragePlanManyDeletedEventHandler");
         var sync = LazyServiceProvider.LazyGetRequiredService<CoveragePlanServiceGlabSync>();
-        // Runs whether or not the delete succeeded, using the same id list.
         sync.ReconcileOnCompleted(eventData.CoveragePlanIds);
     }
 

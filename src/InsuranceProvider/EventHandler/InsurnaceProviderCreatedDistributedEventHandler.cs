@@ -32,16 +32,16 @@ public class InsurnaceProviderCreatedDistributedEventHandler : DistributedEventH
     [UnitOfWork]
     public override async Task ProcessEventAsync(InsuranceProviderCreatedEto eventData)
     {
-        // Every exception is caught and logged rather than rethrown, so a failure here never
-        // propagates back to the event bus.
+        // Every exception is logged and rethrown, so the unit of work keeps nothing of a failed
+        // event and the event bus does not take it as handled.
         try
         {
             var region = await SearchOrCreateAddress();
             var providerCategory = await GetOrCreateProviderCategory();
             // A contract whose expiry is on or before its start is registered as inactive. This
-            // check runs before the MinValue defaults below, so two unset dates also count as
-            // equal and deactivate the provider.
-            if (eventData.ContractExpireDate <= eventData.ContractStartDate)
+            // check runs before the MinValue defaults below; two unset dates get valid defaults
+            // and are no such contract.
+            if (eventData.ContractExpireDate <= eventData.ContractStartDate && eventData.ContractStartDate != DateTime.MinValue)
             {
                 eventData.IsActive = false;
             }
@@ -95,7 +95,7 @@ public class InsurnaceProviderCreatedDistributedEventHandler : DistributedEventH
         {
 
             Logger.LogCritical("Insurance Provider Create Failed, Service : {service}, Method : {method} , Errors: {errors}", nameof(InsurnaceProviderCreatedDistributedEventHandler), nameof(HandleEventAsync), ex.Message);
-
+            throw;
         }
     }
 
