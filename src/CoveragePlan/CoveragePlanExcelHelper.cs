@@ -243,6 +243,8 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             int startRow = 0;  // Index of the header row
             int headerRowIndex = 1; // Index of the first row that contains data (after header)
             IRow headerRow = sheet.GetRow(startRow); // Get the header row
+            // A sheet without a header row has no data; the caller's checks report what is missing.
+            if (headerRow == null) return new List<Dictionary<string, object>>();
 
             // LastCellNum is one past the last header cell, so it is the column count.
             var headerColCount = headerRow.LastCellNum; // Number of columns in the header row

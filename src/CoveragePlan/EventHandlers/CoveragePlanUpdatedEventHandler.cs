@@ -11,7 +11,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan.EventHandlers;
 /// <summary>
 /// Copies the plan's current price list values onto its linked services after an update.
 /// </summary>
-public class CoveragePlanUpdatedEventHandler : gardenor.lims.LocalEventHandlerBase<CoveragePlanManyDeletedEventHandler, CoveragePlanUpdatedEto>
+public class CoveragePlanUpdatedEventHandler : gardenor.lims.LocalEventHandlerBase<CoveragePlanUpdatedEventHandler, CoveragePlanUpdatedEto>
 {
     private readonly ICoveragePlanServiceManager CoveragePlanServiceManager;
     private readonly ICoveragePlanManager CoveragePlanManager;

@@ -2,6 +2,7 @@ using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.LocalEventArgs.Currency;
 using gardenor.lims.shared;
 using Microsoft.Extensions.Logging;
+using Volo.Abp;
 using Volo.Abp.EventBus;
 using Volo.Abp.Uow;
 
@@ -25,8 +26,8 @@ namespace gardenor.lims.adminpanel.Currency.EventHandler
             var currency = (await CurrencyManager.GetAsync(eventData.CurrencyId)).Value;
             var result = await CoveragePlanManager.UpdateCoveragePlanCurrencyAsync(currency.Id,
                 currency.Code, currency.Name);
-            // Only success is logged. A failed update writes no log entry here.
-            if(result.IsSuccess)
+            // A failure is raised, so the currency's update rolls back with it.
+            if (result.IsFailed) throw new BusinessException(message: result.Errors.JoinAsString(","));
             Logger.LogInformation("Coverage Plan Currency Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
         }
 

@@ -19,7 +19,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
     /// provider with that code exists, it creates one with a default region, a default category and
     /// fixed contact values.
     /// </summary>
-    public class InsuranceProviderUpdatedDistributedEventHandler : DistributedEventHandlerBase<InsurnaceProviderCreatedDistributedEventHandler, InsuranceProviderUpdatedDistributedEto>
+    public class InsuranceProviderUpdatedDistributedEventHandler : DistributedEventHandlerBase<InsuranceProviderUpdatedDistributedEventHandler, InsuranceProviderUpdatedDistributedEto>
     {
         private IInsuranceProviderAppService _insuranceProviderAppService;
 
@@ -53,9 +53,9 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
                     var providerCategory = await GetOrCreateProviderCategory();
 
                     // A contract whose expiry is not after its start is stored as inactive. This
-                    // check runs before default dates are filled in, so two default dates (equal)
-                    // also force inactive.
-                    if (eventData.ContractExpireDate <= eventData.ContractStartDate)
+                    // check runs before default dates are filled in; two unset dates get valid
+                    // defaults and are no such contract.
+                    if (eventData.ContractExpireDate <= eventData.ContractStartDate && eventData.ContractStartDate != default)
                     {
                         eventData.IsActive = false;
                     }
@@ -153,6 +153,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
             {
                 //Unexpected failure. Using Logger.
                 Logger.LogCritical("Insurance Provider Create Failed, Service : {service}, Method : {method} , Errors: {errors}", nameof(InsuranceProviderUpdatedDistributedEventHandler), nameof(HandleEventAsync), e.Message);
+                throw;
             }
         }
 

@@ -4,6 +4,7 @@ using FluentResults;
 using gardenor.lims.adminpanel.CoveragePlan;
 using gardenor.lims.adminpanel.LocalEventArgs.InsuranceProvider;
 using Microsoft.Extensions.Logging;
+using Volo.Abp;
 using Volo.Abp.Domain.Entities.Events.Distributed;
 using Volo.Abp.EventBus;
 using Volo.Abp.EventBus.Distributed;
@@ -30,12 +31,11 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
         public override async Task ProcessEventAsync(InsuranceProviderUpdatedEto eventData, string tenantName)
         {
             var result = await CoveragePlanManager.UpdateCoveragePlanInsuranceProviderAsync(eventData.InsuranceProviderId, eventData.InsuranceProviderCode, eventData.InsuranceProviderName);
-            // A failed result is not logged or rethrown. Processing continues to the form update
-            // either way.
-            if (result.IsSuccess)
-                Logger.LogInformation("Coverage Plan Provider Value Object Updated {service}", nameof(InsuranceProviderUpdatedLocalEventHandler));
-            // This runs regardless of the first update's outcome. The form id and name from the
-            // event may be null when the provider no longer has a form.
+            // A failure is raised, so the provider's update rolls back with it.
+            if (result.IsFailed) throw new BusinessException(message: result.Errors.JoinAsString(","));
+            Logger.LogInformation("Coverage Plan Provider Value Object Updated {service}", nameof(InsuranceProviderUpdatedLocalEventHandler));
+            // The form id and name from the event may be null when the provider no longer has a
+            // form.
             Result linkedReqFormUpdateResult = await CoveragePlanManager.UpdateCoveragePlanLinkedRequirementsFormAsync(eventData.InsuranceProviderId, eventData.LinkedRequirementsFormId, eventData.LinkedRequirementsFormName);
             if (linkedReqFormUpdateResult.IsSuccess)
                 Logger.LogInformation("Coverage Plan Linked Requirements Form Value Object Updated {service}", nameof(InsuranceProviderUpdatedLocalEventHandler));

@@ -295,10 +295,9 @@ public static class CoveragePlanExcelHelper
             }
 
             var dict = new Dictionary<string, object>();
-            // Loops up to and including LastCellNum, which is already one past the last cell, so
-            // each row gets an extra column keyed by "". Cells with equal or empty headers
-            // overwrite each other, and the last one wins.
-            for (var colIndex = 0; colIndex <= header; colIndex++)
+            // LastCellNum is one past the last cell. Cells with equal or empty headers overwrite
+            // each other, and the last one wins.
+            for (var colIndex = 0; colIndex < header; colIndex++)
             {
                 var cell = row.GetCell(colIndex);
                 var cellValue = GetCellValue(cell, workbook) ?? "";
@@ -344,7 +343,7 @@ public static class CoveragePlanExcelHelper
 
             var dict = new Dictionary<string, object>();
 
-            for (var colIndex = 0; colIndex <= header; colIndex++)
+            for (var colIndex = 0; colIndex < header; colIndex++)
             {
                 if (sheet.IsColumnHidden(colIndex)) sheet.SetColumnHidden(colIndex, false);
                 var cell = row.GetCell(colIndex);
