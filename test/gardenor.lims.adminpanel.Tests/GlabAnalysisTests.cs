@@ -49,8 +49,8 @@ public class GlabAnalysisTests
     // The main price list or coverage plan named "System Default", made when missing.
     private async Task<string> SystemDefaultAsync(string url, Func<Task<string>> create)
     {
-        var found = await Client.GetAsync($"{url}?name=System%20Default");
-        return found.IsSuccessStatusCode ? Pricing.Id(await AdminpanelApp.ValueAsync(found)) : await create();
+        var found = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{url}?name=System%20Default"));
+        return found.TryGetProperty("isSuccess", out var isSuccess) && isSuccess.GetBoolean() ? Pricing.Id(found.GetProperty("value")) : await create();
     }
 
     private async Task<(string List, string Plan)> SystemDefaultListAndPlanAsync()
