@@ -18,7 +18,6 @@ public sealed class CreateCityDtoValidator :  AbstractValidator<CreateCityDto>
     RuleFor(c => c.StateId).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", nameof(CreateCityDto.StateId), nameof(CityEntity)]).WithName(nameof(CreateCityDto.StateId));
     RuleFor(c => c.CountryId).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", nameof(CreateCityDto.CountryId), nameof(CityEntity)]).WithName(nameof(CreateCityDto.CountryId));
     RuleFor(c => c.CityName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", nameof(CreateCityDto.CityName), nameof(CityEntity)]).WithName(nameof(CreateCityDto.CityName));
-    RuleFor(b => b.CityName).NotEmpty();
     RuleFor(c => c.StateName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", nameof(CreateCityDto.StateName), nameof(CityEntity)]).WithName(nameof(CreateCityDto.StateName));
     RuleFor(c => c.CountryName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", nameof(CreateCityDto.CountryName), nameof(CityEntity)]).WithName(nameof(CreateCityDto.CountryName));
   }

@@ -16,10 +16,6 @@ namespace gardenor.lims.adminpanel.State
             RuleFor(c => c.StateName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", "StateName", "State"])
             .WithName("StateName");
 
-            // This repeats the NotEmpty check on StateName without a custom message, so an empty
-            // name can be reported twice.
-            RuleFor(b => b.StateName).NotEmpty();
-
             RuleFor(c => c.CountryName).NotEmpty().WithMessage(localizer["ErrorCode:Adminpanel:412", "CountryName", "State"])
             .WithName("CountryName");
         }
