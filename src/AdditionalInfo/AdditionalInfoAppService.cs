@@ -22,8 +22,11 @@ public class AdditionalInfoAppService : ApplicationService, IAdditionalInfoAppSe
 
     public async Task<ResultDto<AdditionalInfoDto>> GetAsync(Guid id)
     {
-        var entity = (await AdditionalInfoManager.GetAsync(id)).Value;
-        return Result.Ok(entity.ToAdditionalInfoDto()).ToResultDto();
+        var entity = await AdditionalInfoManager.GetAsync(id);
+        if (entity.IsFailed)
+            return Result.Fail<AdditionalInfoDto>(entity.Errors).ToResultDto();
+
+        return Result.Ok(entity.Value.ToAdditionalInfoDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultDto<AdditionalInfoDto>>> GetListAsync(AdditionalInfoGetListDto input)

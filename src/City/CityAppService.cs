@@ -26,9 +26,11 @@ public class CityAppService : ApplicationService, ICityAppService
 
     public async Task<ResultDto<CityDto>> GetAsync(Guid id)
     {
-        CityEntity entity = (await CityManager.GetAsync(id)).Value;
+        Result<CityEntity> entity = await CityManager.GetAsync(id);
 
-        return Result.Ok(entity.ToCityDto()).ToResultDto();
+        if (entity.IsFailed) return Result.Fail<CityDto>(entity.Errors).ToResultDto();
+
+        return Result.Ok(entity.Value.ToCityDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultDto<CityDto>>> GetListAsync(CityGetListDto input)
@@ -93,11 +95,13 @@ public class CityAppService : ApplicationService, ICityAppService
 
     public async Task<ResultDto<CityDto>> UpdateAsync(Guid id, UpdateCityDto input)
     {
-        CityEntity cityEntity = (await CityManager.GetAsync(id)).Value;
+        Result<CityEntity> cityEntity = await CityManager.GetAsync(id);
+
+        if (cityEntity.IsFailed) return Result.Fail<CityDto>(cityEntity.Errors).ToResultDto();
 
         // Only the city name is passed, so state and country cannot change through an update.
         Result<CityEntity> entity = await CityManager.UpdateAsync(
-            cityEntity,
+            cityEntity.Value,
             input.CityName);
 
         // A failed rename returns the manager's errors without mapping the entity.

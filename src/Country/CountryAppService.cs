@@ -30,10 +30,11 @@ public class CountryAppService : ApplicationService, ICountryAppService
 
     public async Task<ResultDto<CountryDto>> GetAsync(Guid id)
     {
-        // Only the result's value is used here; no failure branch is checked before mapping.
-        CountryEntity entity = (await CountryManager.GetAsync(id)).Value;
+        Result<CountryEntity> entity = await CountryManager.GetAsync(id);
 
-        return Result.Ok(entity.ToCountryDto()).ToResultDto();
+        if (entity.IsFailed) return Result.Fail<CountryDto>(entity.Errors).ToResultDto();
+
+        return Result.Ok(entity.Value.ToCountryDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultDto<CountryDto>>> GetListAsync(CountryGetListDto input)

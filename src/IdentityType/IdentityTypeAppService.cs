@@ -70,10 +70,14 @@ public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppServic
     public async Task<ResultDto<IdentityTypeDto>> UpdateAsync(Guid id, CreateUpdateIdentityTypeDto input)
     {
 
-        // Reading .Value throws when the lookup fails, so an unknown id raises an exception
-        // instead of returning a failed ResultDto.
-        var roviderCategoryEntity = (await IdentityTypeManager.GetAsync(id)).Value;
-        var entity = await IdentityTypeManager.UpdateAsync(roviderCategoryEntity, input.Name);
+        var roviderCategoryEntity = await IdentityTypeManager.GetAsync(id);
+
+        if (roviderCategoryEntity.IsFailed)
+        {
+            return Result.Fail<IdentityTypeDto>(roviderCategoryEntity.Errors).ToResultDto();
+        }
+
+        var entity = await IdentityTypeManager.UpdateAsync(roviderCategoryEntity.Value, input.Name);
 
         if (entity.IsFailed)
         {

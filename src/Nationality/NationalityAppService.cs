@@ -48,9 +48,9 @@ namespace gardenor.lims.adminpanel.Nationality
         public async Task<ResultDto<NationalityDto>> GetAsync(Guid id)
         {
             Result<NationalityEntity> entity = await NationalityManager.GetAsync(id);
+            if (entity.IsFailed)
+                return Result.Fail<NationalityDto>(entity.Errors).ToResultDto();
 
-            // Unlike GetNationalityForUpdateAsync, this does not check IsFailed before mapping
-            // ValueOrDefault.
             return Result.Ok(entity.ValueOrDefault.ToNationalityDto()).ToResultDto();
         }
 

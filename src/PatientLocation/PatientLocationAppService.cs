@@ -40,10 +40,10 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
 
     public async Task<ResultDto<PatientLocationDto>> GetAsync(Guid id)
     {
-        // ValueOrDefault ignores a failed lookup, so a missing id leads to the mapper being called
-        // on a null entity.
-        var entity = (await PatientLocationManager.GetAsync(id)).ValueOrDefault;
-        return Result.Ok(entity.ToPatientLocationDto()).ToResultDto();
+        var entity = await PatientLocationManager.GetAsync(id);
+        if (entity.IsFailed) return Result.Fail<PatientLocationDto>(entity.Errors).ToResultDto();
+
+        return Result.Ok(entity.ValueOrDefault.ToPatientLocationDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PatientLocationDto>> UpdateAsync(Guid id, CreateUpdatePatientLocationDto input)

@@ -29,8 +29,9 @@ public class PhlebotomistAppService(
 
         var result = await PhlebotomistManager.CreateAsync(phlebotomist);
 
-        // Reads result.Value without checking success, so a failed result from the manager is not
-        // turned into a failure DTO.
+        if (result.IsFailed)
+            return Result.Fail<PhlebotomistDto>(result.Errors).ToResultDto();
+
         return Result.Ok(result.Value.ToPhlebotomistDto())
                      .ToResultDto();
     }
@@ -53,6 +54,9 @@ public class PhlebotomistAppService(
     public async Task<ResultDto<PhlebotomistDto>> GetAsync(Guid id)
     {
         var result = await PhlebotomistManager.GetAsync(id);
+
+        if (result.IsFailed)
+            return Result.Fail<PhlebotomistDto>(result.Errors).ToResultDto();
 
         return Result.Ok(result.Value.ToPhlebotomistDto())
             .ToResultDto();

@@ -28,7 +28,9 @@ public class ProviderCategoryAppService : ApplicationService, IProviderCategoryA
     }
     public async Task<ResultDto<ProviderCategoryDto>> GetAsync(Guid id)
     { 
-        return Result.Ok<ProviderCategoryDto>((await ProviderCategoryManager.GetAsync(id)).ValueOrDefault.ToProviderCategoryDto())
+        Result<ProviderCategoryEntity> entity = await ProviderCategoryManager.GetAsync(id);
+        if (entity.IsFailed) return Result.Fail<ProviderCategoryDto>(entity.Errors).ToResultDto();
+        return Result.Ok<ProviderCategoryDto>(entity.ValueOrDefault.ToProviderCategoryDto())
             .ToResultDto();
     }
     public async Task<ResultDto<ProviderCategoryDto>> GetDefaultProviderCategoryAsync()
@@ -45,10 +47,9 @@ public class ProviderCategoryAppService : ApplicationService, IProviderCategoryA
     }
     public async Task<ResultDto<ProviderCategoryDto>> UpdateAsync(Guid id, CreateUpdateProviderCategoryDto input)
     {
-        // Value on a failed result throws, so an unknown id surfaces as an exception here rather
-        // than as a failed ResultDto.
-        ProviderCategoryEntity roviderCategoryEntity = (await ProviderCategoryManager.GetAsync(id)).Value;
-        Result<ProviderCategoryEntity> entity = await ProviderCategoryManager.UpdateAsync(roviderCategoryEntity, input.Name);
+        Result<ProviderCategoryEntity> roviderCategoryEntity = await ProviderCategoryManager.GetAsync(id);
+        if (roviderCategoryEntity.IsFailed) return Result.Fail<ProviderCategoryDto>(roviderCategoryEntity.Errors).ToResultDto();
+        Result<ProviderCategoryEntity> entity = await ProviderCategoryManager.UpdateAsync(roviderCategoryEntity.Value, input.Name);
         if (entity.IsFailed) return Result.Fail<ProviderCategoryDto>(entity.Errors).ToResultDto();
         return Result.Ok(entity.ValueOrDefault.ToProviderCategoryDto()).ToResultDto();
     }

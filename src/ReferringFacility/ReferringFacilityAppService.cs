@@ -21,8 +21,10 @@ namespace gardenor.lims.adminpanel.ReferringFacility
         public async Task<ResultDto<ReferringFacilityDto>> GetAsync(Guid id)
         {
             var result = await _referringFacilityManager.GetAsync(id);
-            // A failed lookup gives a null value here, and that null goes into the extension
-            // mapper, which reads source.Id.
+            if (result.IsFailed)
+            {
+                return Result.Fail<ReferringFacilityDto>(result.Errors).ToResultDto();
+            }
             return Result.Ok(result.ValueOrDefault.ToReferringFacilityDto()).ToResultDto();
         }
 

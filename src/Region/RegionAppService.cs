@@ -32,8 +32,9 @@ namespace gardenor.lims.adminpanel.Region
         public async Task<ResultDto<RegionDto>> GetAsync(Guid id)
         {
             var result = await RegionManager.GetAsync(id);
-            // result.Value is read without checking the result, so a failed lookup surfaces as an
-            // exception instead of a failed ResultDto.
+            if (result.IsFailed)
+                return Result.Fail<RegionDto>(result.Errors).ToResultDto();
+
             return Result.Ok(RegionMapper.ToRegionDto(result.Value)).ToResultDto();
         }
 
@@ -100,6 +101,8 @@ namespace gardenor.lims.adminpanel.Region
         public async Task<ResultDto<RegionDto>> UpdateAsync(Guid id, UpdateRegionDto input)
         {
             var regionEntities = await RegionManager.GetAsync(id);
+            if (regionEntities.IsFailed)
+                return Result.Fail<RegionDto>(regionEntities.Errors).ToResultDto();
 
             // The stored region is looked up first and only its name is replaced.
             var entity = await RegionManager.UpdateAsync(regionEntities.Value, input.RegionName);

@@ -27,8 +27,9 @@ public class TitleAppService : ApplicationService, ITitleAppService
     public async Task<ResultDto<TitleDto>> GetAsync(Guid id)
     {
         var title = await TitleManager.GetAsync(id);
-        // Reads Value without checking for failure, so an unknown id does not come back as a
-        // failed result here.
+        if (title.IsFailed)
+            return Result.Fail<TitleDto>(title.Errors).ToResultDto();
+
         return Result.Ok(title.Value.ToTitleDto()).ToResultDto();
     }
 
