@@ -12,10 +12,6 @@ public class ServiceManager : IServiceManager, ITransientDependency
     private readonly IRepository<ServiceEntity, Guid> ServiceRepository;
     private readonly ILocalEventBus LocalEventBus;
 
-    // The GLAB handlers look several codes up at once (Task.WhenAll), while the unit of work's
-    // DbContext runs one query at a time.
-    private readonly SemaphoreSlim CodeLookupLock = new(1, 1);
-
     public ServiceManager(IRepository<ServiceEntity, Guid> serviceRepository,
         ILocalEventBus localEventBus)
     {
@@ -29,16 +25,8 @@ public class ServiceManager : IServiceManager, ITransientDependency
     // Ok(null) when no service has the code: callers test the value for null.
     public async Task<Result<ServiceEntity?>> GetByCodeAsync(string code)
     {
-        await CodeLookupLock.WaitAsync();
-        try
-        {
-            var query = await ServiceRepository.GetQueryableAsync();
-            return Result.Ok<ServiceEntity?>(await query.FirstOrDefaultAsync(s => s.Code == code));
-        }
-        finally
-        {
-            CodeLookupLock.Release();
-        }
+        var query = await ServiceRepository.GetQueryableAsync();
+        return Result.Ok<ServiceEntity?>(await query.FirstOrDefaultAsync(s => s.Code == code));
     }
 
     // A service that is already part of a profile cannot be a profile itself.

@@ -108,6 +108,46 @@ public class GlabAnalysisTests
     }
 
     [Fact]
+    public async Task Profiles_created_and_updated_in_GLAB_keep_their_known_child_analyses_and_skip_unknown_ones()
+    {
+        await SystemDefaultListAndPlanAsync();
+        var (first, second, profile, unknown) = (NewAnalysisId(), NewAnalysisId(), NewAnalysisId(), NewAnalysisId());
+        var renamed = Pricing.Unique("Renamed");
+
+        await CreatedAsync(first, Analysis(first, Pricing.Unique("First")));
+        await CreatedAsync(second, Analysis(second, Pricing.Unique("Second")));
+        var created = await CreatedAsync(profile, Analysis(profile, Pricing.Unique("Profile"), Pricing.External, first, unknown));
+        await EventQueue.PublishAsync(Events + "GlabUpdateAnalysisEto", Analysis(profile, renamed, Pricing.External, first, second, unknown));
+        var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/service-service/{Pricing.Id(created)}")),
+            s => s.GetProperty("name").GetString() == renamed);
+
+        Assert.Equal(1, created.GetProperty("childServices").GetArrayLength());
+        Assert.Equal(renamed, updated.GetProperty("name").GetString());
+        Assert.Equal(2, updated.GetProperty("childServices").GetArrayLength());
+    }
+
+    [Fact]
+    public async Task The_active_flag_of_a_created_or_updated_analysis_reaches_its_service()
+    {
+        await SystemDefaultListAndPlanAsync();
+        var analysisId = NewAnalysisId();
+        var renamed = Pricing.Unique("Inactive");
+
+        var created = await CreatedAsync(analysisId, Analysis(analysisId, Pricing.Unique("Active")));
+        await EventQueue.PublishAsync(Events + "GlabUpdateAnalysisEto", new
+        {
+            analysisId, analysisName = renamed, hisCode = "GH" + analysisId, analysisType = Pricing.External, childAnalyses = Array.Empty<int>(),
+            isActive = false, isPrintable = true, isProfile = false, tenantName = "",
+        });
+        var updated = await EventuallyAsync(async () => await AdminpanelApp.ValueAsync(await Client.GetAsync($"/api/app/service-service/{Pricing.Id(created)}")),
+            s => s.GetProperty("name").GetString() == renamed);
+
+        Assert.True(created.GetProperty("isActive").GetBoolean());
+        Assert.Equal(renamed, updated.GetProperty("name").GetString());
+        Assert.False(updated.GetProperty("isActive").GetBoolean());
+    }
+
+    [Fact]
     public async Task An_updated_analysis_updates_its_service()
     {
         var analysisId = NewAnalysisId();

@@ -71,16 +71,14 @@ public class ServiceCreatedDistributedEventHandler
 
         if (eventData.IsProfile)
         {
-            // Children are looked up concurrently. Task.WhenAll keeps the order of ChildAnalyses,
-            // so child order in the DTO matches the event.
-            var children = await Task.WhenAll(eventData.ChildAnalyses.Select(async code =>
+            // Children are looked up one at a time, as the unit of work's database context runs one
+            // query at a time, so child order in the DTO matches the event. A child code that does
+            // not resolve is skipped.
+            foreach (var code in eventData.ChildAnalyses)
             {
-                // A child code that does not resolve passes a null Value to the mapper.
-                var serviceEntity = (await ServiceAppService.GetByCodeAsync(code.ToString())).Value;
-                return ServiceMapper.GetAnalysisArgs(serviceEntity);
-            }));
-
-            childServices.AddRange(children);
+                if ((await ServiceManager.GetByCodeAsync(code.ToString())).Value is { } serviceEntity)
+                    childServices.Add(ServiceMapper.GetAnalysisArgs(serviceEntity.ToServiceDto()));
+            }
         }
 
         var createUpdateServiceDto = CreateCreateUpdateServiceDto(eventData, childServices);
@@ -134,6 +132,7 @@ public class ServiceCreatedDistributedEventHandler
             Taxable = false,
             IsPrintable = eventData.IsPrintable,
             IsProfile = eventData.IsProfile,
+            IsActive = eventData.IsActive,
             ChildServices = childServices,
             ServiceType = eventData.AnalysisType
         };

@@ -42,26 +42,13 @@ public class ServiceDeletedDistributedEventHandler :
                 return;
             }
 
-            // Fetch all services in parallel
-            var fetchTasks = eventData.AnalysisIdList
-                .Select(code => new
-                {
-                    Code = code,
-                    Task = ServiceManager.GetByCodeAsync(code.ToString())
-                })
-                .ToList();
-
-            // All lookups finish here, so reading Task.Result below does not block.
-            await Task.WhenAll(fetchTasks.Select(x => x.Task));
-
-            // Extract results
-            var results = fetchTasks
-                .Select(item => new
-                {
-                    item.Code,
-                    Result = item.Task.Result
-                })
-                .ToList();
+            // Fetch the services one at a time: the unit of work's database context runs one query
+            // at a time.
+            var results = new List<(int Code, Result<ServiceEntity?> Result)>();
+            foreach (var code in eventData.AnalysisIdList)
+            {
+                results.Add((code, await ServiceManager.GetByCodeAsync(code.ToString())));
+            }
 
             // Log failures
             results

@@ -60,16 +60,16 @@ public class ServiceUpdatedDistributedEventHandler :
             return;
         }
         // Children are rebuilt from the event each time, so the stored child set is replaced by
-        // the event's list; a non-profile sends an empty list.
+        // the event's list; a non-profile sends an empty list. They are looked up one at a time,
+        // as the unit of work's database context runs one query at a time; an unknown code is
+        // skipped.
         if (eventData.IsProfile)
         {
-            var children= await Task.WhenAll(eventData.ChildAnalyses.Select(async code =>
+            foreach (var code in eventData.ChildAnalyses)
             {
-                var serviceEntity =  (await ServiceAppService.GetByCodeAsync(code.ToString())).Value;
-                return ServiceMapper.GetAnalysisArgs(serviceEntity);
-            }));
-            
-            childServices.AddRange(children);
+                if ((await ServiceManager.GetByCodeAsync(code.ToString())).Value is { } serviceEntity)
+                    childServices.Add(ServiceMapper.GetAnalysisArgs(serviceEntity.ToServiceDto()));
+            }
         }
 
         var updateServiceDto = CreateUpdateServiceDto(eventData, childServices);
@@ -108,6 +108,7 @@ public class ServiceUpdatedDistributedEventHandler :
             Taxable = false,
             IsPrintable = eventData.IsPrintable,
             IsProfile = eventData.IsProfile,
+            IsActive = eventData.IsActive,
             ChildServices = childServices,
             ServiceType = eventData.AnalysisType
         };
