@@ -244,13 +244,13 @@ namespace gardenor.lims.adminpanel.Service
             {
                 var aclService = LazyServiceProvider.LazyGetRequiredService<IExternalServiceMappingAppService>();
 
-                // The mapping delete is not inside a rollback, so if it fails the local delete
-                // stays pending in the unit of work and the failure is only reported.
+                // If the mapping delete fails, the rollback discards the local delete as well, so
+                // the failure reported leaves both as they were.
                 var resultInAcl = await aclService.DeleteByExternalServiceIdAsync(id);
 
                 if (resultInAcl.IsFailed)
                 {
-                    return Result.Fail<ServiceDto>(resultInAcl.Errors).ToResultDto();
+                    return await RollbackAndFail<ServiceDto>(resultInAcl.Errors);
                 }
             }
             return Result.Ok().ToResultDto();
