@@ -255,15 +255,13 @@ namespace gardenor.lims.adminpanel.MainPriceListService
         /// </summary>
         public async Task<IRemoteStreamContent> ExportAsync(MainPriceListServiceGetListDto input)
         {
-            // The shared page-size cap is raised so that one call returns every matching row. It
-            // is set back to 1000 once both queries have run.
-            LimitedResultRequestDto.MaxMaxResultCount = Int32.MaxValue;
+            // The page size is raised so that one call returns every matching row. The call runs
+            // in process, so the shared page-size cap of other requests is left as it is.
             input.MaxResultCount = Int32.MaxValue;
             PagedResultDto<MainPriceListServiceDto> data = (await GetListAsync(input)).Value;
             List<ExportServiceToExcelDto> services = await (await ServiceManager.GetQueryableAsync())
                 .Select(x => x.ToExportServiceToExcelDto())
                 .ToListAsync();
-            LimitedResultRequestDto.MaxMaxResultCount = 1000;
 
             // A new GUID file name keeps simultaneous exports from overwriting each other's files.
             string fileName = Path.GetTempPath() + Guid.NewGuid().ToString() + ".xlsx";
@@ -316,9 +314,9 @@ namespace gardenor.lims.adminpanel.MainPriceListService
 
             var existingServices2 = await (await ServiceManager.GetQueryableAsync()).ToDictionaryAsync(s => s.Id, s => s);
             var existingServiceDictionary = existingServices2;
-            // Rows are handled in parallel. Nothing is written until the loop ends, so one
+            // Rows are handled one at a time. Nothing is written until the loop ends, so one
             // throwing row aborts the whole import.
-            Parallel.ForEach(excelSheetData, row =>
+            foreach (var row in excelSheetData)
             {
                 // An id that cannot be parsed leaves serviceId as Guid.Empty.
                 Guid.TryParse(row[Localizer["ServiceId"]].ToString(), out var serviceId);
@@ -351,7 +349,7 @@ namespace gardenor.lims.adminpanel.MainPriceListService
                         servicesToAddOrUpdate.Add(newMainPriceListService);
                     }
                 }
-            });
+            }
 
             // All collected entries are saved in one call for this list.
             await MainPriceListServiceManager.UpdateManyMainPriceServicesAsync(mainPriceListEntity.Id, servicesToAddOrUpdate.ToList());
@@ -360,12 +358,12 @@ namespace gardenor.lims.adminpanel.MainPriceListService
         }
 
         /// <summary>
-        /// Contains uses the entity's equality. For an existing entry, the same instance seen twice
-        /// counts as a duplicate.
+        /// Entries are compared by service, so a second row for the same service counts as a
+        /// duplicate, whether the service is already on the list or new to it.
         /// </summary>
         private void CheckIfServiceIsDuplicated(ConcurrentBag<MainPriceListServiceEntity> servicesToAddOrUpdate, MainPriceListServiceEntity entity)
         {
-            if (servicesToAddOrUpdate.Contains(entity))
+            if (servicesToAddOrUpdate.Any(s => s.Service.Id == entity.Service.Id))
                 throw new UserFriendlyException(Localizer["CannotImportDuplicateServices"]);
         }
 
@@ -402,7 +400,10 @@ namespace gardenor.lims.adminpanel.MainPriceListService
                 Taxable = serviceEntity.Taxable,
                 Discountable = serviceEntity.Discountable,
                 PreAuthorization = serviceEntity.PreAuthorization,
-                Refundable = serviceEntity.Refundable
+                Refundable = serviceEntity.Refundable,
+                IsPrintable = serviceEntity.IsPrintable,
+                IsProfile = serviceEntity.IsProfile,
+                IsActive = serviceEntity.IsActive
             };
 
             CreateMainPriceListServiceArgs argsToCreate = new CreateMainPriceListServiceArgs

@@ -174,22 +174,54 @@ public class MainPriceListServiceTests
     }
 
     [Fact]
-    public async Task An_upload_naming_two_lists_an_unknown_list_or_a_service_without_id_is_refused()
+    public async Task An_export_that_fails_leaves_the_page_size_cap_in_place()
     {
         var list = await Pricing.PriceListAsync();
-        var service = await Pricing.ServiceAsync();
+
+        var export = await Client.PostAsJsonAsync($"{Url}/export", new { mainPriceListId = Pricing.Id(list), sorting = "unknownColumn" });
+        var page = await Client.GetAsync($"{Url}?MainPriceListId={Pricing.Id(list)}&MaxResultCount=1001");
+
+        Assert.False(export.IsSuccessStatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, page.StatusCode);
+    }
+
+    [Fact]
+    public async Task A_service_added_by_upload_keeps_its_printable_profile_and_active_flags()
+    {
+        var list = await Pricing.PriceListAsync();
+        var name = Pricing.Unique("Printable");
+        var service = await AdminpanelApp.ValueAsync(await Client.PostAsJsonAsync("/api/app/service-service",
+            new { code = "C" + name, hisCode = "H" + name, name, serviceType = Pricing.External, isActive = true, isPrintable = true }));
+
+        var result = await AdminpanelApp.ReadAsync(await UploadAsync(Client, Workbook(new[] { Name(list), name, "20", Pricing.Id(service) })));
+        var item = Assert.Single((await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}?MainPriceListId={Pricing.Id(list)}")))
+            .GetProperty("items").EnumerateArray());
+
+        Assert.True(result.GetProperty("isSuccess").GetBoolean(), result.ToString());
+        Assert.Equal((true, false, true), (item.GetProperty("isPrintable").GetBoolean(), item.GetProperty("isProfile").GetBoolean(), item.GetProperty("isActive").GetBoolean()));
+    }
+
+    [Fact]
+    public async Task An_upload_naming_two_lists_an_unknown_list_a_service_without_id_or_a_service_twice_is_refused()
+    {
+        var list = await Pricing.PriceListAsync();
+        var (service, other) = (await Pricing.ServiceAsync(), await Pricing.ServiceAsync());
         await Pricing.PriceAsync(list, service, 10);
         var unknown = Pricing.Unique("Unknown");
+        var otherRow = new[] { Name(list), Name(other), "20", Pricing.Id(other) };
 
         var twoLists = await AdminpanelApp.ReadAsync(await UploadAsync(Client, Workbook(
             new[] { Name(list), Name(service), "20", Pricing.Id(service) }, new[] { "Other", Name(service), "20", Pricing.Id(service) })));
         var unknownList = await AdminpanelApp.ReadAsync(await UploadAsync(Client, Workbook(new[] { unknown, Name(service), "20", Pricing.Id(service) })));
         var noId = await UploadAsync(Client, Workbook(new[] { Name(list), Name(service), "20", "#N/A" }));
+        var twice = await UploadAsync(Client, Workbook(otherRow, otherRow));
 
         Assert.True(twoLists.GetProperty("isFailed").GetBoolean());
         Assert.Equal($"Main price list with Name: {unknown} was not found.", unknownList.GetProperty("errors")[0].GetProperty("message").GetString());
         Assert.False(noId.IsSuccessStatusCode);
         Assert.Contains("does not match any existing service", await noId.Content.ReadAsStringAsync());
-        Assert.Equal(10m, (await PricesAsync(list))[Name(service)]);
+        Assert.Equal(HttpStatusCode.Forbidden, twice.StatusCode);
+        Assert.Contains("same service more than once", await twice.Content.ReadAsStringAsync());
+        Assert.Equal(10m, Assert.Single(await PricesAsync(list)).Value);
     }
 }
