@@ -3,7 +3,9 @@ using gardenor.lims.adminpanel.CoveragePlanService;
 using gardenor.lims.adminpanel.LocalEventArgs.MainPriceList;
 using Microsoft.Extensions.Logging;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using Volo.Abp;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.MainPriceList.EventHandlers;
@@ -26,14 +28,17 @@ public class MainPriceListUpdatedEventHandler(ICoveragePlanManager coveragePlanM
     [UnitOfWork]
     public override async Task ProcessEventAsync(MainPriceListUpdatedLocalEto eventData, string tenantName)
     {
-        // A failed result is not logged and does not stop the second update.
+        // A failed result is thrown, so the base logs it and the unit of work, with the price
+        // list's change, rolls back instead of leaving coverage plans with the old names.
         var result = await CoveragePlanManager.UpdateCoveragePlanPriceListsAsync(eventData.MainPriceListId, eventData.MainPriceListCode, eventData.MainPriceListName);
-        if (result.IsSuccess)
-            Logger.LogInformation("Coverage Plan Price List Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
+        if (result.IsFailed)
+            throw new BusinessException(message: string.Join(", ", result.Errors.Select(x => x.Message)));
+        Logger.LogInformation("Coverage Plan Price List Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
 
         var coveragePlanServiceResult = await CoveragePlanServiceManager.UpdateCoveragePlanPriceListsAsync(eventData.MainPriceListId, eventData.MainPriceListCode, eventData.MainPriceListName);
-        if (coveragePlanServiceResult.IsSuccess)
-            Logger.LogInformation("Coverage Plan Service Price List Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
+        if (coveragePlanServiceResult.IsFailed)
+            throw new BusinessException(message: string.Join(", ", coveragePlanServiceResult.Errors.Select(x => x.Message)));
+        Logger.LogInformation("Coverage Plan Service Price List Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
     }
 
     /// <summary>
