@@ -97,15 +97,24 @@ public class MainPriceListServicesUploadedEventHandler(ICoveragePlanServiceManag
             ).ToListAsync();
 
         // Delete must run before insert; otherwise the new rows would sit beside the old ones for
-        // the same plans.
-        await CoveragePlanServiceManager.BulkDeleteAsync(toBeDeleted, coveragePlanIds);
+        // the same plans. A failed delete stops here, before the insert.
+        var deleteResult = await CoveragePlanServiceManager.BulkDeleteAsync(toBeDeleted, coveragePlanIds);
+        if (deleteResult.IsFailed)
+        {
+            Logger.LogCritical("Failed deleting Coverage Plan Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), deleteResult.Errors);
+            return;
+        }
 
         var result = await CoveragePlanServiceManager.BulkInsertAsync(servicesToAddOrUpdate, coveragePlanIds);
 
-        if (result.IsSuccess)
-            Logger.LogInformation("Coverage Plan Price List Service Updated {service}", nameof(MainPriceListServicesUploadedEventHandler));
+        // A failed insert stops here too, so rows that were not saved are not synced.
+        if (result.IsFailed)
+        {
+            Logger.LogCritical("Failed inserting Coverage Plan Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), result.Errors);
+            return;
+        }
+        Logger.LogInformation("Coverage Plan Price List Service Updated {service}", nameof(MainPriceListServicesUploadedEventHandler));
 
-        // Both syncs run whatever the insert result was.
         await SyncCoveragePlanServicesToGlabAsync(servicesToAddOrUpdate, coveragePlanIds);
         await SyncDefaultPricePlanPricesToGlabAsync(eventData.MainPriceListId);
     }
