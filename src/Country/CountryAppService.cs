@@ -92,7 +92,10 @@ public class CountryAppService : ApplicationService, ICountryAppService
 
     public async Task<ResultDto<CountryDto>> UpdateAsync(Guid id, UpdateCountryDto input)
     {
-        CountryEntity countryEntity = (await CountryManager.GetAsync(id)).Value!;
+        var countryResult = await CountryManager.GetAsync(id);
+        if (countryResult.IsFailed) return Result.Fail<CountryDto>(countryResult.Errors).ToResultDto();
+
+        CountryEntity countryEntity = countryResult.Value;
 
         // The rename goes through the manager so its rules decide success; the name is not set on
         // the entity here.

@@ -623,8 +623,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                                                                              Localizer, fileName);
             }
 
-            // The open stream is handed to the caller, which owns the file handle from here on.
-            var dataStream = new FileStream(fileName, FileMode.Open);
+            // The open stream is handed to the caller, which owns the file handle from here on; the file
+            // is deleted when the stream is closed.
+            var dataStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
             return new RemoteStreamContent(dataStream, "data.xlsx");
         }
 

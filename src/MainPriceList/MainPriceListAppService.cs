@@ -33,8 +33,9 @@ public class MainPriceListAppService(IMainPriceListManager mainPriceListManager,
     public async Task<ResultDto<MainPriceListDto>> GetMainPriceListByNameAsync(string name)
     {
 
-        var actionResult = (await MainPriceListManager.GetMainPriceListByNameAsync(name)).Value;
-        return Result.Ok<MainPriceListDto>(actionResult.ToMainPriceListDto()).ToResultDto();
+        var actionResult = await MainPriceListManager.GetMainPriceListByNameAsync(name);
+        if (actionResult.IsFailed) return Result.Fail<MainPriceListDto>(actionResult.Errors).ToResultDto();
+        return Result.Ok<MainPriceListDto>(actionResult.Value.ToMainPriceListDto()).ToResultDto();
     }
     public async Task<ResultDto<PagedResultDto<MainPriceListDto>>> GetListAsync(MainPriceListGetListDto input)
     {

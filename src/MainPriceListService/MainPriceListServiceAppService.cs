@@ -268,7 +268,7 @@ namespace gardenor.lims.adminpanel.MainPriceListService
 
             CoveragePlanExcelHelper.ExportMainPriceListServicesToExcel(data.Items, services, fileName, Localizer);
 
-            var dataStream = new FileStream(fileName, FileMode.Open);
+            var dataStream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose);
 
             return new Volo.Abp.Content.RemoteStreamContent(
                 dataStream,

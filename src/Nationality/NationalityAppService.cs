@@ -56,9 +56,11 @@ namespace gardenor.lims.adminpanel.Nationality
 
         public async Task<ResultDto<NationalityDto>> UpdateAsync(Guid id, CreateUpdateNationalityDto input)
         {
-            // Reading Value on a failed FluentResults result throws, so a missing id ends here
-            // before any update runs.
-            NationalityEntity nationalityntity = (await NationalityManager.GetAsync(id)).Value;
+            var nationalityResult = await NationalityManager.GetAsync(id);
+            if (nationalityResult.IsFailed)
+                return Result.Fail<NationalityDto>(nationalityResult.Errors).ToResultDto();
+
+            NationalityEntity nationalityntity = nationalityResult.Value;
 
             Result<NationalityEntity> entity = await NationalityManager.UpdateAsync(nationalityntity,
                 input.Name);

@@ -48,9 +48,10 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
 
     public async Task<ResultDto<PatientLocationDto>> UpdateAsync(Guid id, CreateUpdatePatientLocationDto input)
     {
-        // Reading Value on a failed result throws, so an unknown id surfaces as an exception
-        // instead of a failed ResultDto.
-        var roviderCategoryEntity = (await PatientLocationManager.GetAsync(id)).Value;
+        var patientLocationResult = await PatientLocationManager.GetAsync(id);
+        if (patientLocationResult.IsFailed) return Result.Fail<PatientLocationDto>(patientLocationResult.Errors).ToResultDto();
+
+        var roviderCategoryEntity = patientLocationResult.Value;
 
         var entity = await PatientLocationManager.UpdateAsync(roviderCategoryEntity, input.Name);
         if (entity.IsFailed) return Result.Fail<PatientLocationDto>(entity.Errors).ToResultDto();

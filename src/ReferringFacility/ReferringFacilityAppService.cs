@@ -76,9 +76,9 @@ namespace gardenor.lims.adminpanel.ReferringFacility
         {
             try
             {
-                // Value throws when the lookup failed, so a missing id ends in the catch block
-                // below.
                 var getIfEntityExists = await _referringFacilityManager.GetAsync(id);
+                if (getIfEntityExists.IsFailed)
+                    return Result.Fail<ReferringFacilityDto>(getIfEntityExists.Errors).ToResultDto();
             
                 var entity = await _referringFacilityManager.UpdateAsync(getIfEntityExists.Value, input);
             

@@ -87,6 +87,9 @@ public class TitleAppService : ApplicationService, ITitleAppService
     public async Task<ResultDto<TitleDto>> UpdateAsync(Guid id, UpdateTitleDto input)
     {
         var title = await TitleManager.GetAsync(id);
+        if (title.IsFailed)
+            return Result.Fail<TitleDto>(title.Errors).ToResultDto();
+
         // Only the name is passed on; the code set at creation stays unchanged.
         var entity = await TitleManager.UpdateAsync(title.Value, input.Name);
         return entity.IsFailed ? Result.Fail<TitleDto>(entity.Errors).ToResultDto() : Result.Ok(entity.ValueOrDefault.ToTitleDto()).ToResultDto();

@@ -28,12 +28,14 @@ public class MainPriceListTests
 
         var byId = await GetAsync(Pricing.Id(list));
         var byName = await AdminpanelApp.ValueAsync(await Client.GetAsync($"{Url}/main-price-list-by-name?name={name}"));
+        var unknown = await AdminpanelApp.ReadAsync(await Client.GetAsync($"{Url}/main-price-list-by-name?name=none{name}"));
 
         Assert.Equal(name, byId.GetProperty("name").GetString());
         Assert.Equal("C" + name, byId.GetProperty("code").GetString());
         Assert.Equal("Note", byId.GetProperty("note").GetString());
         Assert.True(byId.GetProperty("activeStatus").GetBoolean());
         Assert.Equal(Pricing.Id(list), Pricing.Id(byName));
+        Assert.True(unknown.GetProperty("isFailed").GetBoolean());
     }
 
     [Fact]
