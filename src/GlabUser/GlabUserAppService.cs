@@ -93,8 +93,9 @@ public class GlabUserAppService(
             summary.GlabUserCount = glabUserIdsResult.Value.Count;
             Logger.LogInformation("GLAB user count: {Count}", summary.GlabUserCount);
 
-            // Quick check: sync only when AdminPanel has more users than GLAB
-            if (summary.AdminPanelUserCount <= summary.GlabUserCount)
+            // Quick check: sync only when some AdminPanel user has no mapping (GLAB may hold users
+            // no longer here, so the counts alone can match while users are missing)
+            if (adminPanelUsers.All(u => mappedExternalIdsResult.ValueOrDefault?.Contains(u.Id) == true))
             {
                 Logger.LogInformation("Sync not needed. AdminPanel: {AdminCount}, GLAB: {GlabCount}",
                     summary.AdminPanelUserCount, summary.GlabUserCount);
