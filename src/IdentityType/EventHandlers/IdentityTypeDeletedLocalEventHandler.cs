@@ -1,5 +1,6 @@
 using gardenor.lims.adminpanel.LocalEventArgs.IdentityType;
 using gardenor.lims.adminpanel.Patient;
+using Volo.Abp;
 using Volo.Abp.Identity;
 using Volo.Abp.Uow;
 
@@ -21,9 +22,9 @@ public class IdentityTypeDeletedLocalEventHandler : LocalEventHandlerBase<Identi
 
     public override async Task ProcessEventAsync(IdentityTypeDeletedLocalEto eventData, string tenantName)
     {
-        // Only success is logged here; a failed result is dropped without a log entry or
-        // exception.
+        // A failure is raised, so the identity type's delete rolls back with it.
         var PatientResult = await PatientManager.DeletePatientIdentityTypeAsync(eventData.IdentityTypeId);
+        if (PatientResult.IsFailed) throw new BusinessException(message: PatientResult.Errors.JoinAsString(","));
 
         if (PatientResult.IsSuccess)
             Logger.LogInformation("Patient Identity Type Deleted Successfully, Service : {service}, Method : {method}",

@@ -1,5 +1,6 @@
 using gardenor.lims.adminpanel.LocalEventArgs.IdentityType;
 using gardenor.lims.adminpanel.Patient;
+using Volo.Abp;
 using Volo.Abp.Identity;
 using Volo.Abp.Uow;
 
@@ -25,8 +26,8 @@ public class IdentityTypeUpdatedLocalEventHandler : LocalEventHandlerBase<Identi
         // the name.
         var PatientResult = await PatientManager.UpdatePatientIdentityTypeAsync(eventData.IdentityTypeId,eventData.IdentityTypeName);
 
-        // A failed result is not logged or thrown, so a rename that did not reach patients leaves
-        // no trace here.
+        // A failure is raised, so a rename that did not reach patients rolls back with it.
+        if (PatientResult.IsFailed) throw new BusinessException(message: PatientResult.Errors.JoinAsString(","));
         if (PatientResult.IsSuccess)
             Logger.LogInformation("Patient Identity Type Updated Successfully, Service : {service}, Method : {method}",
                 nameof(IdentityTypeUpdatedLocalEventHandler), nameof(HandleEventAsync));

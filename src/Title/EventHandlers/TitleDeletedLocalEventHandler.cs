@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Volo.Abp;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.Title.EventHandlers;
@@ -25,7 +26,8 @@ public class TitleDeletedLocalEventHandler : LocalEventHandlerBase<TitleDeletedL
     public override async Task ProcessEventAsync(TitleDeletedLocalEto eventData, string tenantName)
     {
         var PatientResult = await PatientManager.DeletePatientTitleAsync(eventData.TitleId);
-        // A failed result is neither logged nor thrown, so the event is handled either way.
+        // A failure is raised, so the title's delete rolls back with it.
+        if (PatientResult.IsFailed) throw new BusinessException(message: PatientResult.Errors.JoinAsString(","));
         if (PatientResult.IsSuccess)
         {
             Logger.LogInformation("Patient Title Deleted Successfully, Service : {service}, Method : {method}",

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Volo.Abp;
 using Volo.Abp.Uow;
 
 namespace gardenor.lims.adminpanel.Title.EventHandlers;
@@ -26,7 +27,8 @@ public class TitleUpdatedLocalEventHandler : LocalEventHandlerBase<TitleUpdatedL
     {
         // Patients are matched by title id, so only the new name from the event is needed.
         var PatientResult = await PatientManager.UpdatePatientTitleAsync(eventData.TitleId, eventData.TitleName);
-        // Only success is logged; a failure is dropped without retry or exception.
+        // A failure is raised, so the title's rename rolls back with it.
+        if (PatientResult.IsFailed) throw new BusinessException(message: PatientResult.Errors.JoinAsString(","));
         if (PatientResult.IsSuccess)
         {
             Logger.LogInformation("Patient Title Updated Successfully, Service : {service}, Method : {method}",
