@@ -101,7 +101,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
             }
 
             using var uow = UnitOfWorkManager.Begin(requiresNew: true, isTransactional: true);
-            // Step 1: Validate and get role
+            // Validate and get role
             Logger.LogDebug("Validating and getting role");
             var roleResult = await CreateOrGetDoctorRoleAsync();
             if (roleResult.IsFailed)
@@ -110,7 +110,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
                 return Result.Fail<DoctorDto>("Failed to add doctor role").ToResultDto();
             }
 
-            // Step 2: Check for existing user
+            // Check for existing user
             Logger.LogDebug("Validating and getting user");
             var userValidationResult = await ValidateAndGetUserAsync(input);
             if (userValidationResult.IsFailed)
@@ -119,7 +119,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
                 return Result.Fail<DoctorDto>(userValidationResult.Errors).ToResultDto();
             }
 
-            // Step 3: Create and save doctor entity
+            // Create and save doctor entity
             Logger.LogDebug("Creating and saving doctor");
             var doctorResult = await CreateAndSaveDoctorAsync(input, userValidationResult.Value);
             if (doctorResult.IsFailed)
@@ -128,7 +128,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
                 return Result.Fail<DoctorDto>(doctorResult.Errors).ToResultDto();
             }
 
-            // Step 4: Handle user creation/association
+            // Handle user creation/association
             Logger.LogDebug("Handling user creation");
             var userResult = await HandleUserCreationAsync(doctorResult.Value, input, roleResult.Value, userValidationResult.Value);
             if (userResult.IsFailed)
@@ -139,7 +139,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             var entity = doctorResult.Value;
             
-            // Step 5: Handle additional info
+            // Handle additional info
             if (input.AdditionalInfo is not null && input.AdditionalInfo.Count > 0)
             {
                 var additionalInfoArgs = new AddAdditionalInfoToDoctorArgs()
@@ -162,14 +162,14 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             }
 
-            // Step 6: Glab Users
+            // Glab Users
             if (input.GlabUsers is not null && input.GlabUsers.Count > 0)
             {
                 var glabUsers = input.GlabUsers.Select(x => DoctorGlabUserValueObject.Create(entity.Id, x.GlabUserId, x.GlabUserName));
                 entity.AddDoctorGlabUsersList(glabUsers.ToList());
             }
 
-            // Step 7: Speciality
+            // Speciality
             if (input.Specialties is not null && input.Specialties.Count > 0)
             {
                 var specialties = input.Specialties.Select(x => DoctorSpecialtyValueObject.Create(entity.Id, x.SpecialtyId, x.Specialty));
@@ -327,8 +327,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
     public async Task<ResultDto<UpdateDoctorDto>> GetUpdateDoctorAsync(Guid id)
     {
         var entity = (await DoctorManager.GetAsync(id)).Value;
-        var updateDo = DoctorMapper.ToUpdateDoctorDto(entity);
-        return Result.Ok(updateDo).ToResultDto();
+        return Result.Ok(DoctorMapper.ToUpdateDoctorDto(entity)).ToResultDto();
     }
 
     public async Task<ResultDto<DoctorDto>> UpdateDoctorAsync(Guid id, UpdateDoctorDto input, bool? isGlabUpdate = false)
@@ -565,9 +564,9 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
     private async Task<FluentResults.Result<IdentityRole>> CreateOrGetDoctorRoleAsync()
     {
-        var _identityRoleManager = LazyServiceProvider.LazyGetRequiredService<IdentityRoleManager>();
+        var identityRoleManager = LazyServiceProvider.LazyGetRequiredService<IdentityRoleManager>();
 
-        var role = await _identityRoleManager.FindByNameAsync("doctor");
+        var role = await identityRoleManager.FindByNameAsync("doctor");
 
         if (role is not null)
         {
@@ -575,7 +574,7 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
         }
 
         var newRole = new IdentityRole(GuidGenerator.Create(), "doctor", CurrentTenant?.Id);
-        var result = await _identityRoleManager.CreateAsync(newRole);
+        var result = await identityRoleManager.CreateAsync(newRole);
 
         return result.Succeeded
             ? Result.Ok(newRole)
@@ -610,8 +609,8 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
 
             if (codeIsNotUnique || userWithCodeUserName is not null)
             {
-                var rnd = new Random();
-                var code = $"RD{entity.Code}_{rnd.Next(99, 999)}";
+                var random = new Random();
+                var code = $"RD{entity.Code}_{random.Next(99, 999)}";
                 email = !string.IsNullOrWhiteSpace(input.Email) && !email.Contains("@local.local")
                     ? input.Email
                     : code + "@local.local";
@@ -644,8 +643,8 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
             }
         }
 
-        var _identityOptions = LazyServiceProvider.LazyGetRequiredService<IOptions<IdentityOptions>>();
-        await _identityOptions.SetAsync();
+        var identityOptions = LazyServiceProvider.LazyGetRequiredService<IOptions<IdentityOptions>>();
+        await identityOptions.SetAsync();
 
         var user = new IdentityUser(GuidGenerator.Create(),
             string.IsNullOrWhiteSpace(input.UserName) ? entity.Code : input.UserName,
@@ -729,8 +728,8 @@ public class DoctorAppService : ApplicationService, IDoctorAppService
                 {
                     return Result.Fail<IdentityUser>(Localizer["ErrorCode:Adminpanel:410", "User", $"Username: {input.UserName}"]).ToResultDto();
                 }
-                var changeuserNameResult = await IdentityUserManager.SetUserNameAsync(user, input.UserName);
-                if (!changeuserNameResult.Succeeded) return Result.Fail<IdentityUser>(changeuserNameResult.Errors.Select(x => x.Description).JoinAsString(",")).ToResultDto();
+                var changeUserNameResult = await IdentityUserManager.SetUserNameAsync(user, input.UserName);
+                if (!changeUserNameResult.Succeeded) return Result.Fail<IdentityUser>(changeUserNameResult.Errors.Select(x => x.Description).JoinAsString(",")).ToResultDto();
             }
 
             if (!string.IsNullOrWhiteSpace(input.Password) && !string.Equals(entity.Password, input.Password))

@@ -54,7 +54,7 @@ namespace gardenor.lims.adminpanel.Doctor
         /// </summary>
         public static UpdateDoctorArgs ToUpdateDoctorArgs(this UpdateDoctorDto input)
         {
-            var result = new UpdateDoctorArgs
+            return new UpdateDoctorArgs
             {
                 UserName = input.UserName,
                 Password = input.Password,
@@ -79,7 +79,6 @@ namespace gardenor.lims.adminpanel.Doctor
                 Note = input.Note,
                 Code = input.Code
             };
-            return result;
         }
 
         /// <summary>
