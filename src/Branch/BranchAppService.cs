@@ -551,9 +551,9 @@ namespace gardenor.lims.adminpanel.Branch
             
             // An unknown location id gives null here and is passed to the mapper as is, unlike the
             // testing-unit lookup below which throws.
-            var HISLocationsEntity = entity.HISLocations.FirstOrDefault(x => x.Id == HISLocationId);
+            var hisLocationEntity = entity.HISLocations.FirstOrDefault(x => x.Id == HISLocationId);
 
-            return Result.Ok(HISLocationsEntity.ToBranchHISLocationDto()).ToResultDto();
+            return Result.Ok(hisLocationEntity.ToBranchHISLocationDto()).ToResultDto();
         }
 
         public async Task<ResultDto<BranchDto>> CreateBranchHISLocationAsync(CreateUpdateBranchHISLocationsDto input)
@@ -645,7 +645,7 @@ namespace gardenor.lims.adminpanel.Branch
 
                 var summary = new BranchSyncSummaryDto();
 
-                // Step 1: Fetch only IDs from AdminPanel (lightweight query)
+                // Fetch only IDs from AdminPanel (lightweight query)
                 Logger.LogDebug("Getting AdminPanel branches (Id and Code only)");
                 var branchQuery = await BranchManager.GetQueryableAsync();
                 // Only ids are loaded first so the mapping check stays cheap before full
@@ -657,7 +657,7 @@ namespace gardenor.lims.adminpanel.Branch
 
                 Logger.LogInformation("AdminPanel branch count: {Count}", summary.AdminPanelBranchCount);
 
-                // Step 2: Get mapped branch IDs from ACL (lightweight - only mapped IDs)
+                // Get mapped branch IDs from ACL (lightweight - only mapped IDs)
                 Logger.LogDebug("Getting mapped branch IDs from ACL");
                 var branchMappingService = _lazyServiceProvider.LazyGetRequiredService<IBranchMappingService>();
                 var mappedResult = await branchMappingService.GetListAsync(cancellationToken);
@@ -672,7 +672,7 @@ namespace gardenor.lims.adminpanel.Branch
                     Logger.LogInformation("Found {Count} mapped branches in ACL", summary.GlabBranchCount);
                 }
 
-                // Step 3: Check if sync is needed (every branch here has a mapping)
+                // Check if sync is needed (every branch here has a mapping)
                 if (adminBranchList.All(b => mappedBranchIds.Contains(b.Id)))
                 {
                     Logger.LogInformation("Sync not needed. AdminPanel has {AdminCount} branches, GLAB has {GlabCount} branches",
@@ -680,7 +680,7 @@ namespace gardenor.lims.adminpanel.Branch
                     return Result.Ok(summary).ToResultDto();
                 }
 
-                // Step 4: Identify branches needing sync (in-memory comparison)
+                // Identify branches needing sync (in-memory comparison)
                 var branchesToSync = new List<Guid>();
                 foreach (var adminBranch in adminBranchList)
                 {
@@ -700,7 +700,7 @@ namespace gardenor.lims.adminpanel.Branch
                     return Result.Ok(summary).ToResultDto();
                 }
 
-                // Step 5: Fetch full data only for branches that need sync
+                // Fetch full data only for branches that need sync
                 var branchesToSyncList = await AsyncExecuter.ToListAsync(
                     branchQuery
                         .Where(b => branchesToSync.Contains(b.Id))
@@ -708,7 +708,7 @@ namespace gardenor.lims.adminpanel.Branch
                 
                 Logger.LogInformation("Starting synchronization for {Count} branches", branchesToSyncList.Count);
 
-                // Step 6: Sync only the missing branches
+                // Sync only the missing branches
                 foreach (var branch in branchesToSyncList)
                 {
                     // Each branch is tried on its own; a failure or exception is counted and the

@@ -214,17 +214,16 @@ public static class BranchMapper
     public static List<(byte day, TimeSpan start, TimeSpan end)> ToBranchWorkingTimes(
         this List<BranchWorkingTimes> branchWorkingTimes)
     {
-        var workingTimes = branchWorkingTimes
+        return branchWorkingTimes
             .Select(bt =>
             {
                 // Text that does not parse becomes TimeSpan.Zero instead of throwing. For example
                 // "9:xx" gives 00:00, which cannot be told apart from a real midnight.
-                var daySuccess = TimeSpan.TryParse(bt.Start, out var start);
-                var dayTime = TimeSpan.TryParse(bt.End, out var end);
-                return (bt.Day, daySuccess ? start : TimeSpan.Zero, dayTime ? end : TimeSpan.Zero);
+                var startParsed = TimeSpan.TryParse(bt.Start, out var start);
+                var endParsed = TimeSpan.TryParse(bt.End, out var end);
+                return (bt.Day, startParsed ? start : TimeSpan.Zero, endParsed ? end : TimeSpan.Zero);
             })
             .ToList();
-        return workingTimes;
     }
 
     /// <summary>
