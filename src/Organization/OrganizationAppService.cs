@@ -97,7 +97,7 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
     public async Task<ResultDto<PagedResultDto<OrganizationDto>>> GetListAsync(OrganizationGetListDto input)
     {
         var filteredQuery = ((
-            await OrganizationManager.CreateFilteredQuery(input.ToCreateOrganizationArgs())).Value);
+            await OrganizationManager.CreateFilteredQuery(input.ToOrganizationCreateFilteredQueryArgs())).Value);
 
         // The count runs on the filtered query before sorting and paging, so TotalCount reflects
         // every match rather than the current page.
@@ -119,12 +119,12 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
     {
         var query = await OrganizationManager.GetQueryableAsync();
 
-        var OrganizationList = await query.Select(c => new SelectTwoDto<Guid>(c.Id)
+        var organizationList = await query.Select(c => new SelectTwoDto<Guid>(c.Id)
         {
             Text = c.Name,
         }).ToListAsync();
 
-        return Result.Ok(OrganizationList).ToResultDto();
+        return Result.Ok(organizationList).ToResultDto();
     }
 
     public async Task<ResultDto<OrganizationDto>> UpdateAsync(Guid id, CreateUpdateOrganizationDto input)
@@ -211,8 +211,8 @@ public class OrganizationAppService : adminpanelAppService, IOrganizationAppServ
         // The role list is filtered by the text "organization", which can match other role names
         // as well; the first item found is taken. The role is created on first use when nothing
         // matches.
-        var role = await IdentityRoleAppService.GetListAsync(new GetIdentityRolesInput() { Filter = "organization" });
-        var roleName = role.Items.Count > 0 ? role.Items.FirstOrDefault()?.Name :
+        var roles = await IdentityRoleAppService.GetListAsync(new GetIdentityRolesInput() { Filter = "organization" });
+        var roleName = roles.Items.Count > 0 ? roles.Items.FirstOrDefault()?.Name :
           (await IdentityRoleAppService.CreateAsync(new IdentityRoleCreateDto()
           {
               Name = "organization",

@@ -84,7 +84,7 @@ public static class OrganizationMapper
     /// LoginId on the list request is carried into the loginUserName filter. The region name fields
     /// are not filtered; only the country, state, city and region ids are.
     /// </summary>
-    public static OrganizationCreateFilteredQueryArgs ToCreateOrganizationArgs(this OrganizationGetListDto source)
+    public static OrganizationCreateFilteredQueryArgs ToOrganizationCreateFilteredQueryArgs(this OrganizationGetListDto source)
     {
         return new OrganizationCreateFilteredQueryArgs
         {
