@@ -114,9 +114,9 @@ namespace gardenor.lims.adminpanel.Announcement
         public async Task<AnnouncementDto> UpdateAnnouncementWithImageAsync(UpdateAnnouncementDto input)
         {
 
-            if (((CreateAnnouncementDto)input).Image != null && ((CreateAnnouncementDto)input).Image.ContentLength != 0)
+            if (input.Image != null && input.Image.ContentLength != 0)
             {
-                FileUploadDto upload = await FilesAppService.Upload(((CreateAnnouncementDto)input).Image);
+                FileUploadDto upload = await FilesAppService.Upload(input.Image);
                 FilesDto file = await FilesAppService.CreateAsync(
                     new filemanagement.Files.CreateUpdateFilesDto()
                     {
@@ -126,12 +126,12 @@ namespace gardenor.lims.adminpanel.Announcement
                     }
                 );
 
-                ((CreateAnnouncementDto)input).ImagePath = file.Id.ToString();
+                input.ImagePath = file.Id.ToString();
             }
 
             var announcementDto = await UpdateAsync(input.Id,input);
 
-            await PublishUpdateAnnouncementEtoAsync(announcementDto, ((CreateAnnouncementDto)input).Image);
+            await PublishUpdateAnnouncementEtoAsync(announcementDto, input.Image);
 
             return announcementDto;
         }
