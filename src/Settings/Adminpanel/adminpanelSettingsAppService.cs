@@ -83,12 +83,12 @@ namespace gardenor.lims.adminpanel.Settings.Adminpanel {
       if (image != null && image.ContentLength != 0) {
         // The file is uploaded before its record is created; the setting then points at the record
         // id, not the stored file name.
-        var uploadedImagePath = await FilesAppService.Upload(image);
+        var uploadedImage = await FilesAppService.Upload(image);
 
         var addedImage = await FilesAppService.CreateAsync(new CreateUpdateFilesDto() {
-          FilePath = uploadedImagePath.FileName,
-          OriginalName = uploadedImagePath.OriginalName,
-          ContentType = uploadedImagePath.ContentType
+          FilePath = uploadedImage.FileName,
+          OriginalName = uploadedImage.OriginalName,
+          ContentType = uploadedImage.ContentType
         });
 
         imagePath = GetImageUrl(addedImage.Id.ToString());

@@ -17,11 +17,10 @@ namespace gardenor.lims.adminpanel.Settings.Common
 
         public async Task<CommonSettingDto> GetAsync()
         {
-            var result = new CommonSettingDto
+            return new CommonSettingDto
             {
                 GlabUserName = await SettingManager.GetOrNullForCurrentTenantAsync("common.GlabUserName") ?? string.Empty
             };
-            return result;
         }
 
         public async Task UpdateAsync(CommonSettingDto input)

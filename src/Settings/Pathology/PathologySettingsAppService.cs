@@ -15,13 +15,11 @@ namespace gardenor.lims.adminpanel.Settings.Pathology
         }
         public async Task<PathologySettingDto> GetAsync()
         {
-            PathologySettingDto result = new PathologySettingDto
+            return new PathologySettingDto
             {
                 PreviewReportUrl = await SettingManager.GetOrNullForCurrentTenantAsync("pathology.PreviewReportURL"),
                 PreviewReportTemplate = await SettingManager.GetOrNullForCurrentTenantAsync("pathology.PreviewReportTemplate")
             };
-
-            return result;
         }
 
         public async Task UpdateAsync(PathologySettingDto input)

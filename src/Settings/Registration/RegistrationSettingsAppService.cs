@@ -58,7 +58,7 @@ namespace gardenor.lims.adminpanel.Settings.Registration
             {
                 dateFormatEnum = DateFormatEnum.DDMMYYYY;
             }
-            RegistrationSettingsDto result = new RegistrationSettingsDto
+            return new RegistrationSettingsDto
             {
                 DefaultDateOfBirthFormat = dateFormatEnum,
                 PaidAmountFieldDefault = await SettingManager.GetOrNullForCurrentTenantAsync("registration.PaidAmountFieldDefault"),
@@ -74,8 +74,6 @@ namespace gardenor.lims.adminpanel.Settings.Registration
                 DefaultPatientSearchCriteria = patientSearchCriteria,
                 DefaultPaymentMethod = defaultPaymentMethod
             };
-
-            return result;
         }
 
         public async Task UpdateAsync(RegistrationSettingsDto input)

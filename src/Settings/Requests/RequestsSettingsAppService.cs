@@ -18,13 +18,11 @@ namespace gardenor.lims.adminpanel.Settings.Requests
 
         public async Task<RequestsSettingDto> GetAsync()
         {
-            RequestsSettingDto result = new RequestsSettingDto
+            return new RequestsSettingDto
             {
                 ResultReviewUrl = await SettingManager.GetOrNullForCurrentTenantAsync("requests.ResultReviewUrl"),
                 ReportingServiceDomain = await SettingManager.GetOrNullForCurrentTenantAsync("requests.ReportingServiceDomain"),
             };
-
-            return result;
         }
 
         public async Task UpdateAsync(RequestsSettingDto input)

@@ -46,11 +46,10 @@ public class PatientportalSettingsAppService : adminpanelAppService, IPatientpor
 
     public async Task<BannerAdSettingsDto> GetBannerAdAsync()
     {
-        var settings = new BannerAdSettingsDto()
+        return new BannerAdSettingsDto()
         {
             ImagePath = await SettingManager.GetOrNullForCurrentTenantAsync("patientportal.BannerAdImagePath")
         };
-        return settings;
     }
 
     [Authorize("Adminpanel.UpdateBannerAd")]

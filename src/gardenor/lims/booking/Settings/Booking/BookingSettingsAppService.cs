@@ -23,15 +23,13 @@ public class BookingSettingsAppService : adminpanelAppService, IBookingSettingsA
 
     public async Task<BookingSettingDto> GetAsync()
     {
-        var result = new BookingSettingDto()
+        return new BookingSettingDto()
         {
             SelectPricePlan =
                 await SettingManager.GetOrNullForCurrentTenantAsync("booking.SelectPricePlan"),
             MobileNumberRegex =
                 await SettingManager.GetOrNullForCurrentTenantAsync("booking.MobileNumberRegex")
         };
-
-        return result;
     }
 
     public async Task UpdateAsync(BookingSettingDto input)
