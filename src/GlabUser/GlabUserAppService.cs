@@ -305,9 +305,7 @@ public class GlabUserAppService(
     {
         GlabUserEntity entity = (await GlabUserManager.GetAsync(id)).Value;
         
-        var updateDo = entity.ToUpdateGlabUserDto();
-
-        return ResultDto.Ok(updateDo);
+        return ResultDto.Ok(entity.ToUpdateGlabUserDto());
     }
 
     public async Task<ResultDto<GlabUserDto>> ActivateUserAsync(Guid id)

@@ -129,8 +129,7 @@ public static class GlabUserMapper
 
     public static List<GlabUserBranchRolesDto> ToGlabUserBranchRolesListDto(this IReadOnlyCollection<GlabUserBranchAuthorityRoleValueObject> input)
     {
-        var results = input.Select(x => new GlabUserBranchRolesDto(x.AuthorityBranchId, x.AuthorityBranchName, x.Roles.ToList()));
-        return results.ToList();
+        return input.Select(x => new GlabUserBranchRolesDto(x.AuthorityBranchId, x.AuthorityBranchName, x.Roles.ToList())).ToList();
     }
 
     public static GlabUserAdditionalInfoDto ToGlabUserAdditionalInfoDto(this GlabUserAdditionalInfoValueObject source)

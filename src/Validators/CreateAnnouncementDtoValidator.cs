@@ -21,8 +21,7 @@ namespace gardenor.lims.adminpanel.Validators
         {
             // Both sides are trimmed and lowercased, so " News " counts as a duplicate of an
             // existing "news". Waits on the repository query until it completes.
-            var result = !AnnouncementRepository.AnyAsync(o => o.Title.Trim().ToLower() == (title.Trim().ToLower())).Result;
-            return result;
+            return !AnnouncementRepository.AnyAsync(o => o.Title.Trim().ToLower() == (title.Trim().ToLower())).Result;
         }
     }
 }
