@@ -74,9 +74,9 @@ public class IdentityRoleEventHandler :
         {
             // The list is stored as one comma-joined string, e.g. "admin,lab" splits into
             // ["admin","lab"]; null or blank becomes an empty list.
-            string assignedRolesObj =role.GetProperty<string>("ChangesOnOtherRolePermissions");
-            List<string> changesOnOtherRolePermissions = !assignedRolesObj.IsNullOrWhiteSpace() ?
-                assignedRolesObj.Split(',').ToList()
+            string assignedRoles =role.GetProperty<string>("ChangesOnOtherRolePermissions");
+            List<string> changesOnOtherRolePermissions = !assignedRoles.IsNullOrWhiteSpace() ?
+                assignedRoles.Split(',').ToList()
             :new List<string>();
             
             // Skipping names already present keeps the list free of duplicates when the same event
@@ -97,15 +97,15 @@ public class IdentityRoleEventHandler :
 
         foreach (var role in roles)
         {
-            string assignedRolesObj =role.GetProperty<string>("ChangesOnOtherRolePermissions");
+            string assignedRoles =role.GetProperty<string>("ChangesOnOtherRolePermissions");
 
             // This substring test also matches names that merely contain roleName, e.g. "lab"
             // inside "labadmin"; the exact-match Remove below then leaves such lists as they were,
             // though they are still saved.
-            if (assignedRolesObj is not null && assignedRolesObj.Contains(roleName))
+            if (assignedRoles is not null && assignedRoles.Contains(roleName))
             {
-                List<string> changesOnOtherRolePermissions = !assignedRolesObj.IsNullOrWhiteSpace() ?
-                    assignedRolesObj.Split(',').ToList()
+                List<string> changesOnOtherRolePermissions = !assignedRoles.IsNullOrWhiteSpace() ?
+                    assignedRoles.Split(',').ToList()
                     :new List<string>();
                 // Remove drops only the first exact match.
                 changesOnOtherRolePermissions.Remove(roleName);

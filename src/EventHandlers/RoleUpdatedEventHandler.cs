@@ -58,13 +58,13 @@ public class RoleUpdatedEventHandler :
 
         foreach (var role in roles)
         {
-            string assignedRolesObj =role.GetProperty<string>("ChangesOnOtherRolePermissions");
+            string assignedRoles =role.GetProperty<string>("ChangesOnOtherRolePermissions");
 
             // Only a role whose list holds oldName itself gets it renamed.
-            if (assignedRolesObj?.Split(',').Contains(oldName) == true)
+            if (assignedRoles?.Split(',').Contains(oldName) == true)
             {
-                List<string> changesOnOtherRolePermissions = !assignedRolesObj.IsNullOrWhiteSpace() ?
-                    assignedRolesObj.Split(',').ToList()
+                List<string> changesOnOtherRolePermissions = !assignedRoles.IsNullOrWhiteSpace() ?
+                    assignedRoles.Split(',').ToList()
                     :new List<string>();
                 // The new name is appended at the end, so the order changes, e.g. "a,old,b"
                 // becomes "a,b,new".
