@@ -874,8 +874,8 @@ public class GlabUserAppService(
             var codeIsNotUnique = await GlabUserManager.CheckIfCodeIsNotUnique(entity.Id, codePrefixed);
             if (codeIsNotUnique || userWithCodeUserName is not null)
             {
-                Random rnd = new ();
-                var code = $"{codePrefixed}_{rnd.Next(99,999)}";
+                Random random = new ();
+                var code = $"{codePrefixed}_{random.Next(99,999)}";
                 email = string.IsNullOrWhiteSpace(input.Email) ? code + "@local.local" : input.Email;
                 entity = (await GlabUserManager.UpdateCodeAsync(entity, code)).Value;
             }
