@@ -27,8 +27,8 @@ public class MainPriceListAppService(IMainPriceListManager mainPriceListManager,
 
         // Reads .Value without checking IsFailed, so a failed lookup surfaces as the exception
         // FluentResults throws for Value on a failed result, not as a failed ResultDto.
-        var actionResult = (await MainPriceListManager.GetAsync(id)).Value;
-        return Result.Ok(actionResult.ToMainPriceListDto()).ToResultDto();
+        var entity = (await MainPriceListManager.GetAsync(id)).Value;
+        return Result.Ok(entity.ToMainPriceListDto()).ToResultDto();
     }
     public async Task<ResultDto<MainPriceListDto>> GetMainPriceListByNameAsync(string name)
     {
@@ -52,13 +52,13 @@ public class MainPriceListAppService(IMainPriceListManager mainPriceListManager,
 
         List<MainPriceListEntity> entities = await AsyncExecuter.ToListAsync(filteredQuery);
 
-        var mppage = new PagedResultDto<MainPriceListDto>
+        var pagedResult = new PagedResultDto<MainPriceListDto>
         {
             Items = entities.Select(x => x.ToMainPriceListDto()).ToList()!,
             TotalCount = totalCount
         };
 
-        return Result.Ok(mppage).ToResultDto();
+        return Result.Ok(pagedResult).ToResultDto();
     }
     public async Task<ResultDto<List<SelectTwoDto<Guid>>>> GetMainPriceListsSelectTwoListAsync()
     {
@@ -84,12 +84,12 @@ public class MainPriceListAppService(IMainPriceListManager mainPriceListManager,
 
         List<MainPriceListLogValueObject> entities = await AsyncExecuter.ToListAsync(filteredQuery);
 
-        var mppage = new PagedResultDto<MainPriceListLogDto>
+        var pagedResult = new PagedResultDto<MainPriceListLogDto>
         {
             Items = entities.Select(x => x.ToMainPriceListLogDto()).ToList()!,
             TotalCount = totalCount
         };
-        return Result.Ok(mppage).ToResultDto();
+        return Result.Ok(pagedResult).ToResultDto();
     }
 
 
