@@ -89,8 +89,8 @@ namespace gardenor.lims.adminpanel.MainPriceListService
         {
             MainPriceListServiceGetListDto mainPriceListServiceGetListDto = new MainPriceListServiceGetListDto() { MainPriceListId = mainPriceListId };
             var result = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(mainPriceListServiceGetListDto.ToMainPriceListServiceCreateFilteredQueryArgs());
-            var Ids = await result.Value.Select(x => x.Service.Id).ToListAsync();
-            return FluentResults.Result.Ok(Ids).ToResultDto();
+            var serviceIds = await result.Value.Select(x => x.Service.Id).ToListAsync();
+            return FluentResults.Result.Ok(serviceIds).ToResultDto();
         }
 
         /// <summary>
@@ -285,20 +285,20 @@ namespace gardenor.lims.adminpanel.MainPriceListService
 
             // Rows with a blank list name are ignored. Among the rest, only one distinct name is
             // allowed, so a sheet that mixes lists is rejected before anything changes.
-            List<string> mainpriceListNames = excelSheetData
+            List<string> mainPriceListNames = excelSheetData
                 .Where(x => !string.IsNullOrWhiteSpace(x[Localizer["MainPriceListName"]].ToString()))
                 .Select(x => x[Localizer["MainPriceListName"]].ToString())
                 .Distinct()
                 .ToList();
 
-            if (mainpriceListNames.Count() > 1)
+            if (mainPriceListNames.Count() > 1)
                 return Result.Fail(L["ErrorCode:Adminpanel:423"]).ToResultDto();
 
             // If no row names a list, the lookup uses an empty name. A failed lookup is returned
             // as the result.
-            string firstmainPriceListName = mainpriceListNames.FirstOrDefault() ?? string.Empty;
+            string firstMainPriceListName = mainPriceListNames.FirstOrDefault() ?? string.Empty;
 
-            var mainPriceListResult = await MainPriceListManager.GetMainPriceListByNameAsync(firstmainPriceListName);
+            var mainPriceListResult = await MainPriceListManager.GetMainPriceListByNameAsync(firstMainPriceListName);
             if (mainPriceListResult.IsFailed)
             {
                 return Result.Fail(mainPriceListResult.Errors).ToResultDto();
@@ -312,8 +312,7 @@ namespace gardenor.lims.adminpanel.MainPriceListService
 
             ConcurrentBag<MainPriceListServiceEntity> servicesToAddOrUpdate = new ConcurrentBag<MainPriceListServiceEntity>();
 
-            var existingServices2 = await (await ServiceManager.GetQueryableAsync()).ToDictionaryAsync(s => s.Id, s => s);
-            var existingServiceDictionary = existingServices2;
+            var existingServiceDictionary = await (await ServiceManager.GetQueryableAsync()).ToDictionaryAsync(s => s.Id, s => s);
             // Rows are handled one at a time. Nothing is written until the loop ends, so one
             // throwing row aborts the whole import.
             foreach (var row in excelSheetData)
