@@ -50,36 +50,36 @@ public class MainPriceListServicesUploadedEventHandler(ICoveragePlanServiceManag
 
             if (coveragePlan.ComplementaryCoveragePlan != null)
             {
-                var compSevicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(new() { MainPriceListId = coveragePlan.ComplementaryCoveragePlan.PriceListId });
-                if (compSevicesResult.IsFailed)
+                var complementaryServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(new() { MainPriceListId = coveragePlan.ComplementaryCoveragePlan.PriceListId });
+                if (complementaryServicesResult.IsFailed)
                 {
-                    Logger.LogCritical("Failed getting Complementary Price List Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), compSevicesResult.Errors);
+                    Logger.LogCritical("Failed getting Complementary Price List Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), complementaryServicesResult.Errors);
                     return;
                 }
 
                 // Services already taken from the parent list win; the complementary list only
                 // adds services the parent did not supply, so each service appears once per plan.
                 var serviceIds = coverageServicesToAddOrUpdate.Select(s => s.Service.Id);
-                var compSevices = await compSevicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
+                var complementaryServices = await complementaryServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
-                coverageServicesToAddOrUpdate.AddRange(GetCoveragePlanServiceEntity(coveragePlan, coveragePlan.ComplementaryCoveragePlan, compSevices));
+                coverageServicesToAddOrUpdate.AddRange(GetCoveragePlanServiceEntity(coveragePlan, coveragePlan.ComplementaryCoveragePlan, complementaryServices));
             }
 
             if (coveragePlan.LastComplementaryCoveragePlan != null)
             {
-                var lastCompSevicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(new() { MainPriceListId = coveragePlan.LastComplementaryCoveragePlan.PriceListId });
-                if (lastCompSevicesResult.IsFailed)
+                var lastComplementaryServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(new() { MainPriceListId = coveragePlan.LastComplementaryCoveragePlan.PriceListId });
+                if (lastComplementaryServicesResult.IsFailed)
                 {
-                    Logger.LogCritical("Failed getting Last Complementary Price List Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), lastCompSevicesResult.Errors);
+                    Logger.LogCritical("Failed getting Last Complementary Price List Services in {service}, Error {error}", nameof(MainPriceListServicesUploadedEventHandler), lastComplementaryServicesResult.Errors);
                     return;
                 }
 
                 // Both parent and complementary services are excluded here, giving priority
                 // parent, then complementary, then last complementary.
                 var serviceIds = coverageServicesToAddOrUpdate.Select(s => s.Service.Id);
-                var lastCompSevices = await lastCompSevicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
+                var lastComplementaryServices = await lastComplementaryServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
-                coverageServicesToAddOrUpdate.AddRange(GetCoveragePlanServiceEntity(coveragePlan, coveragePlan.LastComplementaryCoveragePlan, lastCompSevices));
+                coverageServicesToAddOrUpdate.AddRange(GetCoveragePlanServiceEntity(coveragePlan, coveragePlan.LastComplementaryCoveragePlan, lastComplementaryServices));
             }
 
             servicesToAddOrUpdate.AddRange(coverageServicesToAddOrUpdate);
@@ -216,9 +216,9 @@ public class MainPriceListServicesUploadedEventHandler(ICoveragePlanServiceManag
     /// </summary>
     private List<CoveragePlanServiceEntity> GetCoveragePlanServiceEntity(CoveragePlanEntity coveragePlan, CoveragePlanPriceListValueObject priceList, IReadOnlyCollection<MainPriceListServiceEntity> services)
     {
-        var result = services.Select(s =>
+        return services.Select(s =>
         {
-            (decimal patientPrice, decimal coveragePrice, decimal originalServicePrice, decimal coveragePercentage) = CalCulateServicePrices(s.ServicePrice, priceList.DiscountPercentage, priceList.CoveragePercentage);
+            (decimal patientPrice, decimal coveragePrice, decimal discountedServicePrice, decimal patientPercentage) = CalculateServicePrices(s.ServicePrice, priceList.DiscountPercentage, priceList.CoveragePercentage);
             return CoveragePlanServiceEntity.Create(s.ToCreateCoveragePlanServiceArgs(GuidGenerator.Create(), new CoveragePlanMainPriceListValueObjectArgs
             {
                 Id = priceList.PriceListId,
@@ -232,24 +232,20 @@ public class MainPriceListServicesUploadedEventHandler(ICoveragePlanServiceManag
                 Code = coveragePlan.Code,
                 Name = coveragePlan.Name,
                 LockSynchronization = coveragePlan.LockSynchronization,
-            }, patientPrice, coveragePrice, originalServicePrice, coveragePercentage, priceList.CoveragePercentage));
+            }, patientPrice, coveragePrice, discountedServicePrice, patientPercentage, priceList.CoveragePercentage));
         }).ToList();
-
-        return result;
     }
 
-    private (decimal PatientPrice, decimal CoveragePrice, decimal OriginalServicePrice, decimal CoveragePercentage) CalCulateServicePrices(decimal originalServicePrice, decimal discountPercentage, decimal coveragePercentage)
+    private (decimal PatientPrice, decimal CoveragePrice, decimal DiscountedServicePrice, decimal PatientPercentage) CalculateServicePrices(decimal originalServicePrice, decimal discountPercentage, decimal coveragePercentage)
     {
-        // Worked example: price 200, discount 10, coverage 80 gives patientPrice 180, patient
+        // Worked example: price 200, discount 10, coverage 80 gives discountedServicePrice 180, patient
         // share 180 * 0.20 = 36, coverage share 180 * 0.80 = 144.
-        var patientPrice = originalServicePrice * (1 - (discountPercentage / 100));
-        var coveragePlanPercentage = (100 - coveragePercentage);
-        var patientPriceBasedOnCoverage = patientPrice * (coveragePlanPercentage / 100);
-        var coveragePlan = patientPrice * (coveragePercentage / 100);
+        var discountedServicePrice = originalServicePrice * (1 - (discountPercentage / 100));
+        var patientPercentage = (100 - coveragePercentage);
+        var patientPrice = discountedServicePrice * (patientPercentage / 100);
+        var coveragePrice = discountedServicePrice * (coveragePercentage / 100);
 
-        // The discounted price is returned as OriginalServicePrice, and the patient's share (100 -
-        // coverage) as CoveragePercentage, so the tuple names do not match what each slot holds.
-        return (patientPriceBasedOnCoverage, coveragePlan, patientPrice, coveragePlanPercentage);
+        return (patientPrice, coveragePrice, discountedServicePrice, patientPercentage);
     }
 
     /// <summary>
