@@ -54,7 +54,7 @@ public class MainPriceListServiceAddedLocalEventHandler: LocalEventHandlerBase<M
                  || (x.ComplementaryCoveragePlan != null && x.ComplementaryCoveragePlan.PriceListId == eventData.MainPriceListId) || (x.LastComplementaryCoveragePlan != null && x.LastComplementaryCoveragePlan.PriceListId == eventData.MainPriceListId))
                 && !x.LockSynchronization)
             .ToList();
-        var CoveragePlanServiceArgs = new List<CreateCoveragePlanServiceArgs>();
+        var coveragePlanServiceArgs = new List<CreateCoveragePlanServiceArgs>();
 
         foreach (var coveragePlan in coveragePlans)
         {
@@ -81,12 +81,12 @@ public class MainPriceListServiceAddedLocalEventHandler: LocalEventHandlerBase<M
                 RefundablePercentage = 100
             };
 
-            CoveragePlanServiceArgs.Add(arg);
+            coveragePlanServiceArgs.Add(arg);
         }
 
         // Called even when no plans matched, with an empty list; failures are not logged or
         // thrown.
-        var result = await CoveragePlanServiceManager.AddPriceListServiceAsync(CoveragePlanServiceArgs);
+        var result = await CoveragePlanServiceManager.AddPriceListServiceAsync(coveragePlanServiceArgs);
         if (result.IsSuccess)
             Logger.LogInformation("Coverage Plan Price List Service  Added {service}",
                 "MainPriceListServiceAddedLocalEventHandler");
@@ -114,10 +114,10 @@ public class MainPriceListServiceAddedLocalEventHandler: LocalEventHandlerBase<M
     /// Checks parent, then complementary, then last complementary, and returns the first with the
     /// given price list; null slots are skipped, and null if none match.
     /// </summary>
-    private CoveragePlanPriceListValueObject GetPriceList(CoveragePlanEntity entity, Guid pricePlanId)
+    private CoveragePlanPriceListValueObject GetPriceList(CoveragePlanEntity entity, Guid priceListId)
     {
         return new[] { entity.ParentCoveragePlan, entity.ComplementaryCoveragePlan, entity.LastComplementaryCoveragePlan }
-            .FirstOrDefault(plan => plan?.PriceListId == pricePlanId);
+            .FirstOrDefault(plan => plan?.PriceListId == priceListId);
     }
 
     /// <summary>
