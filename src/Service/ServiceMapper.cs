@@ -47,10 +47,9 @@ namespace gardenor.lims.adminpanel.Service {
         }
 
         /// <summary>
-        /// Despite the name, this builds UpdateServiceArgs; null Questions or ChildServices stay
-        /// null instead of becoming empty lists.
+        /// Null Questions or ChildServices stay null instead of becoming empty lists.
         /// </summary>
-        public static UpdateServiceArgs ToCreateUpdateServiceArgs(this CreateUpdateServiceDto source) {
+        public static UpdateServiceArgs ToUpdateServiceArgs(this CreateUpdateServiceDto source) {
             return new UpdateServiceArgs() {
                 Code = source.Code,
                 HISCode = source.HISCode,
@@ -118,7 +117,7 @@ source.QuestionName)
         /// Turns a service into a child-service entry, taking its Id as ServiceId and its Name as
         /// ServiceName.
         /// </summary>
-        public static CreateUpdateServiceChildServiceDto GetAnalysisArgs(this ServiceDto source) {
+        public static CreateUpdateServiceChildServiceDto ToCreateUpdateServiceChildServiceDto(this ServiceDto source) {
             return new CreateUpdateServiceChildServiceDto {
                 ServiceId = source.Id,
                 ServiceName = source.Name,

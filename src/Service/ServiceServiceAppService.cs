@@ -85,9 +85,9 @@ namespace gardenor.lims.adminpanel.Service
             var items = (await ServiceManager.GetQueryableAsync())
                                                     .Select(t => new SelectTwoDto<Guid>(t.Id) { Text = t.Name });
 
-            var butchedList = await items.ToListAsync();
+            var services = await items.ToListAsync();
 
-            return Result.Ok(butchedList).ToResultDto();
+            return Result.Ok(services).ToResultDto();
         }
 
         public async Task<ResultDto<PagedResultSelectDto<SelectTwoDto<Guid>>>> GetNotProfileServicesForAutoCompleteAsync(string term)
@@ -139,18 +139,18 @@ namespace gardenor.lims.adminpanel.Service
             };
 
             var serviceEntity = ServiceEntity.Create(createArgs);
-            var _ = await ServiceManager.CreateAsync(serviceEntity);
-            if (_.IsFailed)
+            var createResult = await ServiceManager.CreateAsync(serviceEntity);
+            if (createResult.IsFailed)
             {
-                return Result.Fail<ServiceDto>(_.Errors).ToResultDto();
+                return Result.Fail<ServiceDto>(createResult.Errors).ToResultDto();
             }
             // Only non-External services are mirrored in the lab analysis system; External ones
             // stop after the local create.
             if (input.ServiceType != ServiceTypeEnum.External)
             {
-                // The branches look swapped against their names: a migrator create assumes the
-                // analysis already exists and only adds a mapping keyed by the numeric Code, while
-                // a normal create adds a new analysis through HandleMigratorMappingAsync.
+                // A migrator create assumes the analysis already exists and only adds a mapping
+                // keyed by the numeric Code, while a normal create adds a new analysis through
+                // CreateGlabAnalysisAsync.
                 if (isMigrator)
                 {
                     var mappingResult = await HandleExternalServiceMappingAsync(serviceEntity);
@@ -161,7 +161,7 @@ namespace gardenor.lims.adminpanel.Service
                 }
                 else
                 {
-                    var mapResult = await HandleMigratorMappingAsync(serviceEntity, input);
+                    var mapResult = await CreateGlabAnalysisAsync(serviceEntity, input);
                     if (mapResult.IsFailed)
                         return await RollbackAndFail<ServiceDto>(mapResult.Errors);
                 }
@@ -170,17 +170,17 @@ namespace gardenor.lims.adminpanel.Service
             // serviceEntity may have been given a new Code by AssignGlabAnalysisCode after
             // ServiceManager.CreateAsync returned, so the returned DTO reflects the value from
             // that call rather than any later change.
-            return Result.Ok(ServiceMapper.ToServiceDto(_.ValueOrDefault)).ToResultDto();
+            return Result.Ok(ServiceMapper.ToServiceDto(createResult.ValueOrDefault)).ToResultDto();
         }
 
         public async Task<ResultDto<ServiceDto>> UpdateAsync(Guid id, CreateUpdateServiceDto input)
         {
             var serviceEntity = (await ServiceManager.GetAsync(id)).Value;
-            var _ = await ServiceManager.UpdateAsync(serviceEntity, ServiceMapper.ToCreateUpdateServiceArgs(input));
+            var updateResult = await ServiceManager.UpdateAsync(serviceEntity, ServiceMapper.ToUpdateServiceArgs(input));
 
             // GetAsync's Value is used without checking the result, so an unknown id is not turned
             // into a failure result here.
-            if (_.IsFailed) return Result.Fail<ServiceDto>(_.Errors).ToResultDto();
+            if (updateResult.IsFailed) return Result.Fail<ServiceDto>(updateResult.Errors).ToResultDto();
 
             if (input.ServiceType != ServiceTypeEnum.External)
             {
@@ -230,7 +230,7 @@ namespace gardenor.lims.adminpanel.Service
                 }
             }
 
-            return Result.Ok(ServiceMapper.ToServiceDto(_.ValueOrDefault)).ToResultDto();
+            return Result.Ok(ServiceMapper.ToServiceDto(updateResult.ValueOrDefault)).ToResultDto();
         }
 
         public async Task<ResultDto> DeleteAsync(Guid id)
@@ -304,7 +304,7 @@ namespace gardenor.lims.adminpanel.Service
             return Result.Ok(parentServiceIds).ToResultDto();
         }
 
-        private async Task<ResultDto> HandleMigratorMappingAsync(ServiceEntity serviceEntity, CreateUpdateServiceDto input)
+        private async Task<ResultDto> CreateGlabAnalysisAsync(ServiceEntity serviceEntity, CreateUpdateServiceDto input)
         {
             var aclService = LazyServiceProvider.LazyGetRequiredService<IAntiCorruptionServiceService>();
 

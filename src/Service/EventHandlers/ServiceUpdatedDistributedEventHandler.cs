@@ -68,7 +68,7 @@ public class ServiceUpdatedDistributedEventHandler :
             foreach (var code in eventData.ChildAnalyses)
             {
                 if ((await ServiceManager.GetByCodeAsync(code.ToString())).Value is { } serviceEntity)
-                    childServices.Add(ServiceMapper.GetAnalysisArgs(serviceEntity.ToServiceDto()));
+                    childServices.Add(ServiceMapper.ToCreateUpdateServiceChildServiceDto(serviceEntity.ToServiceDto()));
             }
         }
 
