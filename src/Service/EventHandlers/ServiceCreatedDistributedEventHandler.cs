@@ -45,20 +45,20 @@ public class ServiceCreatedDistributedEventHandler
     {
         // The analysis id, turned to a string, is the service code used for lookups and for the
         // created record.
-        var serviceIsExit = await ServiceManager.GetByCodeAsync(eventData.AnalysisId.ToString());
-        var mainPriceList = await MainPriceListAppService.GetMainPriceListByNameAsync("System Default");
-        var coveragePlan = await CoveragePlanAppService.GetCoveragePlanByNameAsync("System Default");
-        var service = serviceIsExit.Value;
-        var mainPriceListResult = mainPriceList.Value;
-        var coveragePlanResult = coveragePlan.Value;
+        var existingServiceResult = await ServiceManager.GetByCodeAsync(eventData.AnalysisId.ToString());
+        var mainPriceListResult = await MainPriceListAppService.GetMainPriceListByNameAsync("System Default");
+        var coveragePlanResult = await CoveragePlanAppService.GetCoveragePlanByNameAsync("System Default");
+        var service = existingServiceResult.Value;
+        var mainPriceList = mainPriceListResult.Value;
+        var coveragePlan = coveragePlanResult.Value;
         // A service that already exists stops the handler in the same way as a missing default
         // price list or coverage plan; all three cases only log and return.
-        if (service != null || mainPriceListResult == null || coveragePlanResult == null)
+        if (service != null || mainPriceList == null || coveragePlan == null)
         {
             Logger.LogError("Required data missing. Service: {serviceOk}, PriceList: {priceListOk}, CoveragePlan: {coverageOk}",
                 service,
-                mainPriceListResult,
-                coveragePlanResult);
+                mainPriceList,
+                coveragePlan);
             return;
         }
         
@@ -87,7 +87,7 @@ public class ServiceCreatedDistributedEventHandler
         // inside this handler's unit of work. The analysis already exists in GLAB, so the migrator
         // mode only maps it, keeping its id as the code.
         var serviceCreateResult = await CoveragePlanServiceAppService
-            .CreateServiceWithMainPriceListAndCoveragePlanAsync(createUpdateServiceDto,mainPriceListResult.Id, coveragePlanResult.Id, isMigrator: true);
+            .CreateServiceWithMainPriceListAndCoveragePlanAsync(createUpdateServiceDto,mainPriceList.Id, coveragePlan.Id, isMigrator: true);
 
         // A failed result is only logged; the event is not retried from here.
         if (serviceCreateResult.IsSuccess)
