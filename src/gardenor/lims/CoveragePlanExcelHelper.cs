@@ -68,9 +68,9 @@ public static class CoveragePlanExcelHelper
         }
     }
 
-    private static void CreateHeaderRow(PropertyInfo[] properties, IStringLocalizer localizer, ISheet sheet1)
+    private static void CreateHeaderRow(PropertyInfo[] properties, IStringLocalizer localizer, ISheet sheet)
     {
-        var headerRow = sheet1.CreateRow(0);
+        var headerRow = sheet.CreateRow(0);
         for (int i = 0; i < properties.Length; i++)
         {
             var cell = headerRow.CreateCell(i);
@@ -80,13 +80,13 @@ public static class CoveragePlanExcelHelper
         }
     }
 
-    private static void CreateDataRows<T>(IReadOnlyList<T> data, PropertyInfo[] properties, int start, int end, ISheet sheet1, int chunkSize)
+    private static void CreateDataRows<T>(IReadOnlyList<T> data, PropertyInfo[] properties, int start, int end, ISheet sheet, int chunkSize)
     {
         for (int rowIndex = start; rowIndex < end; rowIndex++)
         {
             // Row 0 holds the header, so the data row index restarts at 1 on each sheet. For
             // example, item 50000 lands in row 1 of the second sheet.
-            var dataRow = sheet1.CreateRow((rowIndex % chunkSize) + 1);
+            var dataRow = sheet.CreateRow((rowIndex % chunkSize) + 1);
             CreateDataCells(data, properties, rowIndex, dataRow);
         }
     }
@@ -134,7 +134,7 @@ public static class CoveragePlanExcelHelper
 
         // The last 1-based Excel row of the Services sheet: the header plus one row per service.
         // With 3 services the lookup range is A1:B4.
-        var serviceColumnBReferences = services.Count + 1;
+        var servicesLastRow = services.Count + 1;
 
         var serviceNames = services.Select(x => x.ServiceName).ToArray();
 
@@ -148,7 +148,7 @@ public static class CoveragePlanExcelHelper
 
         foreach (var item in mainPriceListData)
         {
-            WriteMainPriceListDataRow(mainPriceListSheet, mainPriceListSheetRowIndex++, item, serviceColumnBReferences, errorStyle);
+            WriteMainPriceListDataRow(mainPriceListSheet, mainPriceListSheetRowIndex++, item, servicesLastRow, errorStyle);
         }
 
         // Column D holds the looked-up ServiceId, which is used when the file is read back, so it
@@ -171,7 +171,7 @@ public static class CoveragePlanExcelHelper
             var dataRow = mainPriceListSheet.CreateRow(rowIndex);
 
             dataRow.CreateCell(3)
-                .SetCellFormula($"VLOOKUP(B{rowIndex + 1},'Services'!A1:B{serviceColumnBReferences},2,0)");
+                .SetCellFormula($"VLOOKUP(B{rowIndex + 1},'Services'!A1:B{servicesLastRow},2,0)");
 
             ApplyErrorConditionalFormattingToColumnB(mainPriceListSheet, rowIndex, 1, 3, errorStyle);
         }
@@ -198,16 +198,14 @@ public static class CoveragePlanExcelHelper
         headerRow.CreateCell(1).SetCellValue(localizer["ServiceId"]);
     }
 
-    private static void WriteMainPriceListDataRow(ISheet sheet, int rowIndex, MainPriceListServiceDto item, int servicesCount, ICellStyle errorStyle)
+    private static void WriteMainPriceListDataRow(ISheet sheet, int rowIndex, MainPriceListServiceDto item, int servicesLastRow, ICellStyle errorStyle)
     {
         var row = sheet.CreateRow(rowIndex);
         row.CreateCell(0).SetCellValue(item.MainPriceListName);
         row.CreateCell(1).SetCellValue(item.ServiceName);
         row.CreateCell(2).SetCellValue((double)item.ServicePrice);
         var vlookupCell = row.CreateCell(3);
-        // servicesCount here is the last Services row number passed in as
-        // serviceColumnBReferences, not the service count.
-        vlookupCell.SetCellFormula($"VLOOKUP(B{rowIndex + 1},'Services'!A1:B{servicesCount},2,0)");
+        vlookupCell.SetCellFormula($"VLOOKUP(B{rowIndex + 1},'Services'!A1:B{servicesLastRow},2,0)");
 
         ApplyErrorConditionalFormattingToColumnB(sheet, rowIndex, 1, 3, errorStyle);
     }
@@ -234,13 +232,13 @@ public static class CoveragePlanExcelHelper
 
         IPatternFormatting patternFormatting = rule.CreatePatternFormatting();
 
-        var ByteValue1 = BitConverter.GetBytes(255 & 0xFF);
+        var redBytes = BitConverter.GetBytes(255 & 0xFF);
 
-        var ByteValue2 = BitConverter.GetBytes(189 & 0xFF);
+        var greenBytes = BitConverter.GetBytes(189 & 0xFF);
 
-        var ByteValue3 = BitConverter.GetBytes(192 & 0xFF);
+        var blueBytes = BitConverter.GetBytes(192 & 0xFF);
 
-        patternFormatting.FillBackgroundColorColor = new XSSFColor(new byte[] { ByteValue1[0], ByteValue2[0], ByteValue3[0] });
+        patternFormatting.FillBackgroundColorColor = new XSSFColor(new byte[] { redBytes[0], greenBytes[0], blueBytes[0] });
         patternFormatting.FillPattern = FillPattern.SolidForeground;
 
         IBorderFormatting borderFormatting = rule.CreateBorderFormatting();
@@ -280,7 +278,7 @@ public static class CoveragePlanExcelHelper
 
         var headerRow = sheet.GetRow(headerRowIndex);
 
-        var header = headerRow.LastCellNum;
+        var columnCount = headerRow.LastCellNum;
         var rowCount = sheet.LastRowNum;
 
         var parsedData = new List<Dictionary<string, object>>();
@@ -297,7 +295,7 @@ public static class CoveragePlanExcelHelper
             var dict = new Dictionary<string, object>();
             // LastCellNum is one past the last cell. Cells with equal or empty headers overwrite
             // each other, and the last one wins.
-            for (var colIndex = 0; colIndex < header; colIndex++)
+            for (var colIndex = 0; colIndex < columnCount; colIndex++)
             {
                 var cell = row.GetCell(colIndex);
                 var cellValue = GetCellValue(cell, workbook) ?? "";
@@ -327,7 +325,7 @@ public static class CoveragePlanExcelHelper
 
         var headerRow = sheet.GetRow(headerRowIndex);
 
-        var header = headerRow.LastCellNum;
+        var columnCount = headerRow.LastCellNum;
         var rowCount = sheet.LastRowNum;
 
         var parsedData = new List<Dictionary<string, object>>();
@@ -343,7 +341,7 @@ public static class CoveragePlanExcelHelper
 
             var dict = new Dictionary<string, object>();
 
-            for (var colIndex = 0; colIndex < header; colIndex++)
+            for (var colIndex = 0; colIndex < columnCount; colIndex++)
             {
                 if (sheet.IsColumnHidden(colIndex)) sheet.SetColumnHidden(colIndex, false);
                 var cell = row.GetCell(colIndex);
