@@ -27,7 +27,6 @@ public static class CoveragePlanExcelHelper
     /// </summary>
     public static void ExportListToExcel<T>(this IReadOnlyList<T> data, IStringLocalizer localizer, string filePath, IEnumerable<string>? ignoredColumns = null)
     {
-        var memoryStream = new MemoryStream();
         ignoredColumns ??= Enumerable.Empty<string>();
         // Get properties of the DTO class excluding ignored columns
         var properties = typeof(T).GetProperties().Where(p => !ignoredColumns.Contains(p.Name)).ToArray();
