@@ -355,8 +355,8 @@ public class InsuranceProviderAppService(
     public async Task<ResultDto<List<SelectTwoDto<Guid>>>>
         GetInsuranceProvidersSelectTwoListAsync()
     {
-        var filteredQuery = await InsuranceProviderManager.GetQueryableAsync();
-        var result = await filteredQuery.Select(t => new SelectTwoDto<Guid>
+        var query = await InsuranceProviderManager.GetQueryableAsync();
+        var result = await query.Select(t => new SelectTwoDto<Guid>
         {
             Id = t.Id,
             Text = t.Name
@@ -418,7 +418,7 @@ public class InsuranceProviderAppService(
                 }
 
                 // Validate contract dates
-                var contractDatesResult = ValidateContractDatesFoUpdate(input);
+                var contractDatesResult = ValidateContractDatesForUpdate(input);
                 if (contractDatesResult.IsFailed)
                 {
                     Logger.LogCritical("Contract Expire Date is Less than Start Date");
@@ -888,10 +888,10 @@ public class InsuranceProviderAppService(
 
                 if (codeIsNotUnique || userWithCodeUserName is not null)
                 {
-                    var rnd = new Random();
+                    var random = new Random();
 
                     const char codePrefix = 'I';
-                    var randomNumber = rnd.Next(99, 999);
+                    var randomNumber = random.Next(99, 999);
                     var code = $"{codePrefix}{entity.Code}_{randomNumber}";
                     entity = (await InsuranceProviderManager.UpdateCodeAsync(entity, code))
                         .Value;
@@ -962,7 +962,7 @@ public class InsuranceProviderAppService(
         }
 
         await IdentityOptions.SetAsync();
-        var Team = new IdentityUser(
+        var newUser = new IdentityUser(
             GuidGenerator.Create(),
             string.IsNullOrWhiteSpace(input.PortalLoginUserName)
                 ? entity.Code
@@ -978,13 +978,13 @@ public class InsuranceProviderAppService(
         if (!string.IsNullOrWhiteSpace(input.PhoneNumber) &&
             input.PhoneNumber != string.Empty)
         {
-            Team.SetPhoneNumber(input.PhoneNumber, true);
+            newUser.SetPhoneNumber(input.PhoneNumber, true);
         }
 
-        Team.SetIsActive(entity.IsActive);
+        newUser.SetIsActive(entity.IsActive);
 
         var userResult = await IdentityUserManager.CreateAsync(
-            Team,
+            newUser,
             entity.PortalLoginPassword ?? string.Empty);
 
         if (!userResult.Succeeded)
@@ -994,7 +994,7 @@ public class InsuranceProviderAppService(
                 .ToResultDto();
         }
 
-        var result = await IdentityUserManager.AddToRoleAsync(Team, role.Name);
+        var result = await IdentityUserManager.AddToRoleAsync(newUser, role.Name);
         if (!result.Succeeded)
         {
             return Result.Fail<IdentityUser>(
@@ -1002,7 +1002,7 @@ public class InsuranceProviderAppService(
                 .ToResultDto();
         }
 
-        return Result.Ok(Team)
+        return Result.Ok(newUser)
             .ToResultDto();
     }
 
@@ -1044,14 +1044,14 @@ public class InsuranceProviderAppService(
                         $"Username: {input.PortalLoginUserName}"]).ToResultDto();
                 }
 
-                var changeuserNameResult =
+                var changeUserNameResult =
                     await IdentityUserManager.SetUserNameAsync(user,
                         input.PortalLoginUserName);
 
-                if (!changeuserNameResult.Succeeded)
+                if (!changeUserNameResult.Succeeded)
                     return Result
                         .Fail<IdentityUser>(
-                            changeuserNameResult.Errors.Select(x => x.Description)
+                            changeUserNameResult.Errors.Select(x => x.Description)
                                 .JoinAsString(","))
                         .ToResultDto();
             }
@@ -1116,7 +1116,7 @@ public class InsuranceProviderAppService(
         return Result.Ok();
     }
 
-    private Result ValidateContractDatesFoUpdate(UpdateInsuranceProviderDto input)
+    private Result ValidateContractDatesForUpdate(UpdateInsuranceProviderDto input)
     {
         if (!input.IsActive)
             return Result.Ok();
