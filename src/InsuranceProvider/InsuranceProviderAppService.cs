@@ -101,11 +101,11 @@ public class InsuranceProviderAppService(
     public async Task<ResultDto<InsuranceProviderDto>> GetByUserIdAsync(Guid id)
     {
         Logger.LogDebug($"Attempting to retrieve insuranceProvider with UserId: {id}");
-        // Step 1: Get the queryable and filter by UserId
+        // Get the queryable and filter by UserId
         var entity = await (await InsuranceProviderManager.GetQueryableAsync())
             .FirstOrDefaultAsync(x => x.UserId == id);
 
-        // Step 2: Handle entity not found scenario
+        // Handle entity not found scenario
         if (entity == null)
         {
             Logger.LogInformation($"InsuranceProvider not found for UserId: {id}");
@@ -116,7 +116,7 @@ public class InsuranceProviderAppService(
         }
 
         Logger.LogDebug($"Successfully retrieved insuranceProvider for UserId: {id}");
-        // Step 3: Return the found entity
+        // Return the found entity
         return Result
             .Ok(InsuranceProviderMapper.ToInsuranceProviderDto(entity))
             .ToResultDto();
@@ -372,10 +372,10 @@ public class InsuranceProviderAppService(
     public async Task<ResultDto<UpdateInsuranceProviderDto>> GetInsuranceProviderForUpdateAsync(
         Guid id)
     {
-        // Step 1: Attempt to Get the Entity
+        // Attempt to Get the Entity
         var entity = await InsuranceProviderManager.GetAsync(id);
 
-        // Step 2: Handle entity not found scenario
+        // Handle entity not found scenario
         if (entity.IsFailed)
             return Result
                 .Fail<UpdateInsuranceProviderDto>(entity.Errors)
