@@ -85,12 +85,11 @@ public class InsuranceProviderAppService(
         filteredQuery = filteredQuery.ApplySorting(input.Sorting);
         filteredQuery = filteredQuery.ApplyPaging(input.SkipCount, input.MaxResultCount);
         var entities = await AsyncExecuter.ToListAsync(filteredQuery);
-        var dtos = Result.Ok(new PagedResultDto<InsuranceProviderDto>
+        return Result.Ok(new PagedResultDto<InsuranceProviderDto>
         {
             Items = entities.Select(x => InsuranceProviderMapper.ToInsuranceProviderDto(x)).ToList(),
             TotalCount = totalCount
         }).ToResultDto();
-        return dtos;
     }
 
     /// <summary>
@@ -344,12 +343,11 @@ public class InsuranceProviderAppService(
                 Text = x.Name
             })
             .ToList();
-        var selectTwoResult = Result.Ok(new PagedResultSelectDto<SelectTwoDto<Guid>>
+        return Result.Ok(new PagedResultSelectDto<SelectTwoDto<Guid>>
         {
             Results = dtos,
             TotalCount = dtos.Count
         }).ToResultDto();
-        return selectTwoResult;
     }
 
     public async Task<ResultDto<List<SelectTwoDto<Guid>>>>
@@ -1235,12 +1233,10 @@ public class InsuranceProviderAppService(
        filteredQuery = filteredQuery.ApplySorting(input.Sorting);
        filteredQuery = filteredQuery.ApplyPaging(input.SkipCount, input.MaxResultCount);
        var entities = await AsyncExecuter.ToListAsync(filteredQuery);
-       var dtos = Result.Ok(new PagedResultDto<InsuranceProviderLogDto>
+       return Result.Ok(new PagedResultDto<InsuranceProviderLogDto>
        {
            Items = entities.Select(x => InsuranceProviderMapper.ToInsuranceProviderLogDto(x)).ToList(),
            TotalCount = totalCount
        }).ToResultDto();
-
-       return dtos;
    }
 }
