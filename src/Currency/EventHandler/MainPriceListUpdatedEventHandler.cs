@@ -38,11 +38,11 @@ namespace gardenor.lims.adminpanel.Currency.EventHandler
         protected override Dictionary<string, string> GetScopeInformation(CurrencyUpdatedEto eventData)
         {
 
-            var res = base.GetScopeInformation(eventData);
-            res.Add("TenantId", eventData.TenantId.ToString());
-            res.Add("CurrencyId", eventData.CurrencyId.ToString());
+            var data = base.GetScopeInformation(eventData);
+            data.Add("TenantId", eventData.TenantId.ToString());
+            data.Add("CurrencyId", eventData.CurrencyId.ToString());
 
-            return res;
+            return data;
         }
     }
 }

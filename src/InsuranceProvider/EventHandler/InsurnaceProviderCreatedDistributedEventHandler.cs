@@ -105,10 +105,10 @@ public class InsurnaceProviderCreatedDistributedEventHandler : DistributedEventH
     /// </summary>
     protected override Dictionary<string, string> GetScopeInformation(InsuranceProviderCreatedEto eventData)
     {
-        Dictionary<string, string> retValue = base.GetScopeInformation(eventData);
-        retValue.Add("TenantName", eventData.TenantName);
-        retValue.Add("InsuranceProviderCode", eventData.Code);
-        return retValue;
+        Dictionary<string, string> data = base.GetScopeInformation(eventData);
+        data.Add("TenantName", eventData.TenantName);
+        data.Add("InsuranceProviderCode", eventData.Code);
+        return data;
 
     }
 
