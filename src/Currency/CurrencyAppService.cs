@@ -63,14 +63,14 @@ public class CurrencyAppService : ApplicationService, ICurrencyAppService
     {
         // The count is taken from the filtered query before sorting and paging, so TotalCount
         // covers every matching row and not just the returned page.
-        var historyQuery = await CurrencyManager.CreateFilteredQuery(input.ToCurrencyCreateFilteredQueryArgs());
+        var currencyQuery = await CurrencyManager.CreateFilteredQuery(input.ToCurrencyCreateFilteredQueryArgs());
 
-        var totalCount = await AsyncExecuter.CountAsync(historyQuery.Value);
+        var totalCount = await AsyncExecuter.CountAsync(currencyQuery.Value);
 
-        historyQuery = Result.Ok(historyQuery.Value.ApplySorting(input.Sorting));
+        currencyQuery = Result.Ok(currencyQuery.Value.ApplySorting(input.Sorting));
 
-        historyQuery = Result.Ok(historyQuery.Value.ApplyPaging(input.SkipCount, input.MaxResultCount));
-        var entities = await AsyncExecuter.ToListAsync(historyQuery.Value);
+        currencyQuery = Result.Ok(currencyQuery.Value.ApplyPaging(input.SkipCount, input.MaxResultCount));
+        var entities = await AsyncExecuter.ToListAsync(currencyQuery.Value);
         var dtos = new PagedResultDto<CurrencyDto>
         {
             Items = entities!.Select(x => x.ToCurrencyDto()).ToList(),
@@ -85,14 +85,14 @@ public class CurrencyAppService : ApplicationService, ICurrencyAppService
 
         // Returns every currency as an id/name pair with no filter or paging, including inactive
         // ones.
-        var historyQuery = await CurrencyManager.GetQueryableAsync();
+        var currencyQuery = await CurrencyManager.GetQueryableAsync();
 
-        var entities = await historyQuery
+        var items = await currencyQuery
                .Select(c => new SelectTwoDto<Guid>(c.Id) { Text = c.Name })
                .ToListAsync();
 
 
-        return Result.Ok(entities).ToResultDto();
+        return Result.Ok(items).ToResultDto();
 
     }
     public async Task<ResultDto<CurrencyDto>> CreateAsync(CreateUpdateCurrencyDto input)
