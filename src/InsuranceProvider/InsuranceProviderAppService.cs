@@ -85,12 +85,11 @@ public class InsuranceProviderAppService(
         filteredQuery = filteredQuery.ApplySorting(input.Sorting);
         filteredQuery = filteredQuery.ApplyPaging(input.SkipCount, input.MaxResultCount);
         var entities = await AsyncExecuter.ToListAsync(filteredQuery);
-        var dtos = Result.Ok(new PagedResultDto<InsuranceProviderDto>
+        return Result.Ok(new PagedResultDto<InsuranceProviderDto>
         {
             Items = entities.Select(x => InsuranceProviderMapper.ToInsuranceProviderDto(x)).ToList(),
             TotalCount = totalCount
         }).ToResultDto();
-        return dtos;
     }
 
     /// <summary>
@@ -101,11 +100,11 @@ public class InsuranceProviderAppService(
     public async Task<ResultDto<InsuranceProviderDto>> GetByUserIdAsync(Guid id)
     {
         Logger.LogDebug($"Attempting to retrieve insuranceProvider with UserId: {id}");
-        // Step 1: Get the queryable and filter by UserId
+        // Get the queryable and filter by UserId
         var entity = await (await InsuranceProviderManager.GetQueryableAsync())
             .FirstOrDefaultAsync(x => x.UserId == id);
 
-        // Step 2: Handle entity not found scenario
+        // Handle entity not found scenario
         if (entity == null)
         {
             Logger.LogInformation($"InsuranceProvider not found for UserId: {id}");
@@ -116,7 +115,7 @@ public class InsuranceProviderAppService(
         }
 
         Logger.LogDebug($"Successfully retrieved insuranceProvider for UserId: {id}");
-        // Step 3: Return the found entity
+        // Return the found entity
         return Result
             .Ok(InsuranceProviderMapper.ToInsuranceProviderDto(entity))
             .ToResultDto();
@@ -344,19 +343,18 @@ public class InsuranceProviderAppService(
                 Text = x.Name
             })
             .ToList();
-        var selectTwoResult = Result.Ok(new PagedResultSelectDto<SelectTwoDto<Guid>>
+        return Result.Ok(new PagedResultSelectDto<SelectTwoDto<Guid>>
         {
             Results = dtos,
             TotalCount = dtos.Count
         }).ToResultDto();
-        return selectTwoResult;
     }
 
     public async Task<ResultDto<List<SelectTwoDto<Guid>>>>
         GetInsuranceProvidersSelectTwoListAsync()
     {
-        var filteredQuery = await InsuranceProviderManager.GetQueryableAsync();
-        var result = await filteredQuery.Select(t => new SelectTwoDto<Guid>
+        var query = await InsuranceProviderManager.GetQueryableAsync();
+        var result = await query.Select(t => new SelectTwoDto<Guid>
         {
             Id = t.Id,
             Text = t.Name
@@ -372,10 +370,10 @@ public class InsuranceProviderAppService(
     public async Task<ResultDto<UpdateInsuranceProviderDto>> GetInsuranceProviderForUpdateAsync(
         Guid id)
     {
-        // Step 1: Attempt to Get the Entity
+        // Attempt to Get the Entity
         var entity = await InsuranceProviderManager.GetAsync(id);
 
-        // Step 2: Handle entity not found scenario
+        // Handle entity not found scenario
         if (entity.IsFailed)
             return Result
                 .Fail<UpdateInsuranceProviderDto>(entity.Errors)
@@ -418,7 +416,7 @@ public class InsuranceProviderAppService(
                 }
 
                 // Validate contract dates
-                var contractDatesResult = ValidateContractDatesFoUpdate(input);
+                var contractDatesResult = ValidateContractDatesForUpdate(input);
                 if (contractDatesResult.IsFailed)
                 {
                     Logger.LogCritical("Contract Expire Date is Less than Start Date");
@@ -888,10 +886,10 @@ public class InsuranceProviderAppService(
 
                 if (codeIsNotUnique || userWithCodeUserName is not null)
                 {
-                    var rnd = new Random();
+                    var random = new Random();
 
                     const char codePrefix = 'I';
-                    var randomNumber = rnd.Next(99, 999);
+                    var randomNumber = random.Next(99, 999);
                     var code = $"{codePrefix}{entity.Code}_{randomNumber}";
                     entity = (await InsuranceProviderManager.UpdateCodeAsync(entity, code))
                         .Value;
@@ -962,7 +960,7 @@ public class InsuranceProviderAppService(
         }
 
         await IdentityOptions.SetAsync();
-        var Team = new IdentityUser(
+        var newUser = new IdentityUser(
             GuidGenerator.Create(),
             string.IsNullOrWhiteSpace(input.PortalLoginUserName)
                 ? entity.Code
@@ -978,13 +976,13 @@ public class InsuranceProviderAppService(
         if (!string.IsNullOrWhiteSpace(input.PhoneNumber) &&
             input.PhoneNumber != string.Empty)
         {
-            Team.SetPhoneNumber(input.PhoneNumber, true);
+            newUser.SetPhoneNumber(input.PhoneNumber, true);
         }
 
-        Team.SetIsActive(entity.IsActive);
+        newUser.SetIsActive(entity.IsActive);
 
         var userResult = await IdentityUserManager.CreateAsync(
-            Team,
+            newUser,
             entity.PortalLoginPassword ?? string.Empty);
 
         if (!userResult.Succeeded)
@@ -994,7 +992,7 @@ public class InsuranceProviderAppService(
                 .ToResultDto();
         }
 
-        var result = await IdentityUserManager.AddToRoleAsync(Team, role.Name);
+        var result = await IdentityUserManager.AddToRoleAsync(newUser, role.Name);
         if (!result.Succeeded)
         {
             return Result.Fail<IdentityUser>(
@@ -1002,7 +1000,7 @@ public class InsuranceProviderAppService(
                 .ToResultDto();
         }
 
-        return Result.Ok(Team)
+        return Result.Ok(newUser)
             .ToResultDto();
     }
 
@@ -1044,14 +1042,14 @@ public class InsuranceProviderAppService(
                         $"Username: {input.PortalLoginUserName}"]).ToResultDto();
                 }
 
-                var changeuserNameResult =
+                var changeUserNameResult =
                     await IdentityUserManager.SetUserNameAsync(user,
                         input.PortalLoginUserName);
 
-                if (!changeuserNameResult.Succeeded)
+                if (!changeUserNameResult.Succeeded)
                     return Result
                         .Fail<IdentityUser>(
-                            changeuserNameResult.Errors.Select(x => x.Description)
+                            changeUserNameResult.Errors.Select(x => x.Description)
                                 .JoinAsString(","))
                         .ToResultDto();
             }
@@ -1116,7 +1114,7 @@ public class InsuranceProviderAppService(
         return Result.Ok();
     }
 
-    private Result ValidateContractDatesFoUpdate(UpdateInsuranceProviderDto input)
+    private Result ValidateContractDatesForUpdate(UpdateInsuranceProviderDto input)
     {
         if (!input.IsActive)
             return Result.Ok();
@@ -1235,12 +1233,10 @@ public class InsuranceProviderAppService(
        filteredQuery = filteredQuery.ApplySorting(input.Sorting);
        filteredQuery = filteredQuery.ApplyPaging(input.SkipCount, input.MaxResultCount);
        var entities = await AsyncExecuter.ToListAsync(filteredQuery);
-       var dtos = Result.Ok(new PagedResultDto<InsuranceProviderLogDto>
+       return Result.Ok(new PagedResultDto<InsuranceProviderLogDto>
        {
            Items = entities.Select(x => InsuranceProviderMapper.ToInsuranceProviderLogDto(x)).ToList(),
            TotalCount = totalCount
        }).ToResultDto();
-
-       return dtos;
    }
 }
