@@ -218,7 +218,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                 if (createdEntity.IsFailed) return Result.Fail<CoveragePlanDto>(createdEntity.Errors).ToResultDto();
 
                 var coveragePlanServiceCreationResult = await CoveragePlanServiceManager.CreateManyAsync(
-                    priceListDataResult.Value.SerciceList, entity.Id);
+                    priceListDataResult.Value.ServiceList, entity.Id);
 
                 if (coveragePlanServiceCreationResult.IsFailed) return Result.Fail<CoveragePlanDto>(coveragePlanServiceCreationResult.Errors).ToResultDto();
 
@@ -239,7 +239,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
                 // reconcile is false on create because the plan is new remotely, and an empty
                 // service list skips the call entirely.
-                var glabServicesResult = await SyncCoveragePlanServicesToGlabAsync(entity, priceListDataResult.Value.SerciceList, reconcile: false);
+                var glabServicesResult = await SyncCoveragePlanServicesToGlabAsync(entity, priceListDataResult.Value.ServiceList, reconcile: false);
                 if (glabServicesResult.IsFailed)
                 {
                     Logger.LogError("GLAB coverage-plan services sync failed: {Error}",
@@ -287,7 +287,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     coveragePlanEntity = CoveragePlanManager.AddCoveragePlanBranchesList(coveragePlanEntity, coveragePlanBranches).Value;
                 }
                 var action = CoveragePlanServiceAction.None;
-                var servicesTobeUpdated = new List<CoveragePlanServiceEntity>();
+                var servicesToBeUpdated = new List<CoveragePlanServiceEntity>();
                 // The service rows are rebuilt from the price lists (DeleteAdd) unless
                 // synchronization is locked and the same price lists are still referenced. A
                 // locked plan whose list selection changed is rebuilt anyway.
@@ -300,7 +300,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     args.ComplementaryCoveragePlan = priceListDataResult.Value.ComplementaryCoveragePlan;
                     args.LastComplementaryCoveragePlan = priceListDataResult.Value.LastComplementaryCoveragePlan;
                     action = CoveragePlanServiceAction.DeleteAdd;
-                    servicesTobeUpdated.AddRange(priceListDataResult.Value.SerciceList);
+                    servicesToBeUpdated.AddRange(priceListDataResult.Value.ServiceList);
                 }
                 else
                 {
@@ -319,7 +319,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
                     // On a locked, unchanged plan the existing rows are kept. They are only
                     // repriced when a percentage changed on a list that is still referenced.
-                    servicesTobeUpdated.AddRange(await GetUpdatedCurrentPriceListsServicesAsync(coveragePlanEntity, input));
+                    servicesToBeUpdated.AddRange(await GetUpdatedCurrentPriceListsServicesAsync(coveragePlanEntity, input));
                 }
                 // On update the provider comes from the stored entity rather than the input, since
                 // the provider is not taken from the update input.
@@ -334,7 +334,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                 }
                 var entity = await CoveragePlanManager.UpdateAsync(coveragePlanEntity, args);
                 if (entity.IsFailed) return Result.Fail<CoveragePlanDto>(entity.Errors).ToResultDto();
-                var coveragePlanServiceUpdateResult = await CoveragePlanServiceManager.UpdateManyCoveragePlanServicesAsync(entity.Value.Id, servicesTobeUpdated, action);
+                var coveragePlanServiceUpdateResult = await CoveragePlanServiceManager.UpdateManyCoveragePlanServicesAsync(entity.Value.Id, servicesToBeUpdated, action);
                 if (coveragePlanServiceUpdateResult.IsFailed) return Result.Fail<CoveragePlanDto>(coveragePlanServiceUpdateResult.Errors).ToResultDto();
 
                 if (branchesChanged)
@@ -355,11 +355,11 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
                 // The service sync is skipped when no rows were produced. The plan header update
                 // above has already been sent.
-                if (servicesTobeUpdated.Any())
+                if (servicesToBeUpdated.Any())
                 {
                     // reconcile is true on update so the plan id is sent in
                     // ReconcileCoveragePlanIds together with the full current set of upserts.
-                    var glabServicesResult = await SyncCoveragePlanServicesToGlabAsync(entity.Value, servicesTobeUpdated, reconcile: true);
+                    var glabServicesResult = await SyncCoveragePlanServicesToGlabAsync(entity.Value, servicesToBeUpdated, reconcile: true);
                     if (glabServicesResult.IsFailed)
                     {
                         Logger.LogError("GLAB coverage-plan services sync failed: {Error}",
@@ -638,9 +638,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
             // Only services with a HIS code are candidates. A sheet row for a service without one
             // is reported by validation as non-existent.
-            var existingService = (await ServiceManager.GetQueryableAsync()).Where(s => s.HISCode != null);
-            var existingServiceIdsSet = new HashSet<Guid>(existingService.Select(s => s.Id));
-            var existingServiceHisCodesSet = new HashSet<string>(existingService.Select(s => s.HISCode));
+            var existingServices = (await ServiceManager.GetQueryableAsync()).Where(s => s.HISCode != null);
+            var existingServiceIdsSet = new HashSet<Guid>(existingServices.Select(s => s.Id));
+            var existingServiceHisCodesSet = new HashSet<string>(existingServices.Select(s => s.HISCode));
 
             var validationErrors = await ValidateExcelDataAsync(excelSheetData, existingServiceHisCodesSet, existingServiceIdsSet);
 
@@ -673,7 +673,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             var existingCoveragePlanServicesDictionary = await existingCoveragePlanServices.ToDictionaryAsync(cp => cp.Service.Id, cp => cp);
 
             var servicesToAddOrUpdate = new ConcurrentBag<CoveragePlanServiceEntity>();
-            var existingServiceDictionary = await existingService.ToDictionaryAsync(s => s.Id, s => s);
+            var existingServiceDictionary = await existingServices.ToDictionaryAsync(s => s.Id, s => s);
 
             // The rows are processed in parallel, so results are collected in a ConcurrentBag.
             // Each existing row entity is mutated by whichever sheet row carries its service id.
@@ -796,14 +796,14 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             if (input.ParentCoveragePlan is null)
                 return Result.Ok(new CoveragePlanPriceListData());
 
-            var paretPriceList = priceListEntities.FirstOrDefault(x => x.Id == input.ParentCoveragePlan.PriceListId);
-            if (paretPriceList == null) return Result.Fail<CoveragePlanPriceListData>(Localizer["ErrorCode:Adminpanel:414", "MainPriceList", "PriceListId"]);
+            var parentPriceList = priceListEntities.FirstOrDefault(x => x.Id == input.ParentCoveragePlan.PriceListId);
+            if (parentPriceList == null) return Result.Fail<CoveragePlanPriceListData>(Localizer["ErrorCode:Adminpanel:414", "MainPriceList", "PriceListId"]);
 
             // Rows produced from each list carry that list's percentages through
             // ToCreateCoveragePlanPriceListValueObjectArgs.
             CoveragePlanPriceListData result = new()
             {
-                ParentCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(paretPriceList,
+                ParentCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(parentPriceList,
                                                             input.ParentCoveragePlan.CoveragePercentage, input.ParentCoveragePlan.DiscountPercentage)
             };
 
@@ -812,7 +812,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
             if (parentServices.IsFailed) return Result.Fail<CoveragePlanPriceListData>(parentServices.Errors);
 
-            result.SerciceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.ParentCoveragePlan,
+            result.ServiceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.ParentCoveragePlan,
                                             await parentServices.Value.ToListAsync()));
 
             if (input.ComplementaryCoveragePlan is null)
@@ -824,20 +824,20 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             result.ComplementaryCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(
                                             complementaryPriceList, input.ComplementaryCoveragePlan.CoveragePercentage, input.ComplementaryCoveragePlan.DiscountPercentage);
 
-            var compSevicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
+            var compServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
                  new MainPriceListServiceCreateFilteredQueryArgs() { MainPriceListId = input.ComplementaryCoveragePlan.PriceListId });
 
-            if (compSevicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(compSevicesResult.Errors);
+            if (compServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(compServicesResult.Errors);
 
 
-            // This is a deferred projection over SerciceList and is evaluated inside the query
+            // This is a deferred projection over ServiceList and is evaluated inside the query
             // below. It is reassigned at the last-complementary step so that services added by the
             // complementary list are excluded as well.
-            var serrviceIds = result.SerciceList.Select(s => s.Service.Id);
-            var compSevices = await compSevicesResult.Value.Where(s => !serrviceIds.Contains(s.Service.Id)).ToListAsync();
+            var serviceIds = result.ServiceList.Select(s => s.Service.Id);
+            var compServices = await compServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
-            result.SerciceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.ComplementaryCoveragePlan,
-                                                                            compSevices));
+            result.ServiceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.ComplementaryCoveragePlan,
+                                                                            compServices));
 
             if (input.LastComplementaryCoveragePlan is null)
                 return Result.Ok(result);
@@ -848,22 +848,22 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             result.LastComplementaryCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(
                                     lastCompPriceList, input.LastComplementaryCoveragePlan.CoveragePercentage, input.LastComplementaryCoveragePlan.DiscountPercentage);
 
-            var lastCompSevicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
+            var lastCompServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
                  new MainPriceListServiceCreateFilteredQueryArgs() { MainPriceListId = input.LastComplementaryCoveragePlan.PriceListId });
 
-            if (lastCompSevicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(lastCompSevicesResult.Errors);
+            if (lastCompServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(lastCompServicesResult.Errors);
 
-            serrviceIds = result.SerciceList.Select(s => s.Service.Id);
-            var lastCompSevices = await lastCompSevicesResult.Value.Where(s => !serrviceIds.Contains(s.Service.Id)).ToListAsync();
+            serviceIds = result.ServiceList.Select(s => s.Service.Id);
+            var lastCompServices = await lastCompServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
-            result.SerciceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.LastComplementaryCoveragePlan,
-                                                                            lastCompSevices));
+            result.ServiceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.LastComplementaryCoveragePlan,
+                                                                            lastCompServices));
 
             return Result.Ok(result);
         }
 
         // Computes the patient and coverage prices of a service after applying the price list discount and coverage percentage.
-        private (decimal patientPrice, decimal coveragePrice, decimal originalPrice, decimal patientPercentage) CalCulateServicePrices(
+        private (decimal patientPrice, decimal coveragePrice, decimal originalPrice, decimal patientPercentage) CalculateServicePrices(
             decimal originalServicePrice, decimal discountPercentage, decimal coveragePercentage)
         {
             // The discount is applied first and the coverage split is taken from the discounted
@@ -892,7 +892,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             var result = services.Select(s =>
             {
                 var (patientPrice, coveragePrice, originalPrice, patientPercentage) =
-                    CalCulateServicePrices(s.ServicePrice, priceList.DiscountPercentage, priceList.CoveragePercentage);
+                    CalculateServicePrices(s.ServicePrice, priceList.DiscountPercentage, priceList.CoveragePercentage);
 
                 // The plan reference is built per service from the input and the given id, so the
                 // rows can be created before the plan itself is saved.
@@ -936,7 +936,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     s.MainPriceList.SetDiscountPercentage(plan.DiscountPercentage);
 
                     var (patientPrice, coveragePrice, originalPrice, patientPercentage) =
-                        CalCulateServicePrices(listPrice, plan.DiscountPercentage, plan.CoveragePercentage);
+                        CalculateServicePrices(listPrice, plan.DiscountPercentage, plan.CoveragePercentage);
 
                     s.SetPatientPrice(patientPrice);
                     s.SetInsuranceCoveragePrice(coveragePrice);
@@ -969,11 +969,11 @@ namespace gardenor.lims.adminpanel.CoveragePlan
         /// Counts as a change only when a list was added, removed or replaced by another list id.
         /// Percentage-only edits are detected separately by HasCoverageOrDiscountPercentageChanged.
         /// </summary>
-        private bool HasCoveragePlanChanged(CoveragePlanPriceListValueObject plan1, CreateCovergePlanPriceList plan2)
+        private bool HasCoveragePlanChanged(CoveragePlanPriceListValueObject storedPriceList, CreateCovergePlanPriceList inputPriceList)
         {
-            if (plan1 is null && plan2 == null) return false;
-            if (plan1 is null || plan2 == null) return true;
-            return plan1.PriceListId != plan2.PriceListId;
+            if (storedPriceList is null && inputPriceList == null) return false;
+            if (storedPriceList is null || inputPriceList == null) return true;
+            return storedPriceList.PriceListId != inputPriceList.PriceListId;
         }
 
         private bool ArePriceListsCoverageOrDiscountPercentageChanged(CoveragePlanEntity entity, CreateUpdateCoveragePlanDto input)
@@ -988,10 +988,10 @@ namespace gardenor.lims.adminpanel.CoveragePlan
         /// percentage differs. Additions, removals and swaps return false here because
         /// ArePriceListsChanged covers them.
         /// </summary>
-        private bool HasCoverageOrDiscountPercentageChanged(CoveragePlanPriceListValueObject plan1, CreateCovergePlanPriceList plan2)
+        private bool HasCoverageOrDiscountPercentageChanged(CoveragePlanPriceListValueObject storedPriceList, CreateCovergePlanPriceList inputPriceList)
         {
-            if (plan1 is null || plan2 == null) return false;
-            return plan1.PriceListId == plan2.PriceListId && (plan1.CoveragePercentage != plan2.CoveragePercentage || plan1.DiscountPercentage != plan2.DiscountPercentage);
+            if (storedPriceList is null || inputPriceList == null) return false;
+            return storedPriceList.PriceListId == inputPriceList.PriceListId && (storedPriceList.CoveragePercentage != inputPriceList.CoveragePercentage || storedPriceList.DiscountPercentage != inputPriceList.DiscountPercentage);
         }
 
         /// <summary>

@@ -15,5 +15,5 @@ public sealed class CoveragePlanPriceListData
     /// <summary>
     /// Starts as an empty list, so callers can add services without a null check.
     /// </summary>
-    public List<CoveragePlanServiceEntity> SerciceList { get; set; } = new List<CoveragePlanServiceEntity>();
+    public List<CoveragePlanServiceEntity> ServiceList { get; set; } = new List<CoveragePlanServiceEntity>();
 }
