@@ -490,8 +490,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
                 if (result.IsSuccess && result.Value != null)
                 {
-                    var lisPricePlanId = result.Value.LisPricePlanId;
-                    return Result.Ok(lisPricePlanId);
+                    return Result.Ok(result.Value.LisPricePlanId);
                 }
 
                 var firstError = result.Errors?.FirstOrDefault();
@@ -889,7 +888,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
         private List<CoveragePlanServiceEntity> GetCoveragePlanServiceEntity(Guid coveragePlanId, CreateUpdateCoveragePlanDto input,
             CreateCoveragePlanPriceListValueObjectArgs priceList, IReadOnlyCollection<MainPriceListServiceEntity> services)
         {
-            var result = services.Select(s =>
+            return services.Select(s =>
             {
                 var (patientPrice, coveragePrice, originalPrice, patientPercentage) =
                     CalculateServicePrices(s.ServicePrice, priceList.DiscountPercentage, priceList.CoveragePercentage);
@@ -902,7 +901,6 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     coveragePlan, patientPrice, coveragePrice, originalPrice, patientPercentage, priceList.CoveragePercentage);
                 return CoveragePlanServiceEntity.Create(newServiceArgs);
             }).ToList();
-            return result;
         }
 
         /// <summary>
@@ -918,7 +916,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
             var priceLists = new[] { input.ParentCoveragePlan, input.ComplementaryCoveragePlan, input.LastComplementaryCoveragePlan };
 
-            var entityServiceUpdatedList = priceLists
+            return priceLists
                 .Where(plan => plan is not null)
                 .SelectMany(plan => currentServicesList
                 .Where(s => s.MainPriceList != null && s.MainPriceList.Id == plan.PriceListId)
@@ -946,7 +944,6 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     return s;
                 }))
                 .ToList();
-            return entityServiceUpdatedList;
         }
 
         /// <summary>
