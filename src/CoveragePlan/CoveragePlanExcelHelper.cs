@@ -116,9 +116,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
         /// Headers are localized by property name; when withServiceId is set, an extra header is
         /// added for the lookup column after the last property.
         /// </summary>
-        private static void CreateHeaderRow(PropertyInfo[] properties, IStringLocalizer localizer, ISheet sheet1, bool withServiceId = false)
+        private static void CreateHeaderRow(PropertyInfo[] properties, IStringLocalizer localizer, ISheet sheet, bool withServiceId = false)
         {
-            IRow headerRow = sheet1.CreateRow(0);
+            IRow headerRow = sheet.CreateRow(0);
             // Loop through properties and set value
             for (var i = 0; i < properties.Length; i++)
             {
@@ -136,7 +136,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
            PropertyInfo[] properties,
            ISheet sheet,
            bool withServiceId = false,
-            int serviceCount = 0,
+            int totalServicesRows = 0,
             ICellStyle errorStyle = null)
         {
             // Only CreateDataRows calls with withServiceId set use this index, to place the
@@ -154,7 +154,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                     var cell = dataRow.CreateCell(properties.Length);
                     // The formula refers to Excel row j+1 because sheet rows are zero-based while
                     // A1 references are one-based.
-                    cell.SetCellFormula($"TEXT(VLOOKUP(D{j + 1},'Services'!A1:B{serviceCount},2,0), \"@\")"); // Add formula to the new cell
+                    cell.SetCellFormula($"TEXT(VLOOKUP(D{j + 1},'Services'!A1:B{totalServicesRows},2,0), \"@\")"); // Add formula to the new cell
                     // Apply conditional formatting to highlight errors
                     ApplyErrorConditionalFormattingToColumnServiceName(sheet, j, index, properties.Length, errorStyle);
                 }
@@ -176,9 +176,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
                 string strValue;
                 // Collections are flattened into one comma-separated cell; null values become an
                 // empty string so every column gets a cell.
-                if(value is IEnumerable<object> lst)
+                if(value is IEnumerable<object> items)
                 {
-                    strValue = string.Join(", ", lst);
+                    strValue = string.Join(", ", items);
                 }
                 else 
                 {
@@ -240,9 +240,9 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             }
             // Only the first sheet is read; the Services sheet is only a lookup source.
             var sheet = workbook.GetSheetAt(0);
-            int startRow = 0;  // Index of the header row
-            int headerRowIndex = 1; // Index of the first row that contains data (after header)
-            IRow headerRow = sheet.GetRow(startRow); // Get the header row
+            int headerRowIndex = 0;  // Index of the header row
+            int firstDataRowIndex = 1; // Index of the first row that contains data (after header)
+            IRow headerRow = sheet.GetRow(headerRowIndex); // Get the header row
             // A sheet without a header row has no data; the caller's checks report what is missing.
             if (headerRow == null) return new List<Dictionary<string, object>>();
 
@@ -253,7 +253,7 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             List<Dictionary<string, object>> allRowsData = new List<Dictionary<string, object>>();
             // Unhides the last header column, which in exported plans holds the service lookup.
             sheet.SetColumnHidden(headerColCount - 1, false);
-            for (int rowIndex = headerRowIndex; rowIndex <= endRow; rowIndex++)
+            for (int rowIndex = firstDataRowIndex; rowIndex <= endRow; rowIndex++)
             {
                 IRow row = sheet.GetRow(rowIndex);
                 if (row == null) continue;  // Skip empty rows
