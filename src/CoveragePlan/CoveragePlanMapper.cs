@@ -135,32 +135,32 @@ namespace gardenor.lims.adminpanel.CoveragePlan
 
                 // A service with no Service reference still produces a row, with empty name and
                 // HIS code, so the row count always equals the input count.
-                CoveragePlanExcelWithPriceListsDto p = new(
+                CoveragePlanExcelWithPriceListsDto row = new(
                     coveragePlan.InsuranceProvider.Name, coveragePlan.Name, service.InsuranceCoveragePercentage,
                     mainPriceListData.Name, mainPriceListData.Discount, service.Service?.Name ?? string.Empty, service.PatientPrice,
                     service.InsuranceCoveragePrice, service.Service?.HISCode ?? string.Empty, mainPriceListData.Type);
-                data.Add(p);
+                data.Add(row);
             }
             return data;
         }
 
 
-        private static (string Name, decimal Discount, CoveragePlanMainPriceListTypeEnum Type) GetMainPriceListData(CoveragePlanDto item, CoveragePlanServiceEntity service)
+        private static (string Name, decimal Discount, CoveragePlanMainPriceListTypeEnum Type) GetMainPriceListData(CoveragePlanDto coveragePlan, CoveragePlanServiceEntity service)
         {
             // Checked in fixed order: parent, then complementary, then last complementary. If two
             // of the plan's price lists share an id, the earlier one always wins, so reordering
             // these branches changes which type and discount an export row reports.
-            if (item.ParentCoveragePlan is not null && item.ParentCoveragePlan.PriceListId == service.MainPriceList?.Id)
+            if (coveragePlan.ParentCoveragePlan is not null && coveragePlan.ParentCoveragePlan.PriceListId == service.MainPriceList?.Id)
             {
-                return (item.ParentCoveragePlan.PriceListName, item.ParentCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.Parent);
+                return (coveragePlan.ParentCoveragePlan.PriceListName, coveragePlan.ParentCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.Parent);
             }
-            else if (item.ComplementaryCoveragePlan is not null && item.ComplementaryCoveragePlan.PriceListId == service.MainPriceList?.Id)
+            else if (coveragePlan.ComplementaryCoveragePlan is not null && coveragePlan.ComplementaryCoveragePlan.PriceListId == service.MainPriceList?.Id)
             {
-                return (item.ComplementaryCoveragePlan.PriceListName, item.ComplementaryCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.Complementary);
+                return (coveragePlan.ComplementaryCoveragePlan.PriceListName, coveragePlan.ComplementaryCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.Complementary);
             }
-            else if (item.LastComplementaryCoveragePlan is not null && item.LastComplementaryCoveragePlan.PriceListId == service.MainPriceList?.Id)
+            else if (coveragePlan.LastComplementaryCoveragePlan is not null && coveragePlan.LastComplementaryCoveragePlan.PriceListId == service.MainPriceList?.Id)
             {
-                return (item.LastComplementaryCoveragePlan.PriceListName, item.LastComplementaryCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.LastComplementary);
+                return (coveragePlan.LastComplementaryCoveragePlan.PriceListName, coveragePlan.LastComplementaryCoveragePlan.DiscountPercentage, CoveragePlanMainPriceListTypeEnum.LastComplementary);
             }
             else
             {
@@ -180,11 +180,11 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             List<CoveragePlanExcelDto> data = new(coveragePlanServices.Count);
             foreach (var service in coveragePlanServices)
             {
-                CoveragePlanExcelDto p = new(
+                CoveragePlanExcelDto row = new(
                     coveragePlan.InsuranceProvider.Name, coveragePlan.Name, service.InsuranceCoveragePercentage,
                     service.Service?.Name ?? string.Empty, service.PatientPrice,
                     service.InsuranceCoveragePrice, service.Service?.HISCode ?? string.Empty);
-                data.Add(p);
+                data.Add(row);
             }
             return data;
         }
