@@ -61,13 +61,13 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
             CreateCoveragePlanServiceArgs args = input.ToCreateCoveragePlanServiceArgs(GuidGenerator.Create());
 
             // Populate CoveragePlan value object
-            var coveragePLan = await CoveragePlanManager.GetAsync(input.CoveragePlanId);
-            if (coveragePLan.IsFailed)
-                return FluentResults.Result.Fail<CoveragePlanServiceDto>(coveragePLan.Errors)
+            var coveragePlan = await CoveragePlanManager.GetAsync(input.CoveragePlanId);
+            if (coveragePlan.IsFailed)
+                return FluentResults.Result.Fail<CoveragePlanServiceDto>(coveragePlan.Errors)
                     .ToResultDto();
             // The coverage plan and service are copied into value objects on the entity, so both
             // must exist before Create is called; either lookup failing stops creation.
-            args.CoveragePlan = coveragePLan.Value.ToCreateCoveragePlanValueObjectArgs();
+            args.CoveragePlan = coveragePlan.Value.ToCreateCoveragePlanValueObjectArgs();
 
             // Populate Service value object
             var service = await ServiceManager.GetAsync(input.ServiceId);
@@ -76,9 +76,9 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
                     .ToResultDto();
             args.Service = service.Value.ToCreateUpdateCoveragePlanServiceValueObjectArgs();
 
-            CoveragePlanServiceEntity coveragePlanServiceEntityEntity = CoveragePlanServiceEntity.Create(args);
+            CoveragePlanServiceEntity coveragePlanServiceEntity = CoveragePlanServiceEntity.Create(args);
 
-            var createdEntity = await CoveragePlanServiceManager.CreateAsync(coveragePlanServiceEntityEntity);
+            var createdEntity = await CoveragePlanServiceManager.CreateAsync(coveragePlanServiceEntity);
             if (createdEntity.IsFailed)
                 return FluentResults.Result.Fail<CoveragePlanServiceDto>(createdEntity.Errors).ToResultDto();
 
@@ -93,22 +93,22 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
 
         public async Task<ResultDto<CoveragePlanServiceDto>> UpdateAsync(Guid id, CreateUpdateCoveragePlanServiceDto input)
         {
-            var coveragePLanService = await CoveragePlanServiceManager.GetAsync(id);
-            if (coveragePLanService.IsFailed)
-                return FluentResults.Result.Fail<CoveragePlanServiceDto>(coveragePLanService.Errors)
+            var coveragePlanService = await CoveragePlanServiceManager.GetAsync(id);
+            if (coveragePlanService.IsFailed)
+                return FluentResults.Result.Fail<CoveragePlanServiceDto>(coveragePlanService.Errors)
                     .ToResultDto();
             UpdateCoveragePlanServiceArgs args = input.ToUpdateCoveragePlanServiceArgs();
-            var createdEntity = await CoveragePlanServiceManager.UpdateAsync(coveragePLanService.Value, args);
-            if (createdEntity.IsFailed)
-                return FluentResults.Result.Fail<CoveragePlanServiceDto>(createdEntity.Errors).ToResultDto();
+            var updatedEntity = await CoveragePlanServiceManager.UpdateAsync(coveragePlanService.Value, args);
+            if (updatedEntity.IsFailed)
+                return FluentResults.Result.Fail<CoveragePlanServiceDto>(updatedEntity.Errors).ToResultDto();
 
             // As in CreateAsync, the update is already persisted when the external sync runs; a
             // sync failure does not undo it.
-            var glabSync = await SyncCoveragePlanServiceUpsertToGlabAsync(createdEntity.Value);
+            var glabSync = await SyncCoveragePlanServiceUpsertToGlabAsync(updatedEntity.Value);
             if (glabSync.IsFailed)
                 return FluentResults.Result.Fail<CoveragePlanServiceDto>(glabSync.Errors).ToResultDto();
 
-            return FluentResults.Result.Ok(createdEntity.ValueOrDefault.ToCoveragePlanServiceDto()).ToResultDto();
+            return FluentResults.Result.Ok(updatedEntity.ValueOrDefault.ToCoveragePlanServiceDto()).ToResultDto();
         }
 
         public async Task<ResultDto<CreateUpdateCoveragePlanServiceDto>> GetForUpdateAsync(Guid id)
@@ -117,7 +117,7 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
             if (entity.IsFailed)
                 return FluentResults.Result.Fail<CreateUpdateCoveragePlanServiceDto>(entity.Errors).ToResultDto();
 
-            return FluentResults.Result.Ok(entity.Value.ToUpdateCoveragePlanDto()).ToResultDto();
+            return FluentResults.Result.Ok(entity.Value.ToCreateUpdateCoveragePlanServiceDto()).ToResultDto();
         }
 
         public async Task<ResultDto> DeleteManyAsync(Guid coveragePlanId, Guid[] ids)
@@ -368,7 +368,7 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
 
             // Flags are copied from the new service; the split is 100 percent patient and 0
             // percent insurance, with all prices set to 1.
-            var coveragePlan = new CreateUpdateCoveragePlanServiceDto()
+            var coveragePlanService = new CreateUpdateCoveragePlanServiceDto()
             {
                 ServiceId = serviceEntity.Id,
                 ServicePrice = 1m,
@@ -388,7 +388,7 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
             };
 
             // Goes through CreateAsync, so the new link is also upserted to the external system.
-            var coveragePlanServiceResult = await CreateAsync(coveragePlan);
+            var coveragePlanServiceResult = await CreateAsync(coveragePlanService);
 
             if (coveragePlanServiceResult.IsFailed)
             {

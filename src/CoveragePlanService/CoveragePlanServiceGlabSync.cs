@@ -21,13 +21,13 @@ public class CoveragePlanServiceGlabSync : ITransientDependency {
   private readonly IAsyncQueryableExecuter _asyncExecuter;
   private readonly IAbpLazyServiceProvider _lazyServiceProvider;
   private readonly ILogger<CoveragePlanServiceGlabSync> _logger;
-  private readonly ICoveragePlanServiceManager _serviceManager;
+  private readonly ICoveragePlanServiceManager _coveragePlanServiceManager;
   private readonly IUnitOfWorkManager _unitOfWorkManager;
 
-  public CoveragePlanServiceGlabSync(ICoveragePlanServiceManager serviceManager, IUnitOfWorkManager unitOfWorkManager
+  public CoveragePlanServiceGlabSync(ICoveragePlanServiceManager coveragePlanServiceManager, IUnitOfWorkManager unitOfWorkManager
     , IAsyncQueryableExecuter asyncExecuter, IAbpLazyServiceProvider lazyServiceProvider,
     ILogger<CoveragePlanServiceGlabSync> logger) {
-    _serviceManager = serviceManager;
+    _coveragePlanServiceManager = coveragePlanServiceManager;
     _unitOfWorkManager = unitOfWorkManager;
     _asyncExecuter = asyncExecuter;
     _lazyServiceProvider = lazyServiceProvider;
@@ -47,7 +47,7 @@ public class CoveragePlanServiceGlabSync : ITransientDependency {
   public async Task<List<Guid>> GetPlanIdsByPriceListAsync(Guid priceListId) {
     // A service with no main price list can never match. Locked plans are dropped, and Distinct
     // keeps each plan once even when many of its services use the same price list.
-    var query = (await _serviceManager.GetQueryableAsync())
+    var query = (await _coveragePlanServiceManager.GetQueryableAsync())
       .Where(s => s.MainPriceList != null && s.MainPriceList.Id == priceListId)
       .Where(s => !s.CoveragePlan.LockSynchronization)
       .Select(s => s.CoveragePlan.Id)
@@ -62,7 +62,7 @@ public class CoveragePlanServiceGlabSync : ITransientDependency {
   public async Task<List<Guid>> GetPlanIdsByPriceListServiceAsync(Guid priceListId, Guid serviceId) {
     // Same filter as the price-list lookup, narrowed to one service, so at most one row per plan
     // is expected before Distinct.
-    var query = (await _serviceManager.GetQueryableAsync())
+    var query = (await _coveragePlanServiceManager.GetQueryableAsync())
       .Where(s => s.Service.Id == serviceId && s.MainPriceList != null && s.MainPriceList.Id == priceListId)
       .Where(s => !s.CoveragePlan.LockSynchronization)
       .Select(s => s.CoveragePlan.Id)
@@ -107,7 +107,7 @@ public class CoveragePlanServiceGlabSync : ITransientDependency {
       // A new unit of work is needed because the caller's one may already be completed when this
       // runs from OnCompleted.
       using var uow = _unitOfWorkManager.Begin(requiresNew: true);
-      var query = (await _serviceManager.GetQueryableAsync())
+      var query = (await _coveragePlanServiceManager.GetQueryableAsync())
                   .Where(s => planIds.Contains(s.CoveragePlan.Id));
 
       var services = await _asyncExecuter.ToListAsync(query);

@@ -51,7 +51,7 @@ public static class CoveragePlanServiceMapper {
   /// Rebuilds an edit input from a stored row, copying the current prices and percentages
   /// unchanged. The CoveragePlan and Service navigations must be loaded.
   /// </summary>
-  public static CreateUpdateCoveragePlanServiceDto ToUpdateCoveragePlanDto(this CoveragePlanServiceEntity source) {
+  public static CreateUpdateCoveragePlanServiceDto ToCreateUpdateCoveragePlanServiceDto(this CoveragePlanServiceEntity source) {
     return new CreateUpdateCoveragePlanServiceDto {
       CoveragePlanId = source.CoveragePlan.Id,
       ServiceId = source.Service.Id,
