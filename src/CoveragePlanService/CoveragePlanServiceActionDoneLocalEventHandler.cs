@@ -60,12 +60,12 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
 
             // A failure to add the entry is only logged, never thrown, so the event counts as
             // handled either way.
-            var action = CoveragePlanManager.AddCoveragePlanLog(coveragePlan.Value, coveragePlanLogValueObject);
-            if (action.IsFailed)
+            var addLogResult = CoveragePlanManager.AddCoveragePlanLog(coveragePlan.Value, coveragePlanLogValueObject);
+            if (addLogResult.IsFailed)
             {
                 Logger.LogCritical(
                     "Unable to Add Coverage Plan Log, The Following Errors were Detected: {errors}, Service: {service}, Handler: {handler}",
-                    action.Errors, nameof(CoveragePlanServiceActionDoneLocalEventHandler),
+                    addLogResult.Errors, nameof(CoveragePlanServiceActionDoneLocalEventHandler),
                     nameof(HandleEventAsync));
             }
         }
@@ -75,11 +75,11 @@ namespace gardenor.lims.adminpanel.CoveragePlanService
         /// </summary>
         protected override Dictionary<string, string> GetScopeInformation(CoveragePlanServiceActionDoneEto eventData)
         {
-            var res = base.GetScopeInformation(eventData);
-            res.Add("TenantId", eventData.TenantId.ToString());
-            res.Add("CoveragePlanId", eventData.CoveragePlanId.ToString());
+            var scopeInformation = base.GetScopeInformation(eventData);
+            scopeInformation.Add("TenantId", eventData.TenantId.ToString());
+            scopeInformation.Add("CoveragePlanId", eventData.CoveragePlanId.ToString());
 
-            return res;
+            return scopeInformation;
         }
     }
 }

@@ -36,13 +36,13 @@ public class CoveragePlanDeletedEventHandler : gardenor.lims.LocalEventHandlerBa
 
     protected override Dictionary<string, string> GetScopeInformation(CoveragePlanDeletedEto eventData)
     {
-        var d = base.GetScopeInformation(eventData);
+        var scopeInformation = base.GetScopeInformation(eventData);
 
         // Tenant and plan ids are added to the logging scope so entries can be traced to one
         // event.
-        d.Add("TenantId", eventData.TenantId.ToString());
-        d.Add("CoveragePlanId", eventData.CoveragePlanId.ToString());
+        scopeInformation.Add("TenantId", eventData.TenantId.ToString());
+        scopeInformation.Add("CoveragePlanId", eventData.CoveragePlanId.ToString());
 
-        return d;
+        return scopeInformation;
     }
 }

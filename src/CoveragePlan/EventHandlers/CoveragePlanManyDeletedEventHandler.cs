@@ -35,11 +35,11 @@ public class CoveragePlanManyDeletedEventHandler : gardenor.lims.LocalEventHandl
 
     protected override Dictionary<string, string> GetScopeInformation(CoveragePlanManyDeletedEto eventData)
     {
-        var d = base.GetScopeInformation(eventData);
+        var scopeInformation = base.GetScopeInformation(eventData);
 
         // Unlike the single-delete handler, this scope carries no plan id, only the tenant.
-        d.Add("TenantId", eventData.TenantId.ToString());
+        scopeInformation.Add("TenantId", eventData.TenantId.ToString());
 
-        return d;
+        return scopeInformation;
     }
 }

@@ -44,11 +44,11 @@ public class CoveragePlanUpdatedEventHandler : gardenor.lims.LocalEventHandlerBa
 
     protected override Dictionary<string, string> GetScopeInformation(CoveragePlanUpdatedEto eventData)
     {
-        var d = base.GetScopeInformation(eventData);
+        var scopeInformation = base.GetScopeInformation(eventData);
 
         // Only the tenant is added to the logging scope; the plan id is not.
-        d.Add("TenantId", eventData.TenantId.ToString());
+        scopeInformation.Add("TenantId", eventData.TenantId.ToString());
 
-        return d;
+        return scopeInformation;
     }
 }
