@@ -823,20 +823,20 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             result.ComplementaryCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(
                                             complementaryPriceList, input.ComplementaryCoveragePlan.CoveragePercentage, input.ComplementaryCoveragePlan.DiscountPercentage);
 
-            var compServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
+            var complementaryServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
                  new MainPriceListServiceCreateFilteredQueryArgs() { MainPriceListId = input.ComplementaryCoveragePlan.PriceListId });
 
-            if (compServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(compServicesResult.Errors);
+            if (complementaryServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(complementaryServicesResult.Errors);
 
 
             // This is a deferred projection over ServiceList and is evaluated inside the query
             // below. It is reassigned at the last-complementary step so that services added by the
             // complementary list are excluded as well.
             var serviceIds = result.ServiceList.Select(s => s.Service.Id);
-            var compServices = await compServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
+            var complementaryServices = await complementaryServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
             result.ServiceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.ComplementaryCoveragePlan,
-                                                                            compServices));
+                                                                            complementaryServices));
 
             if (input.LastComplementaryCoveragePlan is null)
                 return Result.Ok(result);
@@ -847,16 +847,16 @@ namespace gardenor.lims.adminpanel.CoveragePlan
             result.LastComplementaryCoveragePlan = CoveragePlanMapper.ToCreateCoveragePlanPriceListValueObjectArgs(
                                     lastCompPriceList, input.LastComplementaryCoveragePlan.CoveragePercentage, input.LastComplementaryCoveragePlan.DiscountPercentage);
 
-            var lastCompServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
+            var lastComplementaryServicesResult = await MainPriceListServiceManager.GetQueryableByMainPriceListIdAsync(
                  new MainPriceListServiceCreateFilteredQueryArgs() { MainPriceListId = input.LastComplementaryCoveragePlan.PriceListId });
 
-            if (lastCompServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(lastCompServicesResult.Errors);
+            if (lastComplementaryServicesResult.IsFailed) return Result.Fail<CoveragePlanPriceListData>(lastComplementaryServicesResult.Errors);
 
             serviceIds = result.ServiceList.Select(s => s.Service.Id);
-            var lastCompServices = await lastCompServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
+            var lastComplementaryServices = await lastComplementaryServicesResult.Value.Where(s => !serviceIds.Contains(s.Service.Id)).ToListAsync();
 
             result.ServiceList.AddRange(GetCoveragePlanServiceEntity(coveragePlanId, input, result.LastComplementaryCoveragePlan,
-                                                                            lastCompServices));
+                                                                            lastComplementaryServices));
 
             return Result.Ok(result);
         }
