@@ -70,14 +70,14 @@ public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppServic
     public async Task<ResultDto<IdentityTypeDto>> UpdateAsync(Guid id, CreateUpdateIdentityTypeDto input)
     {
 
-        var roviderCategoryEntity = await IdentityTypeManager.GetAsync(id);
+        var identityTypeResult = await IdentityTypeManager.GetAsync(id);
 
-        if (roviderCategoryEntity.IsFailed)
+        if (identityTypeResult.IsFailed)
         {
-            return Result.Fail<IdentityTypeDto>(roviderCategoryEntity.Errors).ToResultDto();
+            return Result.Fail<IdentityTypeDto>(identityTypeResult.Errors).ToResultDto();
         }
 
-        var entity = await IdentityTypeManager.UpdateAsync(roviderCategoryEntity.Value, input.Name);
+        var entity = await IdentityTypeManager.UpdateAsync(identityTypeResult.Value, input.Name);
 
         if (entity.IsFailed)
         {
@@ -108,13 +108,13 @@ public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppServic
         var entities = await AsyncExecuter.ToListAsync(query);
 
         // Map the results
-        var entityDots = new PagedResultDto<IdentityTypeDto>
+        var pagedResult = new PagedResultDto<IdentityTypeDto>
         {
             Items = entities.Select(x => x.ToIdentityTypeDto()).ToList(),
             TotalCount = totalCount
         };
 
-        return Result.Ok(entityDots).ToResultDto();
+        return Result.Ok(pagedResult).ToResultDto();
     }
 
 

@@ -60,9 +60,9 @@ namespace gardenor.lims.adminpanel.Nationality
             if (nationalityResult.IsFailed)
                 return Result.Fail<NationalityDto>(nationalityResult.Errors).ToResultDto();
 
-            NationalityEntity nationalityntity = nationalityResult.Value;
+            NationalityEntity nationalityEntity = nationalityResult.Value;
 
-            Result<NationalityEntity> entity = await NationalityManager.UpdateAsync(nationalityntity,
+            Result<NationalityEntity> entity = await NationalityManager.UpdateAsync(nationalityEntity,
                 input.Name);
 
             if (entity.IsFailed)

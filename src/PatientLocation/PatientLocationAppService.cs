@@ -51,9 +51,9 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
         var patientLocationResult = await PatientLocationManager.GetAsync(id);
         if (patientLocationResult.IsFailed) return Result.Fail<PatientLocationDto>(patientLocationResult.Errors).ToResultDto();
 
-        var roviderCategoryEntity = patientLocationResult.Value;
+        var patientLocationEntity = patientLocationResult.Value;
 
-        var entity = await PatientLocationManager.UpdateAsync(roviderCategoryEntity, input.Name);
+        var entity = await PatientLocationManager.UpdateAsync(patientLocationEntity, input.Name);
         if (entity.IsFailed) return Result.Fail<PatientLocationDto>(entity.Errors).ToResultDto();
 
         return Result.Ok(entity.ValueOrDefault.ToPatientLocationDto()).ToResultDto();
@@ -115,7 +115,7 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
 
         // Matching is case-insensitive and ignores surrounding spaces on both sides; an empty or
         // blank term matches every name, and a null term throws.
-        var Patientients = filteredQuery.Where(x =>
+        var patientLocations = filteredQuery.Where(x =>
                 x.Name.Trim().ToLower().Contains(term.Trim().ToLower())
             )
             .Select(x => new SelectTwoDto<Guid>
@@ -126,8 +126,8 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
 
         var resultDto = new PagedResultSelectDto<SelectTwoDto<Guid>>()
         {
-            Results = Patientients,
-            TotalCount = Patientients.Count
+            Results = patientLocations,
+            TotalCount = patientLocations.Count
         };
 
         return Result.Ok(resultDto).ToResultDto();

@@ -38,15 +38,15 @@ public class PhlebotomistAppService(
 
     public async Task<ResultDto> CreateManyAsync(List<CreatePhlebotomistDto> input)
     {
-        List<PhlebotomistEntity> entites = [];
+        List<PhlebotomistEntity> entities = [];
 
         // Builds every entity before the single manager call, so the whole batch is handed over at
         // once; an empty input list passes an empty list.
-        entites.AddRange(input.Select(pathologist => PhlebotomistEntity.Create(GuidGenerator.Create(),
+        entities.AddRange(input.Select(pathologist => PhlebotomistEntity.Create(GuidGenerator.Create(),
                                                                                pathologist.Name,
                                                                                pathologist.UserId)));
 
-        await PhlebotomistManager.CreateManyAsync(entites);
+        await PhlebotomistManager.CreateManyAsync(entities);
 
         return Result.Ok().ToResultDto();
     }

@@ -47,9 +47,9 @@ public class ProviderCategoryAppService : ApplicationService, IProviderCategoryA
     }
     public async Task<ResultDto<ProviderCategoryDto>> UpdateAsync(Guid id, CreateUpdateProviderCategoryDto input)
     {
-        Result<ProviderCategoryEntity> roviderCategoryEntity = await ProviderCategoryManager.GetAsync(id);
-        if (roviderCategoryEntity.IsFailed) return Result.Fail<ProviderCategoryDto>(roviderCategoryEntity.Errors).ToResultDto();
-        Result<ProviderCategoryEntity> entity = await ProviderCategoryManager.UpdateAsync(roviderCategoryEntity.Value, input.Name);
+        Result<ProviderCategoryEntity> providerCategoryResult = await ProviderCategoryManager.GetAsync(id);
+        if (providerCategoryResult.IsFailed) return Result.Fail<ProviderCategoryDto>(providerCategoryResult.Errors).ToResultDto();
+        Result<ProviderCategoryEntity> entity = await ProviderCategoryManager.UpdateAsync(providerCategoryResult.Value, input.Name);
         if (entity.IsFailed) return Result.Fail<ProviderCategoryDto>(entity.Errors).ToResultDto();
         return Result.Ok(entity.ValueOrDefault.ToProviderCategoryDto()).ToResultDto();
     }

@@ -78,7 +78,7 @@ public class AdditionalInfoValueObjectAddedLocalEventHandler :
 
         // Only the Value of the result is read here, so a failed result is never checked before
         // the success message is logged.
-        var entites = (await AdditionalInfoManager.CreateManyAsync(additionalInfoEntities)).Value;
+        var createdEntities = (await AdditionalInfoManager.CreateManyAsync(additionalInfoEntities)).Value;
         Logger.LogInformation(
             "Additional Info created Successfully, Service : {service}, Method : {method}",
             nameof(AdditionalInfoValueObjectAddedLocalEventHandler),

@@ -83,7 +83,7 @@ public class AdditionalInfoValueObjectUpdatedLocalEventHandler :
 
         // Only the Value of the result is read here; the success message is logged without
         // checking whether creation failed.
-        var entites = (await AdditionalInfoManager.CreateManyAsync(additionalInfoEntities)).Value;
+        var createdEntities = (await AdditionalInfoManager.CreateManyAsync(additionalInfoEntities)).Value;
 
         Logger.LogInformation(
             "Additional Info created Successfully, Service : {service}, Method : {method}",
