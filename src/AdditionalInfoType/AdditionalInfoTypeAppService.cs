@@ -69,11 +69,11 @@ namespace gardenor.lims.adminpanel.AdditionalInfoType
         /// </summary>
         public async Task<ResultDto<List<SelectTwoDto<Guid>>>> GetAdditionalInfoTypesSelectTwoListAsync(string entityType)
 {
-    var additionalInfoTypeList = await AdditionalInfoTypeManager.GetQueryableAsync(entityType);
+    var additionalInfoTypeQuery = await AdditionalInfoTypeManager.GetQueryableAsync(entityType);
 
     // Only Id and Name are projected, which keeps the query limited to those two columns for the
     // dropdown.
-    var listResult = await additionalInfoTypeList
+    var listResult = await additionalInfoTypeQuery
         .Select(c => new SelectTwoDto<Guid>(c.Id) { Text = c.Name })
         .ToListAsync();
 
@@ -85,11 +85,11 @@ namespace gardenor.lims.adminpanel.AdditionalInfoType
         
         public async Task<ResultDto<List<AdditionalInfoTypeDto>>> GetAdditionalInfoTypesListAsync(string entityType)
         {
-            var AdditionalInfoTypeList = await AdditionalInfoTypeManager.GetQueryableAsync(entityType);
+            var additionalInfoTypeQuery = await AdditionalInfoTypeManager.GetQueryableAsync(entityType);
             // The projection runs in memory through the mapper and is enumerated synchronously,
             // unlike the select-two list, which is materialised with ToListAsync.
-            var AdditionalInfoTypeDtoList=AdditionalInfoTypeList.Select(x => x.ToAdditionalInfoTypeDto()).ToList();
-            return FluentResults.Result.Ok(AdditionalInfoTypeDtoList)
+            var additionalInfoTypeDtoList=additionalInfoTypeQuery.Select(x => x.ToAdditionalInfoTypeDto()).ToList();
+            return FluentResults.Result.Ok(additionalInfoTypeDtoList)
                 .ToResultDto();
         }
         
@@ -129,7 +129,7 @@ namespace gardenor.lims.adminpanel.AdditionalInfoType
         {
             // Value is read without checking the result, so a failed lookup is not turned into a
             // failed ResultDto here.
-            var AdditionalInfoTypeEntity = (await AdditionalInfoTypeManager.GetAsync(id)).Value;
+            var additionalInfoTypeEntity = (await AdditionalInfoTypeManager.GetAsync(id)).Value;
 
             var updateAdditionalInfoTypeArgs = new UpdateAdditionalInfoTypeArgs
             {
@@ -144,7 +144,7 @@ namespace gardenor.lims.adminpanel.AdditionalInfoType
                 InsuranceProviderObligatoriness = input.InsuranceProviderObligatoriness
             };
 
-            var entity = await AdditionalInfoTypeManager.UpdateAsync(AdditionalInfoTypeEntity, updateAdditionalInfoTypeArgs);
+            var entity = await AdditionalInfoTypeManager.UpdateAsync(additionalInfoTypeEntity, updateAdditionalInfoTypeArgs);
             
             if (entity.IsFailed)
                 return FluentResults.Result.Fail<AdditionalInfoTypeDto>(entity.Errors).ToResultDto();

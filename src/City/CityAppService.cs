@@ -95,13 +95,13 @@ public class CityAppService : ApplicationService, ICityAppService
 
     public async Task<ResultDto<CityDto>> UpdateAsync(Guid id, UpdateCityDto input)
     {
-        Result<CityEntity> cityEntity = await CityManager.GetAsync(id);
+        Result<CityEntity> cityResult = await CityManager.GetAsync(id);
 
-        if (cityEntity.IsFailed) return Result.Fail<CityDto>(cityEntity.Errors).ToResultDto();
+        if (cityResult.IsFailed) return Result.Fail<CityDto>(cityResult.Errors).ToResultDto();
 
         // Only the city name is passed, so state and country cannot change through an update.
         Result<CityEntity> entity = await CityManager.UpdateAsync(
-            cityEntity.Value,
+            cityResult.Value,
             input.CityName);
 
         // A failed rename returns the manager's errors without mapping the entity.

@@ -18,21 +18,21 @@ namespace gardenor.lims.adminpanel.IdentityType;
 public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppService
 {
     private readonly IdentityTypeManager IdentityTypeManager;
-    public IdentityTypeAppService(IdentityTypeManager providerCategoryManager)
+    public IdentityTypeAppService(IdentityTypeManager identityTypeManager)
     {
-        IdentityTypeManager = providerCategoryManager;
+        IdentityTypeManager = identityTypeManager;
     }
 
     public async Task<ResultDto<IdentityTypeDto>> CreateAsync(CreateUpdateIdentityTypeDto input)
     {
         // The id is generated here, not by the database.
-        var providerCategoryEntity = IdentityTypeEntity.Create(
+        var identityTypeEntity = IdentityTypeEntity.Create(
             id: Guid.NewGuid(),
             name: input.Name
         );
 
 
-        var entity = await IdentityTypeManager.CreateAsync(providerCategoryEntity);
+        var entity = await IdentityTypeManager.CreateAsync(identityTypeEntity);
 
         if (entity.IsFailed)
         {

@@ -122,11 +122,11 @@ namespace gardenor.lims.adminpanel.Nationality
 
             // Matching ignores case and surrounding spaces on both sides, so " FRA" finds
             // "France".
-            var queryable2 = queryable.Where(x => x.Name.Trim().ToLower().Contains(term.Trim().ToLower()));
+            var matchingQuery = queryable.Where(x => x.Name.Trim().ToLower().Contains(term.Trim().ToLower()));
 
             // Runs synchronously, and TotalCount equals the number returned because the result is
             // never paged.
-            List<SelectTwoDto<Guid>> results = queryable2.Select(c => new SelectTwoDto<Guid>(c.Id)
+            List<SelectTwoDto<Guid>> results = matchingQuery.Select(c => new SelectTwoDto<Guid>(c.Id)
             {
                 Text = c.Name
             }).ToList();

@@ -23,11 +23,11 @@ public class PatientLocationAppService : ApplicationService, IPatientLocationApp
     public async Task<ResultDto<PatientLocationDto>> CreateAsync(CreateUpdatePatientLocationDto input)
     {
         // A new Guid is generated here, so any id sent by the client is ignored on create.
-        var PatientLocationEntity = gardenor.lims.adminpanel.PatientLocation.PatientLocationEntity.Create(
+        var patientLocationEntity = PatientLocationEntity.Create(
             Guid.NewGuid(),
             input.Name);
 
-        var entity = await PatientLocationManager.CreateAsync(PatientLocationEntity);
+        var entity = await PatientLocationManager.CreateAsync(patientLocationEntity);
         if (entity.IsFailed) return Result.Fail<PatientLocationDto>(entity.Errors).ToResultDto();
 
         return Result.Ok(entity.ValueOrDefault.ToPatientLocationDto()).ToResultDto();

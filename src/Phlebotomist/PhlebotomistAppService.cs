@@ -42,9 +42,9 @@ public class PhlebotomistAppService(
 
         // Builds every entity before the single manager call, so the whole batch is handed over at
         // once; an empty input list passes an empty list.
-        entities.AddRange(input.Select(pathologist => PhlebotomistEntity.Create(GuidGenerator.Create(),
-                                                                               pathologist.Name,
-                                                                               pathologist.UserId)));
+        entities.AddRange(input.Select(phlebotomist => PhlebotomistEntity.Create(GuidGenerator.Create(),
+                                                                                 phlebotomist.Name,
+                                                                                 phlebotomist.UserId)));
 
         await PhlebotomistManager.CreateManyAsync(entities);
 

@@ -59,9 +59,9 @@ namespace gardenor.lims.adminpanel.ReferringFacility
         public async Task<ResultDto<ReferringFacilityDto>> CreateAsync(ReferringFacilityDto input)
         {
             // The new id comes from ABP's GUID generator, and any id in the input is not used.
-            var result = ReferringFacilityEntity.Create(GuidGenerator.Create(), input.Name,input.Address, input.IsActive);
+            var referringFacilityEntity = ReferringFacilityEntity.Create(GuidGenerator.Create(), input.Name,input.Address, input.IsActive);
             
-            var entity = await _referringFacilityManager.CreateAsync(result);
+            var entity = await _referringFacilityManager.CreateAsync(referringFacilityEntity);
             
             // Manager errors such as validation failures are passed back unchanged in the failed
             // ResultDto.
@@ -76,11 +76,11 @@ namespace gardenor.lims.adminpanel.ReferringFacility
         {
             try
             {
-                var getIfEntityExists = await _referringFacilityManager.GetAsync(id);
-                if (getIfEntityExists.IsFailed)
-                    return Result.Fail<ReferringFacilityDto>(getIfEntityExists.Errors).ToResultDto();
+                var referringFacilityResult = await _referringFacilityManager.GetAsync(id);
+                if (referringFacilityResult.IsFailed)
+                    return Result.Fail<ReferringFacilityDto>(referringFacilityResult.Errors).ToResultDto();
             
-                var entity = await _referringFacilityManager.UpdateAsync(getIfEntityExists.Value, input);
+                var entity = await _referringFacilityManager.UpdateAsync(referringFacilityResult.Value, input);
             
                 if (entity.IsFailed)
                     return Result.Fail<ReferringFacilityDto>(entity.Errors).ToResultDto();

@@ -100,12 +100,12 @@ namespace gardenor.lims.adminpanel.Region
 
         public async Task<ResultDto<RegionDto>> UpdateAsync(Guid id, UpdateRegionDto input)
         {
-            var regionEntities = await RegionManager.GetAsync(id);
-            if (regionEntities.IsFailed)
-                return Result.Fail<RegionDto>(regionEntities.Errors).ToResultDto();
+            var regionResult = await RegionManager.GetAsync(id);
+            if (regionResult.IsFailed)
+                return Result.Fail<RegionDto>(regionResult.Errors).ToResultDto();
 
             // The stored region is looked up first and only its name is replaced.
-            var entity = await RegionManager.UpdateAsync(regionEntities.Value, input.RegionName);
+            var entity = await RegionManager.UpdateAsync(regionResult.Value, input.RegionName);
 
             if (entity.IsFailed)
                 return Result.Fail<RegionDto>(entity.Errors).ToResultDto();

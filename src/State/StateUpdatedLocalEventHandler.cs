@@ -34,8 +34,8 @@ namespace gardenor.lims.adminpanel.State
             string tenantName)
         {
             // *********************** Update City StateName by StateId *****************************
-            var customerResult = await CityManager.GetAllByStateIdAsync(eventData.StateId);
-            var cities = customerResult.ValueOrDefault;
+            var cityResult = await CityManager.GetAllByStateIdAsync(eventData.StateId);
+            var cities = cityResult.ValueOrDefault;
             // ValueOrDefault is used without a null check, so Any() depends on the lookup always
             // giving a list.
             if (cities.Any())
