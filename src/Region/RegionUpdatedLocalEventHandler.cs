@@ -90,7 +90,7 @@ namespace gardenor.lims.adminpanel.Region
                 nameof(HandleEventAsync));
             }
 
-            var updateInsuranceProviderAdressArgs = new UpdateInsuranceProviderAdressArgs()
+            var updateInsuranceProviderAddressArgs = new UpdateInsuranceProviderAdressArgs()
             {
                 RegionId = eventData.RegionId,
                 RegionName = eventData.RegionName,
@@ -98,7 +98,7 @@ namespace gardenor.lims.adminpanel.Region
                 StateName = eventData.StateName,
                 CountryName = eventData.CountryName,
             };
-            var insuranceProviderResult = await InsuranceProviderManager.UpdateInsuranceProviderAddressAsync(updateInsuranceProviderAdressArgs);
+            var insuranceProviderResult = await InsuranceProviderManager.UpdateInsuranceProviderAddressAsync(updateInsuranceProviderAddressArgs);
             if (insuranceProviderResult.IsSuccess)
             {
                 Logger.LogInformation("Insurance Provider Region Updated Successfully, Service : {service}, Method : {method}",
@@ -106,7 +106,7 @@ namespace gardenor.lims.adminpanel.Region
                 nameof(HandleEventAsync));
             }
 
-            var updatePatientAdressArgs = new UpdatePatientAdressArgs()
+            var updatePatientAddressArgs = new UpdatePatientAdressArgs()
             {
                 RegionId = eventData.RegionId,
                 RegionName = eventData.RegionName,
@@ -114,7 +114,7 @@ namespace gardenor.lims.adminpanel.Region
                 StateName = eventData.StateName,
                 CountryName = eventData.CountryName,
             };
-            var PatientResult = await PatientManager.UpdatePatientAddressAsync(updatePatientAdressArgs);
+            var PatientResult = await PatientManager.UpdatePatientAddressAsync(updatePatientAddressArgs);
             if (PatientResult.IsSuccess)
             {
                 Logger.LogInformation("Patient Region Updated Successfully, Service : {service}, Method : {method}",
