@@ -23,8 +23,8 @@ public static class AdditionalInfoMapper
     /// Copies each item field by field; an empty list yields an empty list, a null list throws.
     /// </summary>
     public static List<AdditionalInfoValueObjectArgs> ToAdditionalInfo(
-        this List<AdditionalInfoDtoForValueObject> AdditionalInfo)
-        => AdditionalInfo.Select(x => new AdditionalInfoValueObjectArgs
+        this List<AdditionalInfoDtoForValueObject> additionalInfo)
+        => additionalInfo.Select(x => new AdditionalInfoValueObjectArgs
         {
             AdditionalInfoTypeId = x.AdditionalInfoTypeId,
             AdditionalInfoTypeName = x.AdditionalInfoTypeName,
