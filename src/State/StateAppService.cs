@@ -24,8 +24,7 @@ public class StateAppService : ApplicationService, IStateAppService
     public async Task<ResultDto<StateDto>> GetAsync(Guid id)
     {
         var entity = await StateManager.GetAsync(id);
-        var result = StateMapper.ToStateDto(entity.Value);
-        return Result.Ok(result).ToResultDto();
+        return Result.Ok(StateMapper.ToStateDto(entity.Value)).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultDto<StateDto>>> GetListAsync(StateGetListDto input)
@@ -74,8 +73,7 @@ public class StateAppService : ApplicationService, IStateAppService
         if (entity.IsFailed)
             return Result.Fail<StateDto>(entity.Errors).ToResultDto();
 
-        var state = entity.ValueOrDefault.ToStateDto();
-        return Result.Ok(state).ToResultDto();
+        return Result.Ok(entity.ValueOrDefault.ToStateDto()).ToResultDto();
     }
 
     public async Task<ResultDto<StateDto>> UpdateAsync(Guid id, UpdateStateDto input)
@@ -90,9 +88,7 @@ public class StateAppService : ApplicationService, IStateAppService
             return Result.Fail<StateDto>(entity.Errors).ToResultDto();
 
         // Value is safe to read here because the failed case returned above.
-        var state = entity.Value.ToStateDto();
-
-        return Result.Ok(state).ToResultDto();
+        return Result.Ok(entity.Value.ToStateDto()).ToResultDto();
     }
 
     public async Task DeleteAsync(Guid id)

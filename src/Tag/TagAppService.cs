@@ -27,8 +27,7 @@ public class TagAppService : ApplicationService, ITagAppService
         // Value is read without checking the result, so a failed lookup is not turned into a
         // failed ResultDto here.
         var entity = await TagManager.GetAsync(id);
-        var result = TagMapper.ToTagDto(entity.Value);
-        return Result.Ok(result).ToResultDto();
+        return Result.Ok(TagMapper.ToTagDto(entity.Value)).ToResultDto();
     }
 
 

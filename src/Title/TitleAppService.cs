@@ -40,8 +40,7 @@ public class TitleAppService : ApplicationService, ITitleAppService
         if (result.IsFailed || result.Value == null)
             return Result.Fail<TitleDto>("Title not found").ToResultDto();
         
-        var title = result.Value;
-        return Result.Ok(title.ToTitleDto()).ToResultDto();
+        return Result.Ok(result.Value.ToTitleDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultDto<TitleDto>>> GetListAsync(TitleGetListDto input)
