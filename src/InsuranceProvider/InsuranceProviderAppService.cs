@@ -868,7 +868,7 @@ public class InsuranceProviderAppService(
     {
         if (!string.IsNullOrWhiteSpace(input.Code) && int.TryParse(input.Code, out _))
         {
-            var codePrefixed = $"{"I"}{input.Code}";
+            var codePrefixed = $"I{input.Code}";
             entity = (await InsuranceProviderManager.UpdateCodeAsync(entity, codePrefixed)).Value;
         }
         else
@@ -876,7 +876,7 @@ public class InsuranceProviderAppService(
             if (string.IsNullOrWhiteSpace(input.PortalLoginUserName) ||
                 string.IsNullOrWhiteSpace(entity.Code))
             {
-                var codePrefixed = $"{"I"}{entity.Code}";
+                var codePrefixed = $"I{entity.Code}";
 
                 var userWithCodeUserName =
                     await GardenorIdentityUserLookupAppService.FindByUserNameAsync(codePrefixed);

@@ -95,7 +95,7 @@ namespace gardenor.lims.adminpanel.InsuranceProvider.EventHandler
                     };
 
                     // The second argument is passed as true, the same way the update call below
-                    // passes replicateSync.
+                    // passes isGlabUpdate.
                     var createResult = await _insuranceProviderAppService.CreateAsync(createDto, true);
                     if (createResult.IsFailed)
                     {

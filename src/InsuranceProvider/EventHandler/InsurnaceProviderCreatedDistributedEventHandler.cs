@@ -142,7 +142,7 @@ public class InsurnaceProviderCreatedDistributedEventHandler : DistributedEventH
                 CountryName = countryName,
                 CountryId = countryId,
                 StateName = "Cairo"
-            }); ;
+            });
             var stateName = state.Value.StateName;
             var stateId = state.Value.Id;
 
