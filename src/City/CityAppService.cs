@@ -71,7 +71,7 @@ public class CityAppService : ApplicationService, ICityAppService
             Text = t.CityName,
         }).ToListAsync();
         
-        return Result.Ok(entities).ToResultDto();;
+        return Result.Ok(entities).ToResultDto();
     }
     public async Task<ResultDto<CityDto>> CreateAsync(CreateCityDto input)
     {

@@ -64,7 +64,7 @@ public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppServic
         }
 
         return Result.Ok(entity.ValueOrDefault.ToIdentityTypeDto())
-                        .ToResultDto(); ;
+                        .ToResultDto();
     }
 
     public async Task<ResultDto<IdentityTypeDto>> UpdateAsync(Guid id, CreateUpdateIdentityTypeDto input)
@@ -141,7 +141,7 @@ public class IdentityTypeAppService : ApplicationService, IIdentityTypeAppServic
             return Result.Fail<CreateUpdateIdentityTypeDto>(entity.Errors).ToResultDto();
         }
 
-        return Result.Ok(entity.ValueOrDefault.ToCreateUpdateIdentityTypeDto()).ToResultDto(); ;
+        return Result.Ok(entity.ValueOrDefault.ToCreateUpdateIdentityTypeDto()).ToResultDto();
     }
 
     public async Task<ResultDto<PagedResultSelectDto<SelectTwoDto<Guid>>>> GetIdentityTypeNamesForAutoCompleteAsync(string term)
