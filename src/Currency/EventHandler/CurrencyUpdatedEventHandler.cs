@@ -12,8 +12,8 @@ namespace gardenor.lims.adminpanel.Currency.EventHandler
     /// Handles currency updates by copying the currency's current code and name into the coverage
     /// plans that use it.
     /// </summary>
-    public class MainPriceListUpdatedEventHandler(ICoveragePlanManager coveragePlanManager,ICurrencyManager currencyManager)
-        : LocalEventHandlerBase<MainPriceListUpdatedEventHandler, CurrencyUpdatedEto>
+    public class CurrencyUpdatedEventHandler(ICoveragePlanManager coveragePlanManager,ICurrencyManager currencyManager)
+        : LocalEventHandlerBase<CurrencyUpdatedEventHandler, CurrencyUpdatedEto>
     {
         private readonly ICurrencyManager CurrencyManager =                currencyManager;
         private readonly ICoveragePlanManager CoveragePlanManager = coveragePlanManager;
@@ -28,7 +28,7 @@ namespace gardenor.lims.adminpanel.Currency.EventHandler
                 currency.Code, currency.Name);
             // A failure is raised, so the currency's update rolls back with it.
             if (result.IsFailed) throw new BusinessException(message: result.Errors.JoinAsString(","));
-            Logger.LogInformation("Coverage Plan Currency Value Object Updated {service}", nameof(MainPriceListUpdatedEventHandler));
+            Logger.LogInformation("Coverage Plan Currency Value Object Updated {service}", nameof(CurrencyUpdatedEventHandler));
         }
 
         /// <summary>
